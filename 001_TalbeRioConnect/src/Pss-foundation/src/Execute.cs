@@ -1,0 +1,4 @@
+namespace TalbeRio.Connect
+{
+    public delegate void Execute();
+}

@@ -1,0 +1,7 @@
+using System.IO;
+
+namespace TalbeRio.Connect.Pss {
+    internal interface IStreamGetter {
+        Stream GetAsStream(string url);
+    }
+}

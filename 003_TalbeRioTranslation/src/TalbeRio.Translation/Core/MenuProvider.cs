@@ -1,0 +1,43 @@
+namespace TalbeRio.Translation.Core
+{
+    using System.Diagnostics.CodeAnalysis;
+    using System.Collections.Generic;
+    using EPiServer.Shell.Navigation;
+    using EPiServer.Shell.Modules;
+
+    [MenuProvider]
+    public class MenuProvider : IMenuProvider
+    {
+        private readonly ModuleTable _modules;
+        const string menuPath = "/global/cms/talberio";
+        public MenuProvider([NotNull] ModuleTable modules)
+        {
+            _modules = modules;
+        }
+
+        public IEnumerable<MenuItem> GetMenuItems()
+        {
+            bool hasAccessToDashboard = true;
+            bool hasAccessToConfig = true;
+            var urlMainItem = new UrlMenuItem("TalbeRio", menuPath, TranslationExtensions.GetCmsUrl("TalbeRio.Translation/Dashboard"))
+            {
+ 
+                IsAvailable = request => { return hasAccessToDashboard; }
+            };
+            TranslationExtensions.TestCmsUrl();
+            var urlSubItem2 = new UrlMenuItem("TalbeRio Config", $"{menuPath}/main", TranslationExtensions.GetCmsUrl("TalbeRio.Translation/Dashboard/Config"))
+            {
+                IsAvailable = request => { return hasAccessToConfig; },
+                SortIndex = 110
+            };
+            var urlSubItem = new UrlMenuItem("Dashboard", $"{menuPath}/dashboard", TranslationExtensions.GetCmsUrl("TalbeRio.Translation/Dashboard"))
+            {
+
+                IsAvailable = request => { return hasAccessToDashboard; },
+                SortIndex = 100
+            };
+            
+            return new MenuItem[] { urlMainItem, urlSubItem, urlSubItem2 };
+        }
+    }
+}
