@@ -138,7 +138,7 @@ namespace TalbeRio.Connect.RestClient.Operation
 
         private const string REQUEST_URL = "content/submit";
 
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         private SubmissionsSubmitRequest request { get; set; }
 

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using DateTimeConverter = TalbeRio.Connect.RestClient.Handlers.DateTimeConverter;
 
 namespace TalbeRio.Connect.RestClient.Request {
 	public class TaskSearchRequest : GCMultiConnectorPageableRequest {

@@ -9,7 +9,7 @@ using RestSharp;
 namespace TalbeRio.Connect.RestClient.Operation {
     public class Connectors : GCParametersOperation {
         private const string REQUEST_URL = "connector/list";
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
 
 
         public Connectors(GCConfig config) : base(config) {
@@ -46,7 +46,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class ConnectorsConfig : GCParametersOperation {
         private const string REQUEST_URL = "connector/config";
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
 
         public ConnectorsConfig(GCConfig config) : base(config) {
         }
@@ -125,7 +125,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class ConnectorsLog : GCOperation {
         private const string REQUEST_URL = "util/log";
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
 
         private ConnectorsLogRequest request;
@@ -165,7 +165,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class Content : GCParametersOperation {
         private const string REQUEST_URL = "content/list";
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
 
         private ContentRequest request { get; set; }
 
@@ -223,7 +223,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class ContentData : GCParametersOperation {
         private const string REQUEST_URL = "content/upload/data";
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         public UploadContentRequest request { get; set; }
 
@@ -267,7 +267,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class ContentFile : GCParametersOperation {
         private const string REQUEST_URL = "content/upload/file";
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         public UploadContentFileRequest request { get; set; }
 
@@ -311,7 +311,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class CheckHistory : GCOperation {
         private const string REQUEST_URL = "content/history";
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         private CheckHistoryRequest request { get; set; }
 
@@ -356,7 +356,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
     
     public class ContentReference : GCParametersOperation {
         private const string REQUEST_URL = "content/upload/reference";
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         public UploadContentReferenceRequest request { get; set; }
 
@@ -399,7 +399,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
         private const string REQUEST_URL_HTML = "context/upload/html";
         private const string REQUEST_URL_XSLT = "context/upload/xslt";
         private const string REQUEST_URL_ZIP = "context/upload/zip";
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         public UploadFileContextRequest request { get; set; }
 
@@ -448,7 +448,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class ContextConfig : GCOperation {
         private const string REQUEST_URL = "context/config";
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
 
         private ContextConfigRequest request;
 
@@ -488,7 +488,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class DataStoreDelete : GCOperation {
         private const string REQUEST_URL = "datastore/key";
-        private const Method REQUEST_METHOD = Method.DELETE;
+        private const Method REQUEST_METHOD = Method.Delete;
 
         private DataStoreDeleteRequest request;
 
@@ -525,7 +525,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class DataStoreGet : GCParametersOperation {
         private const string REQUEST_URL = "datastore";
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
 
         public DataStoreGet(GCConfig config) : base(config) {
         }
@@ -563,7 +563,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class DataStoreGetEntry<T> : GCParametersOperation {
         private const string REQUEST_URL = "datastore/key";
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
 
         private string key;
 
@@ -622,7 +622,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class DataStoreKeys : GCParametersOperation {
         private const string REQUEST_URL = "datastore/key/list";
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
 
         private ConnectorsDataStoreKeysRequest request;
 
@@ -666,7 +666,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class DataStorePost : GCOperation {
         private const string REQUEST_URL = "datastore";
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         private Dictionary<string, object> request;
 
@@ -699,7 +699,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class DataStorePut : GCOperation {
         private const string REQUEST_URL = "datastore/key";
-        private const Method REQUEST_METHOD = Method.PUT;
+        private const Method REQUEST_METHOD = Method.Put;
 
         private Dictionary<string, object> request;
 
@@ -728,7 +728,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class DownloadDeliverable : GCOperation {
         private const string REQUEST_URL = "submission/download/deliverable";
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         public SubmissionRequest request { get; set; }
 
@@ -828,7 +828,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
     public class Jobs : GCOperation {
         private const string REQUEST_URL = "job/list";
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         private JobSearchRequest request { get; set; }
 

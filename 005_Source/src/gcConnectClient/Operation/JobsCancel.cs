@@ -10,7 +10,7 @@ namespace TalbeRio.Connect.RestClient.Operation
 
         private const string REQUEST_URL = "job/cancel";
 
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         public JobRequest request;
 

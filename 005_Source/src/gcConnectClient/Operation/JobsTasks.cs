@@ -13,7 +13,7 @@ namespace TalbeRio.Connect.RestClient.Operation
     {
         private const string REQUEST_URL = "job/tasks";
 
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
 
         private JobsTasksRequest request { get; set; }
 

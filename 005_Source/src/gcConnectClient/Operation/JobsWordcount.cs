@@ -19,7 +19,7 @@ namespace TalbeRio.Connect.RestClient.Operation
 
         private const string REQUEST_URL = "job/wordcount";
 
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
 
         public JobRequest request;
 

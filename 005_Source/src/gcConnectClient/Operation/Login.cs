@@ -37,7 +37,7 @@ namespace TalbeRio.Connect.RestClient.Operation
 
         private const string REQUEST_URL = "login";
 
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         public Login(GCConfig config) : base(config)
         {

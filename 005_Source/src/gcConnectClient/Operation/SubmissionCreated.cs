@@ -9,7 +9,7 @@ namespace TalbeRio.Connect.RestClient.Operation
     {
         private const string REQUEST_URL = "submission/created";
 
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         private SubmissionCreatedRequest request;
 

@@ -11,7 +11,7 @@ namespace TalbeRio.Connect.RestClient.Operation
     public class Submissions : GCOperation
     {
         private const string REQUEST_URL = "submission/list";
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
         private SubmissionSearchRequest request { get; set; }
 
         public Submissions(GCConfig config, SubmissionSearchRequest request = null) : base(config)

@@ -11,7 +11,7 @@ namespace TalbeRio.Connect.RestClient.Operation
     public class SubmissionsJobs : GCParametersOperation
     {
         private const string REQUEST_URL = "submission/jobs";
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
         private SubmissionsJobsRequest request { get; set; }
 
         public SubmissionsJobs(GCConfig config, SubmissionsJobsRequest request) : base(config)

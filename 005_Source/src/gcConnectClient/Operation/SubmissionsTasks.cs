@@ -12,7 +12,7 @@ namespace TalbeRio.Connect.RestClient.Operation
     public class SubmissionsTasks : GCParametersOperation
     {
         private const string REQUEST_URL = "submission/tasks";
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
         private SubmissionsTasksRequest request { get; set; }
 
         public SubmissionsTasks(GCConfig config, SubmissionsTasksRequest request) : base(config)

@@ -24,7 +24,7 @@ namespace TalbeRio.Connect.RestClient.Operation
 
         private const string REQUEST_URL = "submission/wordcount";
 
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
 
         public SubmissionRequest request;
 

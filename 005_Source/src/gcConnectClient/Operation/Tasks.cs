@@ -12,7 +12,7 @@ namespace TalbeRio.Connect.RestClient.Operation
     {
         private const string REQUEST_URL = "task/list";
 
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         private TaskSearchRequest request { get; set; }
 

@@ -9,7 +9,7 @@ namespace TalbeRio.Connect.RestClient.Operation
     {
         private const string REQUEST_URL = "task/cancel/confirm";
 
-        private const Method REQUEST_METHOD = Method.POST;
+        private const Method REQUEST_METHOD = Method.Post;
 
         private TaskRequest request { get; set; }
 

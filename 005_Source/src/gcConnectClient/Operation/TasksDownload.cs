@@ -9,7 +9,7 @@ namespace TalbeRio.Connect.RestClient.Operation
     {
         private const string REQUEST_URL =  "task/download";
 
-        private const Method REQUEST_METHOD = Method.GET;
+        private const Method REQUEST_METHOD = Method.Get;
 
         public TaskRequest request { get; set; }
 

@@ -10,7 +10,7 @@ namespace TalbeRio.Connect.RestClient.Operation
     {
         private const string REQUEST_URL = "submission/attribute";
 
-        private const Method REQUEST_METHOD = Method.PUT;
+        private const Method REQUEST_METHOD = Method.Put;
 
         private UpdateSubmissionAttributeRequest request { get; set; }
 

@@ -13,7 +13,7 @@ namespace TalbeRio.Connect.RestClient.Operation
     {
         private const string REQUEST_URL = "task/metadata";
 
-        private const Method REQUEST_METHOD = Method.PUT;
+        private const Method REQUEST_METHOD = Method.Put;
 
         private UpdateTasksMetadataRequest request { get; set; }
 

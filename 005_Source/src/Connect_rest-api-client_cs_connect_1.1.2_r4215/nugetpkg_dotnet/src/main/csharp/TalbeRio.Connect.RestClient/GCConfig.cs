@@ -1,4 +1,3 @@
-using TalbeRio.Connect.RestClient.Utils;
 using System.Collections.Generic;
 
 namespace TalbeRio.Connect.RestClient

@@ -136,7 +136,7 @@ namespace TalbeRio.Connect.RestClient
                         ResponseJson = "Downloaded data";
                         return api.doDownload(operation, out RequestJson);
                     }
-                    else if (operation.GetRequestMethod().Equals(RestSharp.Method.GET) || forceParameters)
+                    else if (operation.GetRequestMethod().Equals(RestSharp.Method.Get) || forceParameters)
                     {
                         RequestJson = "Parameters operation";
                         return api.doRequestWithParameters(operation, out ResponseJson);
@@ -161,7 +161,7 @@ namespace TalbeRio.Connect.RestClient
                         ResponseJson = "Downloaded data";
                         return api.doDownload(operation, out RequestJson);
                     }
-                    else if (operation.GetRequestMethod().Equals(RestSharp.Method.GET) || forceParameters)
+                    else if (operation.GetRequestMethod().Equals(RestSharp.Method.Get) || forceParameters)
                     {
                         RequestJson = "Parameters operation";
                         return api.doRequestWithParameters(operation, out ResponseJson);
