@@ -446,7 +446,7 @@ namespace TalbeRio.Connect.RestClient.Operation {
         }
     }
 
-    public class ContextConfig : GCOperation {
+    public class ContextConfig : GCParametersOperation {
         private const string REQUEST_URL = "context/config";
         private const Method REQUEST_METHOD = Method.Get;
 
@@ -470,6 +470,10 @@ namespace TalbeRio.Connect.RestClient.Operation {
 
         public override Type GetResponseType() {
             return typeof(ContextConfigResponse);
+        }
+
+        public override Dictionary<string, object> parameters() {
+            return null;
         }
 
         public class ContextConfigRequest : GCRequest {

@@ -41,7 +41,7 @@ namespace TalbeRio.Connect.RestClient.Operation
 
         public override Type GetResponseType()
         {
-            return typeof(GCBasicResponse);
+            return typeof(MessageResponse);
         }
     }
 }

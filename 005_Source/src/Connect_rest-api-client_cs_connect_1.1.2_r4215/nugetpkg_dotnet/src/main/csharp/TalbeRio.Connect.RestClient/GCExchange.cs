@@ -1072,7 +1072,7 @@ namespace TalbeRio.Connect.RestClient
         /// <returns>
         /// ResponseData: A list containing objects with the response parameters.
         /// </returns>
-        public List<ContentHistory> checkHistory(CheckHistoryRequest request) => ((CheckHistory.CheckHistoryResponse)doRequest(new CheckHistory(config, request))).ResponseData.ContentHistory;
+        public List<ContentHistory> checkHistory(CheckHistoryRequest request) => ((CheckHistory.CheckHistoryResponse)doRequest(new CheckHistory(config, request))).ResponseData?.ContentHistory;
 
         /// <summary>
         /// The Update Submission Attributes interface allows connectors to add or update submission attributes, which are an optional key/value 
