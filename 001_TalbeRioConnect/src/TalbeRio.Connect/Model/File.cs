@@ -1,0 +1,6 @@
+namespace TalbeRio.Connect.Model
+{
+    public class File
+    {
+    }
+}
