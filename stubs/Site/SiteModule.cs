@@ -1,0 +1,135 @@
+// Part of the site standing in for the EPiServer CMS host: starts the site once per application domain, logs the
+// editor in, and serves the index page, the job start and the add-ons' REST stores.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Web;
+using EPiServer;
+using EPiServer.Core;
+using EPiServer.DataAbstraction;
+using EPiServer.Framework.Initialization;
+using EPiServer.PlugIn;
+using EPiServer.Scheduler;
+using EPiServer.ServiceLocation;
+using EPiServer.Shell.Navigation;
+using EPiServer.Shell.ViewComposition;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace TalbeRio.Stubs.Site
+{
+    public class SiteModule : IHttpModule
+    {
+        /// <summary>The folder the add-ons' pages and stores are served from.</summary>
+        public const string ModuleFolder = "/modules/TalbeRio.Translation/";
+
+        public static string SiteUrl;
+
+        public void Init(HttpApplication application)
+        {
+            application.BeginRequest += (sender, e) =>
+            {
+                HttpContext context = ((HttpApplication)sender).Context;
+                SiteStartup.Start(HttpRuntime.BinDirectory, SiteUrl ?? context.Request.Url.GetLeftPart(UriPartial.Authority) + "/");
+                context.User = SiteStartup.Editor;
+                Thread.CurrentPrincipal = SiteStartup.Editor;
+                string path = context.Request.Path;
+                if (path == "/" || path == "/index")
+                {
+                    Send(context, 200, "text/html; charset=utf-8", IndexPage());
+                }
+                else if (path == "/jobs/start" && context.Request.HttpMethod == "POST")
+                {
+                    var jobs = ServiceLocator.Current.GetInstance<IScheduledJobRepository>();
+                    ScheduledJob job = jobs.List().First(j => j.ID == Guid.Parse(context.Request.Form["id"]));
+                    ServiceLocator.Current.GetInstance<IScheduledJobExecutor>().StartAsync(job);
+                    context.Response.Redirect("/", false);
+                    ((HttpApplication)sender).CompleteRequest();
+                }
+                else if (path.StartsWith(ModuleFolder + "stores/", StringComparison.OrdinalIgnoreCase))
+                {
+                    string[] parts = path.Substring(ModuleFolder.Length + "stores/".Length).Split(new[] { '/' }, 2);
+                    RestStores.Result result = RestStores.Handle(context, parts[0], parts.Length > 1 ? HttpUtility.UrlDecode(parts[1]) : null);
+                    Send(context, result.Status, result.ContentType, result.Body);
+                }
+            };
+        }
+
+        public void Dispose() { }
+
+        private static void Send(HttpContext context, int status, string contentType, string body)
+        {
+            context.Response.StatusCode = status;
+            context.Response.ContentType = contentType;
+            context.Response.Write(body);
+            context.ApplicationInstance.CompleteRequest();
+        }
+
+        /// <summary>What the add-ons registered: admin plug-in pages, menu items, scheduled jobs, and the gadgets of each
+        /// content item and CMS project, opened with the context the CMS edit view passes.</summary>
+        private static string IndexPage()
+        {
+            var html = new StringBuilder("<!DOCTYPE html><html><head><title>TalbeRio Demo</title></head><body><h1>TalbeRio Demo</h1>");
+            Func<string, string> e = HttpUtility.HtmlEncode;
+            List<Type> types = InitializationEngine.Types().ToList();
+
+            html.Append("<h2>Admin plug-ins</h2><ul>");
+            foreach (Type t in types.Where(t => t.IsDefined(typeof(GuiPlugInAttribute), false)))
+            {
+                var a = (GuiPlugInAttribute)t.GetCustomAttributes(typeof(GuiPlugInAttribute), false)[0];
+                html.Append("<li><a href=\"" + e(ModuleFolder + a.UrlFromModuleFolder) + "\">" + e(a.DisplayName ?? t.Name) + "</a> " + e(a.Description) + "</li>");
+            }
+            html.Append("</ul><h2>Menu</h2><ul>");
+            var services = (IServiceProvider)ServiceLocator.Current;
+            foreach (Type t in types.Where(t => typeof(IMenuProvider).IsAssignableFrom(t) && t.IsDefined(typeof(MenuProviderAttribute), false)))
+            {
+                var provider = (IMenuProvider)ActivatorUtilities.CreateInstance(services, t);
+                foreach (MenuItem item in provider.GetMenuItems().Where(i => i.IsAvailable(null)).OrderBy(i => i.SortIndex))
+                {
+                    html.Append("<li><a href=\"" + e(item.Url) + "\">" + e(item.Text) + "</a> (" + e(item.Path) + ")</li>");
+                }
+            }
+            html.Append("</ul><h2>Scheduled jobs</h2><ul>");
+            foreach (ScheduledJob job in ServiceLocator.Current.GetInstance<IScheduledJobRepository>().List())
+            {
+                html.Append("<li><form method=\"post\" action=\"/jobs/start\"><input type=\"hidden\" name=\"id\" value=\"" + job.ID + "\"/>"
+                    + e(job.Name) + " (" + e(job.TypeName) + ") <input type=\"submit\" value=\"Start manually\"" + (job.IsRunning ? " disabled" : "") + "/>"
+                    + (job.IsRunning ? " running" : "") + (job.LastExecutionMessage == null ? "" : "<pre>" + e(job.LastExecutionMessage) + "</pre>") + "</form></li>");
+            }
+            List<IFrameComponentAttribute> gadgets = types.Where(t => t.IsDefined(typeof(IFrameComponentAttribute), false))
+                .Select(t => (IFrameComponentAttribute)t.GetCustomAttributes(typeof(IFrameComponentAttribute), false)[0]).OrderBy(g => g.SortOrder).ToList();
+            Func<string, string, string> links = (uri, id) => string.Concat(gadgets.Select(g =>
+                " <a href=\"" + e(ModuleFolder + g.Url + "?uri=" + HttpUtility.UrlEncode(uri) + "&id=" + id) + "\">" + e(g.Title) + "</a>"));
+
+            html.Append("</ul><h2>Content</h2><ul>");
+            var loader = ServiceLocator.Current.GetInstance<IContentLoader>();
+            var versions = ServiceLocator.Current.GetInstance<IContentVersionRepository>();
+            void Tree(ContentReference parent)
+            {
+                foreach (IContent c in loader.GetChildren<IContent>(parent))
+                {
+                    int id = c.ContentLink.ID;
+                    string languages = string.Join(", ", versions.List(c.ContentLink).Select(v => v.LanguageBranch).Distinct());
+                    html.Append("<li>" + e(c.Name) + " [" + id + ", " + e(c.GetType().Name) + ", " + e(languages) + "]" + links("epi.cms.contentdata:///" + id, id.ToString()) + "<ul>");
+                    Tree(c.ContentLink.ToReferenceWithoutVersion());
+                    html.Append("</ul></li>");
+                }
+            }
+            Tree(ContentReference.RootPage);
+            html.Append("</ul><h2>CMS projects</h2><ul>");
+            var projects = ServiceLocator.Current.GetInstance<ProjectRepository>();
+            foreach (Project p in projects.List())
+            {
+                html.Append("<li>" + e(p.Name) + " [" + p.ID + "]" + links("epi.cms.project:///" + p.ID, p.ID.ToString()) + "<ul>");
+                foreach (ProjectItem item in projects.ListItems(p.ID))
+                {
+                    html.Append("<li>" + e(loader.Get<IContent>(item.ContentLink).Name) + " [" + item.ContentLink + ", " + e(item.Language?.Name) + "]</li>");
+                }
+                html.Append("</ul></li>");
+            }
+            return html.Append("</ul></body></html>").ToString();
+        }
+    }
+}
