@@ -10,20 +10,15 @@ using EPiServer.Data.Dynamic;
 using System.Security.Cryptography;
 using EPiServer.ServiceLocation;
 using EPiServer.Logging;
-using TalbeRio.Connect.WebAPI;
 using System.Web;
 using EPiServer.Core.Html.StringParsing;
 using EPiServer.Web;
-using TalbeRio.Connect.Configuration;
-using TalbeRio.Connect.RemoteConnection;
 using TalbeRio.Connect.RestClient;
 using EPiServer.Data;
 using System.Net.Mail;
 using TalbeRio.Translation.Repositories;
-using EPiServer.Core.Internal;
 using TalbeRio.Translation.Common.Database;
 using TalbeRio.Translation.Common;
-using TalbeRio.Translation.Configuration;
 using EPiServer.Approvals.ContentApprovals;
 
 namespace TalbeRio.Translation.Core
@@ -202,12 +197,12 @@ namespace TalbeRio.Translation.Core
             try
             {
                 DynamicDataStore store = GetDBMethods.getStore("TalbeRioJobItem");
-                List<TalbeRioJobItem> items = store.Items<TalbeRioJobItem>().Where(items => items.remoteId.Equals(remoteId) && items.status != (int)GLPageStatus.StatusType.Canceled && items.projectLanguage.Equals(epiLanguage)).ToList();
+                List<TalbeRioJobItem> items = store.Items<TalbeRioJobItem>().Where(items => items.remoteId.Equals(remoteId) && items.status != (int)TranslationStatus.Cancelled && items.projectLanguage.Equals(epiLanguage)).ToList();
                 foreach (TalbeRioJobItem item in items)
                 {
                     if (item != null)
                     {
-                        item.status = (int)GLPageStatus.StatusType.Canceled;
+                        item.status = (int)TranslationStatus.Cancelled;
                         item.cancelDate = System.DateTime.Now;
                         store.Save(item);
                         ret = true;
@@ -274,7 +269,7 @@ namespace TalbeRio.Translation.Core
 
                     foreach (TalbeRioJobItem item in items)
                     {
-                        item.status = (int)GLPageStatus.StatusType.Complete;
+                        item.status = (int)TranslationStatus.Published;
                         item.lastModifiedBy = user;
                         item.importDate = System.DateTime.Now;
                         store.Save(item);

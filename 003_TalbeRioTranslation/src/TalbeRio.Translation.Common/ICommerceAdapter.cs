@@ -170,6 +170,10 @@ namespace TalbeRio.Translation.Common
         /// <summary>
         /// Translation job export resulted in an error.
         /// </summary>
-        ExportError
+        ExportError,
+        /// <summary>
+        /// Translation job item was already sent in an earlier job and is left to that job.
+        /// </summary>
+        Skipped
     }
 }

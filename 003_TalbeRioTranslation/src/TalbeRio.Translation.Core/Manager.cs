@@ -9,23 +9,14 @@ using EPiServer.Framework;
 using EPiServer.Framework.Initialization;
 using EPiServer.Core;
 using System.Text;
-using EPiServer.Framework.Localization;
 using EPiServer.ServiceLocation;
 using System.Reflection;
 using EPiServer.Logging;
-using TalbeRio.Translation.Common.Entities;
 using System.Collections.Generic;
-using CommonParameters = TalbeRio.Translation.Common.Parameters;
-using EPiServer.Editor;
-using TalbeRio.Translation.Common.Entities.PdCore;
-using TalbeRio.Translation.Common.Entities.SAPCore;
 using System.Linq;
 using TalbeRio.Translation.PropertyHandlers;
-using XmlHandling = TalbeRio.Translation.Common.XmlHandling;
 using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 using TalbeRio.Connect.Model;
-using TalbeRio.Connect.RestClient.Implementation;
-using EPiServer.Framework.Cache;
 using EPiServer.Web.Routing;
 using EPiServer.Core.Html;
 using EPiServer.Security;
@@ -409,7 +400,7 @@ namespace TalbeRio.Translation.Core
 
         public static int ImportPage(TalbeRio.Connect.Model.Target target, byte[] data, ref StringBuilder mailErrorMessage, ref StringBuilder mailSuccessMessage)
         {
-            int returnvalue = (int)ReturnValue.ERROR;
+            int returnvalue = (int)TranslationStatus.ImportError;
             string xml = System.Text.Encoding.UTF8.GetString(data);
             foreach (TranslationXmlItem page in GeneralMethods.GetAllPages(data))
             {

@@ -101,7 +101,7 @@ namespace TalbeRio.Translation.Service
                         // Persist MD5 checksum
                         foreach (var jobitem in items)
                         {
-                            if (jobitem.status == (int)JobItemStatuses.SUBMITTED)
+                            if (jobitem.status == (int)TranslationStatus.WaitingToSend)
                             {
                                 Manager.SetSourceMD52(jobitem, encryptedsource);
                             }

@@ -15,7 +15,7 @@ namespace TalbeRio.Translation.Core
         static List<LogEntry> messages;
         static private GCExchange xchange;
 
-        private static bool isInitialized = false;
+        internal static bool isInitialized = false;
         public const string DEFAULT_ORIGIN = "EPiServerGLEPI11.8.2";
         public const int DEFAULT_MESSAGE_LIMIT = 100;
         public const int DEFAULT_UPLOAD_INTERVAL = 120;
@@ -91,6 +91,31 @@ namespace TalbeRio.Translation.Core
                 }
             }
             entry.timestamp = loggingEvent.TimeStamp;
+            addMessage(entry);
+        }
+        /// <summary>
+        /// Generates a LogEntry from a message of Manager.log
+        /// </summary>
+        /// <param name="level">DEBUG, INFO, WARN, ERROR or FATAL</param>
+        public static void Log(string level, string message, string loggerName, string source, string o, Exception ex, string data)
+        {
+            if (isInitialized && xchange == null)
+            {
+                return;
+            }
+            Origin = o;
+            LogEntry entry = new LogEntry(
+                "FATAL".Equals(level) ? "error" : level,
+                DateTime.Now,
+                message + (data == null ? "" : " " + data),
+                GetOrigin());
+            entry.className = loggerName;
+            entry.method = source;
+            if (ex != null)
+            {
+                entry.errorDetails = ex.Message;
+                entry.stacktrace = ex.StackTrace;
+            }
             addMessage(entry);
         }
         /// <summary>

@@ -252,7 +252,7 @@ namespace TalbeRio.Translation.uidata
             GLSetting value = dbsettings.Find(s => s.name.Equals(settingname));
             if (value != null)
             {
-                return value.value.Split(",").ToList();
+                return value.value.Split(',').ToList();
             }
             else
             {

@@ -31,7 +31,7 @@ namespace TalbeRio.Translation.Core
             jobItem.pageType = pageType;
             jobItem.pageName = "isPageChanged";
 
-            var memoryStream = Translation.Manager.generateProjectItemDocument(locale, jobItem, true);
+            var memoryStream = Manager.generateProjectItemDocument(locale, jobItem, true);
 
             if (memoryStream == null)
             {
@@ -44,7 +44,7 @@ namespace TalbeRio.Translation.Core
             string md5HtmlCurrent = GeneralMethods.encryptString(System.Text.Encoding.UTF8.GetString(binaryvalue));
 
 
-            return Translation.Manager.CheckUniqueMD5(locale,pageLink, md5HtmlCurrent);
+            return Manager.CheckUniqueMD5(locale,pageLink, md5HtmlCurrent);
         }
 
         public static void setDBVersion(int version)
@@ -53,7 +53,7 @@ namespace TalbeRio.Translation.Core
             config.dbVersion = version;
             getStore("GLConfig").Save(config);
 
-            Translation.Manager.log("DATABASE UPGRADED TO VERSION '" + version.ToString() + "'");
+            Manager.log("DATABASE UPGRADED TO VERSION '" + version.ToString() + "'");
         }
 
         public static GLConfiguration upgradeDB(GLConfiguration config)
@@ -62,7 +62,7 @@ namespace TalbeRio.Translation.Core
             {
                 if (config.dbVersion < CURRENT_DB_VERSION)
                 {
-                    Translation.Manager.log("Upgrading DB from version '" + config.dbVersion + "' to version '" + CURRENT_DB_VERSION + "'");
+                    Manager.log("Upgrading DB from version '" + config.dbVersion + "' to version '" + CURRENT_DB_VERSION + "'");
 
                     DynamicDataStore store = getStore("GLConfig");
 
@@ -103,7 +103,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion < 1)
                     {
-                        Translation.Manager.log("Migrating to version '1'");
+                        Manager.log("Migrating to version '1'");
                         store = getStore("GLTranslationJob");
 
                         StoreDefinitionParameters translationJobMapping = new StoreDefinitionParameters();
@@ -121,7 +121,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 2 || config.dbVersion == 1)
                     {
-                        Translation.Manager.log("Migrating to version '3'");
+                        Manager.log("Migrating to version '3'");
                         store = getStore("GLTranslationJobItem");
 
                         StoreDefinitionParameters translationJobItemMapping = new StoreDefinitionParameters();
@@ -137,7 +137,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 3)
                     {
-                        Translation.Manager.log("Migrating to version '4'");
+                        Manager.log("Migrating to version '4'");
 
                         store = getStore("GLTranslationJobItem");
 
@@ -154,7 +154,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 4)
                     {
-                        Translation.Manager.log("Migrating to version '5'");
+                        Manager.log("Migrating to version '5'");
 
                         store = getStore("GLTranslationJobItem");
 
@@ -171,7 +171,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 5)
                     {
-                        Translation.Manager.log("Migrating to version '6'");
+                        Manager.log("Migrating to version '6'");
 
                         store = getStore("GLTranslationJobItem");
 
@@ -189,7 +189,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 6)
                     {
-                        Translation.Manager.log("Migrating to version '7'");
+                        Manager.log("Migrating to version '7'");
                         store = getStore("GLTranslationJobItem");
                         DynamicDataStore storeProject = getStore("GLProjectItem"); // Archive
 
@@ -237,17 +237,17 @@ namespace TalbeRio.Translation.Core
                                 {
                                     break;
                                 }
-                                Translation.Manager.log("Updated " + PAGE_SIZE.ToString() + " itemdatas");
+                                Manager.log("Updated " + PAGE_SIZE.ToString() + " itemdatas");
 
                             }
 
-                            Translation.Manager.log("Total " + total.ToString() + " items updated");
+                            Manager.log("Total " + total.ToString() + " items updated");
                             config.dbVersion = 7;
                             setDBVersion(config.dbVersion);
                         }
                         catch (Exception ex)
                         {
-                            Translation.Manager.log("Ex:" + ex.Message);
+                            Manager.log("Ex:" + ex.Message);
                         }
 
                     }
@@ -255,7 +255,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 7)
                     {
-                        Translation.Manager.log("Migrating to version '8'");
+                        Manager.log("Migrating to version '8'");
                         store = getStore("GLTranslationJobItem");
                         int PAGE_SIZE = 100;
                         int emptySessions = 0;
@@ -298,14 +298,14 @@ namespace TalbeRio.Translation.Core
                         }
                         catch (Exception ex)
                         {
-                            Translation.Manager.log("EX:" + ex.Message);
+                            Manager.log("EX:" + ex.Message);
                         }
 
                     }
 
                     if (config.dbVersion == 8)
                     {
-                        Translation.Manager.log("Migrating to version '9'");
+                        Manager.log("Migrating to version '9'");
 
                         store = getStore("GLTranslationJobItem");
 
@@ -324,7 +324,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 9)
                     {
-                        Translation.Manager.log("Migrating to version '10'");
+                        Manager.log("Migrating to version '10'");
 
                         store = getStore("GLTranslationJobItem");
 
@@ -345,7 +345,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 10)
                     {
-                        Translation.Manager.log("Migrating to version '11'");
+                        Manager.log("Migrating to version '11'");
 
                         store = getStore("GLTranslationJobItem");
                         DynamicDataStore storeHistory = getStore("GLChangeHistory");
@@ -392,7 +392,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 11)
                     {
-                        Translation.Manager.log("Migrating to version '12'");
+                        Manager.log("Migrating to version '12'");
                         store = getStore("GLLanguageMap");
 
                         if (!store.StoreDefinition.ValidateAgainstMappings(typeof(LangMap), false))
@@ -408,7 +408,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 12)
                     {
-                        Translation.Manager.log("Migrating to version '13'");
+                        Manager.log("Migrating to version '13'");
                         
                         DynamicDataStore storeOldJobs = getStore("GLProjectItemData");
                         DynamicDataStore storeOldProjects = getStore("GLProject");
@@ -441,7 +441,7 @@ namespace TalbeRio.Translation.Core
                                             job.JobName = legacyProject.projectName;
                                             job.pdProjectName = legacyProject.projectTicket;
 
-                                            job.PostAction = legacyProject.autoPublish ? PostTranslationAction.Publish : PostTranslationAction.Nothing;
+                                            job.PostAction = legacyProject.autoPublish ? PostTranslationAction.AUTO_PUBLISH : PostTranslationAction.NONE;
                                             job.ProjectTicket = legacyProject.projectTicket;
                                             job.remoteId = legacyProject.remoteId;
                                             job.SourceLocale = legacyProject.sourceLanguage;
@@ -523,14 +523,14 @@ namespace TalbeRio.Translation.Core
                                                         }
                                                         catch (Exception ex)
                                                         {
-                                                            Translation.Manager.log(4, "Failed to migrate item (" + jobData.Id + ") in project (" + legacyProject.Id + ")", ex);
+                                                            Manager.log(4, "Failed to migrate item (" + jobData.Id + ") in project (" + legacyProject.Id + ")", ex);
                                                             continue;
                                                         }
                                                     }
                                                 }
                                                 catch (Exception ex)
                                                 {
-                                                    Translation.Manager.log(4, "Failed to migrate language (" + lang + ") in project (" + legacyProject.Id + ")", ex);
+                                                    Manager.log(4, "Failed to migrate language (" + lang + ") in project (" + legacyProject.Id + ")", ex);
                                                     continue;
                                                 }
                                             }
@@ -540,7 +540,7 @@ namespace TalbeRio.Translation.Core
                                     }
                                     catch (Exception ex)
                                     {
-                                        Translation.Manager.log(4, "Failed to migrate project (" + legacyProject.Id + "). Setting to archived", ex);
+                                        Manager.log(4, "Failed to migrate project (" + legacyProject.Id + "). Setting to archived", ex);
                                         continue;
                                     }
                                     finally
@@ -558,7 +558,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 13)
                     {
-                        Translation.Manager.log("Migrating to version '14'");
+                        Manager.log("Migrating to version '14'");
                         store = getStore("GLTranslationJob");
                         store.StoreDefinition.Remap(typeof(TranslationJob));
                         store.StoreDefinition.CommitChanges();
@@ -578,7 +578,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 14 || config.dbVersion == 15)
                     {                       
-                        Translation.Manager.log("Migrating to version '15' and '16'");
+                        Manager.log("Migrating to version '15' and '16'");
                         store = getStore("GLTranslationJob");
                         store.StoreDefinition.Remap(typeof(TranslationJob));
                         store.StoreDefinition.CommitChanges();
@@ -590,7 +590,7 @@ namespace TalbeRio.Translation.Core
 
                     if (config.dbVersion == 16)
                     {                     
-                        Translation.Manager.log("Migrating to version '17'");
+                        Manager.log("Migrating to version '17'");
                         store = getStore("GLTranslationJob");
                         store.StoreDefinition.Remap(typeof(TranslationJob));
                         store.StoreDefinition.CommitChanges();
@@ -611,7 +611,7 @@ namespace TalbeRio.Translation.Core
                     {
                         try
                         {
-                            Translation.Manager.log("Migrating to version '18'. Moving data from GLTranslationJob to TalbeRioJob");
+                            Manager.log("Migrating to version '18'. Moving data from GLTranslationJob to TalbeRioJob");
                             store = getStore("GLTranslationJob");
                             DynamicDataStore newStore = getStore("TalbeRioJob");
 
@@ -650,7 +650,7 @@ namespace TalbeRio.Translation.Core
                                     store.Save(job);
                                     count++;
                                 }
-                                Translation.Manager.logInfo("Migrated " + PAGE_SIZE.ToString() + " items", "Migration()");
+                                Manager.logInfo("Migrated " + PAGE_SIZE.ToString() + " items", "Migration()");
                                 if (count == 0)
                                 {
                                     emptySessions++;
@@ -663,7 +663,7 @@ namespace TalbeRio.Translation.Core
                         }
                         catch (Exception ex)
                         {
-                            Translation.Manager.logError("EX migrating to 18:" + ex.Message + ". Run again to proceed with migration", ex);
+                            Manager.logError("EX migrating to 18:" + ex.Message + ". Run again to proceed with migration", ex);
                         }
 
                     }
@@ -672,7 +672,7 @@ namespace TalbeRio.Translation.Core
                     {
                         try
                         {
-                            Translation.Manager.log("Migrating to version '19'. Moving data from GLTranslationLanguageJob to TalbeRioLangJob");
+                            Manager.log("Migrating to version '19'. Moving data from GLTranslationLanguageJob to TalbeRioLangJob");
                             store = getStore("GLTranslationLanguageJob");
                             DynamicDataStore newStore = getStore("TalbeRioLangJob");
 
@@ -706,7 +706,7 @@ namespace TalbeRio.Translation.Core
                                     store.Save(job);
                                     count++;
                                 }
-                                Translation.Manager.logInfo("Migrated " + PAGE_SIZE.ToString() + " items", "Migration()");
+                                Manager.logInfo("Migrated " + PAGE_SIZE.ToString() + " items", "Migration()");
                                 if (count == 0)
                                 {
                                     emptySessions++;
@@ -719,14 +719,14 @@ namespace TalbeRio.Translation.Core
                         }
                         catch (Exception ex)
                         {
-                            Translation.Manager.logError("EX migrating to 19 (langjobs):" + ex.Message + ". Run again to proceed with migration", ex);
+                            Manager.logError("EX migrating to 19 (langjobs):" + ex.Message + ". Run again to proceed with migration", ex);
                         }
 
                     }
 
                     if (config.dbVersion == 19)
                     {
-                        Translation.Manager.log("Migrating to version '20'. Moving data from GLTranslationJobItem to TalbeRioJobItem");
+                        Manager.log("Migrating to version '20'. Moving data from GLTranslationJobItem to TalbeRioJobItem");
                         store = getStore("GLTranslationJobItem");
                         DynamicDataStore newStore = getStore("TalbeRioJobItem");
 
@@ -773,7 +773,7 @@ namespace TalbeRio.Translation.Core
                                     store.Save(job);
                                     count++;
                                 }
-                                Translation.Manager.logInfo("Migrated " + PAGE_SIZE.ToString() + " items", "Migration()");
+                                Manager.logInfo("Migrated " + PAGE_SIZE.ToString() + " items", "Migration()");
                                 if (count == 0)
                                 {
                                     emptySessions++;
@@ -786,14 +786,14 @@ namespace TalbeRio.Translation.Core
                         }
                         catch (Exception ex)
                         {
-                            Translation.Manager.logError("EX migrating to 20 (jobitems):" + ex.Message + ". Run again to proceed with migration", ex);
+                            Manager.logError("EX migrating to 20 (jobitems):" + ex.Message + ". Run again to proceed with migration", ex);
                         }
 
                     }
 
                     if (config.dbVersion == 20)
                     {
-                        Translation.Manager.log("Migrating to version '21'. Moving change history");
+                        Manager.log("Migrating to version '21'. Moving change history");
                         store = getStore("GLChangeHistory");
                         DynamicDataStore newStore = getStore("TalbeRioJobItem");
 
@@ -831,7 +831,7 @@ namespace TalbeRio.Translation.Core
                                     store.Save(job);
                                     count++;
                                 }
-                                Translation.Manager.logInfo("Migrated " + PAGE_SIZE.ToString() + " items", "Migration()");
+                                Manager.logInfo("Migrated " + PAGE_SIZE.ToString() + " items", "Migration()");
                                 if (count == 0)
                                 {
                                     emptySessions++;
@@ -844,7 +844,7 @@ namespace TalbeRio.Translation.Core
                         }
                         catch (Exception ex)
                         {
-                            Translation.Manager.logError("EX migrating to 21 (changehistory):" + ex.Message + ". Run again to proceed with migration", ex);
+                            Manager.logError("EX migrating to 21 (changehistory):" + ex.Message + ". Run again to proceed with migration", ex);
                         }
 
                     }
@@ -874,13 +874,13 @@ namespace TalbeRio.Translation.Core
             config.scheduleruser = "";
             config.submissionPrefix = "";
             config.username = "";
-            config.keepOnUninstall = true;
+            config.keepOnUninstall = "1";
             config.commerceFileFormat = "";
             config.commerceProject = "";
             config.cmsProject = "";
             config.skipSummary = "Never";
             config.type = "default";
-            config.allowCancel = true;
+            config.allowCancel = "1";
             config.saveStatus = "draft";
             config.grantedRoles2 = "";
             config.dbVersion = 0;
@@ -1024,6 +1024,18 @@ namespace TalbeRio.Translation.Core
                 else if (storeName.Equals("GLSetting"))
                 {
                     store = createGLSettingStore(store);
+                }
+                else if (storeName.Equals("TalbeRioJob"))
+                {
+                    store = DynamicDataStoreFactory.Instance.CreateStore("TalbeRioJob", typeof(TalbeRioJob));
+                }
+                else if (storeName.Equals("TalbeRioJobItem"))
+                {
+                    store = DynamicDataStoreFactory.Instance.CreateStore("TalbeRioJobItem", typeof(TalbeRioJobItem));
+                }
+                else if (storeName.Equals("TalbeRioLangJob"))
+                {
+                    store = DynamicDataStoreFactory.Instance.CreateStore("TalbeRioLangJob", typeof(TalbeRioLanguageJob));
                 }
             }
 

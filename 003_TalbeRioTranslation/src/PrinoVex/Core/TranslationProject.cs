@@ -203,7 +203,7 @@ namespace TalbeRio.Translation.Core
                 FindBoolSetting(settings, Common.Constants.GLSETTING_EXCL_EXP_REFS, true);
 
             int refDepth = 3;
-            Int32.TryParse(FindSetting(settings, Constants.GLSETTING_DEPTH_OF_REF), out refDepth);
+            if (!Int32.TryParse(FindSetting(settings, Constants.GLSETTING_DEPTH_OF_REF), out refDepth)) refDepth = 3;
             ReferenceDepth = refDepth; 
 
             var postTranslationAction = FindSetting(settings, Constants.GLSETTING_POSTTRANSLATIONACTION);

@@ -7,19 +7,12 @@ using EPiServer;
 using EPiServer.Core;
 using EPiServer.DataAbstraction;
 using EPiServer.DataAccess;
-using EPiServer.Framework.Blobs;
 using EPiServer.ServiceLocation;
-using TalbeRio.Connect.Authentication;
-using TalbeRio.Connect.Base;
 using TalbeRio.Translation.Common;
 using TalbeRio.Translation.PropertyHandlers;
-using TalbeRio.Translation.ProjectHandler;
-using TalbeRio.Translation.ProjectReport;
-using EPiServer.Web.Mvc.Html;
 using TalbeRio.Connect.RestClient;
 using Newtonsoft.Json;
 using EPiServer.Web;
-using TalbeRio.Connect.Connector;
 
 namespace TalbeRio.Translation.Core
 {

@@ -1,5 +1,6 @@
 using EPiServer;
 using EPiServer.Core;
+using EPiServer.Core.Html.StringParsing;
 using EPiServer.Data;
 using EPiServer.DataAbstraction;
 using EPiServer.DataAnnotations;
@@ -7,17 +8,7 @@ using EPiServer.ServiceLocation;
 using EPiServer.Shell.Services.Rest;
 using EPiServer.SpecializedProperties;
 using TalbeRio.Connect;
-using TalbeRio.Connect.Common;
-using TalbeRio.Connect.Configuration;
-using TalbeRio.Connect.Exception;
-using TalbeRio.Connect.Export;
-using TalbeRio.Connect.Files;
-using TalbeRio.Connect.Project;
-using TalbeRio.Connect.Reporting;
 using TalbeRio.Translation.Common;
-using TalbeRio.Translation.Common.TalbeRio;
-using TalbeRio.Translation.Common.Page;
-using TalbeRio.Translation.Core.Config;
 using TalbeRio.Translation.PropertyHandlers;
 using System;
 using System.Collections;
@@ -321,7 +312,7 @@ namespace TalbeRio.Translation.Core
 
                                                             object jv = jpropertyInfo.GetValue(val);
                                                             if (jpropertyInfo.PropertyType.Name.IndexOf("string", StringComparison.CurrentCultureIgnoreCase) >= 0
-                                                                 && propertyInfo.CanRead && propertyInfo.CanWrite)
+                                                                 && jpropertyInfo.CanRead && jpropertyInfo.CanWrite)
                                                             {
                                                                 if (!jtranslatableProperty)
                                                                 {

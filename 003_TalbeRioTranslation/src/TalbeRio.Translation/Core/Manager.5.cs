@@ -1,4 +1,3 @@
-using EPiServer.Framework.Blobs;
 using EPiServer.Core;
 using EPiServer.Shell;
 using EPiServer.Web;
@@ -6,9 +5,6 @@ using EPiServer.Web.Routing;
 using EPiServer;
 using TalbeRio.Translation.Common;
 using TalbeRio.Connect;
-using TalbeRio.Connect.Common;
-using TalbeRio.Translation.GCCProvider;
-using TalbeRio.Translation.GCC;
 using MailKit.Net.Smtp;
 using MailKit.Security;
 using MimeKit;
@@ -113,6 +109,21 @@ namespace TalbeRio.Translation.Core
         public static void log(int level, string message, string source, string data)
         {
             log(level, message, source, null, data);
+        }
+
+        public static void log(Microsoft.Extensions.Logging.LogLevel level, string message, string source)
+        {
+            log((int)level, message, source);
+        }
+
+        public static void log(Microsoft.Extensions.Logging.LogLevel level, string source, Exception e)
+        {
+            log((int)level, source, e);
+        }
+
+        public static void log(Microsoft.Extensions.Logging.LogLevel level, string message, string source, Exception e)
+        {
+            log((int)level, message, source, e);
         }
 
         public static void logError(string message, string source)
@@ -291,7 +302,7 @@ logger?.LogInformation("GCC logging disabled");
                     var opt = getGLSettingValue(Constants.GLSETTING_PSS_ORIGIN);
                     logGccOrigin = string.IsNullOrWhiteSpace(opt)?"EPiServerGLEPI12.1.3":opt;
                 }
-                GCCLogger.Log(convertLogLevel("" + logLevelGcc), message, "Logger", source, logGccOrigin, ex, data);
+                GCCLogger.Log(convertLogLevel("" + level), message, "Logger", source, logGccOrigin, ex, data);
             }
         }
 
@@ -305,7 +316,7 @@ logger?.LogInformation("GCC logging disabled");
                     format = formatSetting.value;
                 }
                 logger = LoggerFactory.Create(builder => builder  
-                .AddFile(logFile, LogLevel.Debug, fileSizeLimitBytes: 1024*1024*1024, retainedFileCountLimit: 31, outputTemplate: format)).CreateLogger<TalbeRio.Translation.Core.Manager>();
+                .AddFile(logFile, Microsoft.Extensions.Logging.LogLevel.Debug, fileSizeLimitBytes: 1024*1024*1024, retainedFileCountLimit: 31, outputTemplate: format)).CreateLogger<TalbeRio.Translation.Core.Manager>();
             }
         }
         public static void resetLogging(){
@@ -334,10 +345,10 @@ logger?.LogInformation("GCC logging disabled");
             try
             {
                 DirectoryInfo logDir = Directory.GetParent(logLocation);
-                string logFile = logLocation.Substring(logLocation.LastIndexOf("\\") + 1);
+                string logFile = Path.GetFileName(logLocation);
                 string logFileName = logFile.Substring(0, logFile.LastIndexOf("."));
                 string logFileExt = logFile.Substring(logFile.LastIndexOf(".") + 1);
-                string ZipFilePath = $"{logDir.FullName}\\TalbeRioLogs.({DateTime.Now.ToString("yyyyMMdd")}).zip";
+                string ZipFilePath = Path.Combine(logDir.FullName, $"TalbeRioLogs.({DateTime.Now.ToString("yyyyMMdd")}).zip");
                 string pattern = logFileName + "*." + logFileExt + "*";
                 log(TalbeRio.Translation.Common.Constants.LOG_DEBUG, "Log folder:" + logDir.FullName + "; Filter:" + pattern + "; Search option:TopDirectoryOnly", "DownloadLogs()");
                 string[] logFiles = Directory.GetFiles(logDir.FullName, pattern, SearchOption.TopDirectoryOnly);
@@ -381,7 +392,7 @@ logger?.LogInformation("GCC logging disabled");
         }
 
         private static string getLogLocation(List<GLSetting> settings){
-            string logLocation = System.IO.Directory.GetCurrentDirectory() + "\\TalbeRio.log";
+            string logLocation = Path.Combine(System.IO.Directory.GetCurrentDirectory(), "TalbeRio.log");
             var logFileName = settings.Where(s => s.name.Equals(Constants.GLSETTING_LOG_LOCATION)).FirstOrDefault();
             if (logFileName != null && !String.IsNullOrWhiteSpace(logFileName.value))
             {
@@ -411,7 +422,7 @@ logger?.LogInformation("GCC logging disabled");
         {
             using (Package zip = System.IO.Packaging.Package.Open(zipFilename, FileMode.OpenOrCreate))
             {
-                String destFilename = ".\\" + Path.GetFileName(fileToAdd);
+                String destFilename = Path.GetFileName(fileToAdd);
                 Uri uri = PackUriHelper.CreatePartUri(new Uri(destFilename, UriKind.Relative));
                 if (zip.PartExists(uri))
                 {

@@ -14,11 +14,7 @@ using System.ComponentModel.DataAnnotations;
 using EPiServer.Data.Dynamic;
 using TalbeRio.Translation.Common;
 using TalbeRio.Translation.Common.Database;
-using TalbeRio.Translation.Custom.Mails;
 using TalbeRio.Translation.ui;
-using TalbeRio.Translation.Google;
-using TalbeRio.Translation.Http;
-using TalbeRio.Translation.Mail;
 using Microsoft.Extensions.DependencyInjection;
 using EPiServer.ServiceLocation;
 
@@ -31,7 +27,6 @@ namespace TalbeRio.Translation.Core
         public const int LEVEL_WARN = 3;
         public const int LEVEL_ERROR = 4;
         public const int LEVEL_FATAL = 5;
-        private const long BUFFER_SIZE = 4096L;
 
         public static string getLocaleSource(TranslationProject project)
         {
@@ -40,7 +35,7 @@ namespace TalbeRio.Translation.Core
             if (project.Locale == null)
                 return null;
             if (!string.IsNullOrWhiteSpace(project.Locale.SourceLocale))
-                return project.Locale.SourceLocale.Split(":")[0];
+                return project.Locale.SourceLocale.Split(':')[0];
             return project.Locale.SourceLocale;
         }
 
@@ -52,11 +47,11 @@ namespace TalbeRio.Translation.Core
                 return null;
             if (string.IsNullOrWhiteSpace(project.Locale.TargetLocales))
                 return project.Locale.TargetLocales;
-            string[] langs = project.Locale.TargetLocales.Split(",");
+            string[] langs = project.Locale.TargetLocales.Split(',');
             List<string> langsList = new List<string>();
             foreach (string l in langs)
             {
-                langsList.Add(l.IndexOf(":") > 0 ? l.Split(":")[0] : l);
+                langsList.Add(l.IndexOf(":") > 0 ? l.Split(':')[0] : l);
             }
             return string.Join(",", langsList);
         }

@@ -10,7 +10,7 @@ namespace TalbeRio.Translation.Core
     {
         private readonly ModuleTable _modules;
         const string menuPath = "/global/cms/talberio";
-        public MenuProvider([NotNull] ModuleTable modules)
+        public MenuProvider(ModuleTable modules)
         {
             _modules = modules;
         }

@@ -1,6 +1,5 @@
 using EPiServer.Core;
 using TalbeRio.Connect;
-using TalbeRio.Connect.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

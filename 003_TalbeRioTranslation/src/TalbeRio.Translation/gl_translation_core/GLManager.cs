@@ -1,4 +1,3 @@
-using EPiServer.Data.Query;
 using TalbeRio.Translation.Common;
 using System;
 using System.Collections;
@@ -6,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using EPiServer.Data.Dynamic;
-using TalbeRio.Translation.Common.MultiEncoding;
 using TalbeRio.Translation.Common.Database;
 namespace TalbeRio.Translation.Core
 {
@@ -66,7 +64,7 @@ namespace TalbeRio.Translation.Core
                 //Delete Languages, first Lang. then work, so we can skip lang jobs which re not connected
                 foreach (System.Guid langId in langIds)
                 {
-                    if (itemStore.Items<TalbeRioJobItem>().Where(items => langId.Equals(items.LanguageJobId)).FirstOrDefault() == null)
+                    if (itemStore.Items<TalbeRioJobItem>().Where(items => langId.ToString().Equals(items.LanguageJobId)).FirstOrDefault() == null)
                     {
                         IList<TalbeRioLanguageJob> tmpItems = langJobStore.Items<TalbeRioLanguageJob>().Where(items => langId.Equals(items.guid)).ToList();
                         foreach (TalbeRioLanguageJob item in tmpItems)
@@ -166,7 +164,7 @@ namespace TalbeRio.Translation.Core
                 //Delete Languages, first Lang. then work, so we can skip lang jobs which re not connected
                 foreach (System.Guid langId in langIds)
                 {
-                    if (itemStore.Items<TalbeRioJobItem>().Where(items => langId.Equals(items.LanguageJobId)).FirstOrDefault() == null)
+                    if (itemStore.Items<TalbeRioJobItem>().Where(items => langId.ToString().Equals(items.LanguageJobId)).FirstOrDefault() == null)
                     {
                         IList<TalbeRioLanguageJob> tmpItems = langJobStore.Items<TalbeRioLanguageJob>().Where(items => langId.Equals(items.guid)).ToList();
                         if ((tmpItems != null) && (tmpItems.Count > 0))
@@ -425,7 +423,7 @@ namespace TalbeRio.Translation.Core
                     List<System.Guid> workIds = new List<System.Guid>();
                     foreach (TalbeRioLanguageJob job in langJobs)
                     {
-                        List<TalbeRioJobItem> jobItems = itemStore.Items<TalbeRioJobItem>().Where(items => items.LanguageJobId.Equals(job.guid)).ToList();
+                        List<TalbeRioJobItem> jobItems = itemStore.Items<TalbeRioJobItem>().Where(items => items.LanguageJobId.Equals(job.guid.ToString())).ToList();
                         if (jobItems != null)
                         {
                             foreach (TalbeRioJobItem item in jobItems)

@@ -6,6 +6,7 @@ using TalbeRio.Translation.Repositories;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web.UI.WebControls;
 
 namespace TalbeRio.Translation.Core
 {
@@ -42,7 +43,7 @@ namespace TalbeRio.Translation.Core
             if (!string.IsNullOrEmpty(submissionTicket))
             {
                 job.remoteId = submissionTicket;
-                if (status >= TranslationStatus.InProgress)
+                if (status >= TranslationStatus.Sent)
                 {
                     submissionId = pdClient.getSubmissionId(submissionTicket);
                 }
@@ -67,12 +68,12 @@ namespace TalbeRio.Translation.Core
                 store.Save(existingJob);
             }
 
-            if (status >= TranslationStatus.InProgress)
+            if (status >= TranslationStatus.Sent)
             {
                 using (DynamicDataStore langStore = GetDBMethods.getStore("TalbeRioLangJob"))
                 {
                     var tranLangJobs = langStore.Items<TalbeRioLanguageJob>()
-                                          .Where(x => x.TalbeRioJobId.Equals(job.guid));
+                                          .Where(x => x.TalbeRioJobId.Equals(job.guid.ToString()));
                     foreach (var tranLangJob in tranLangJobs)
                     {
                         TranslationDashboardRepository.UpdateTranLangJobStatusAndPushNotification(tranLangJob, job.Status, job.Creator);

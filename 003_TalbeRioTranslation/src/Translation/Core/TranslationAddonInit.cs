@@ -36,6 +36,9 @@ namespace TalbeRio.Translation.Core
             }
 
             ConfigDefaultTranslationAttributes();
+
+            _contentEvents = ServiceLocator.Current.GetInstance<IContentEvents>();
+            _contentEvents.PublishedContent += _contentEvents_PublishedContent;
         }
 
         private void _contentEvents_PublishedContent(object sender, ContentEventArgs e)

@@ -9,12 +9,8 @@ using EPiServer.Core;
 using EPiServer.Data;
 using EPiServer.Data.Dynamic;
 using TalbeRio.Connect;
-using TalbeRio.Connect.CtCore;
 using TalbeRio.Connect.RestClient;
 using TalbeRio.Connect.RestClient.Model;
-using TalbeRio.Connect.RestClient.Model.CXM;
-using TalbeRio.Connect.RestClient.Util;
-using TalbeRio.Connect.Util;
 using TalbeRio.Translation.Common;
 using TalbeRio.Translation.Common.Database;
 namespace TalbeRio.Translation.Core

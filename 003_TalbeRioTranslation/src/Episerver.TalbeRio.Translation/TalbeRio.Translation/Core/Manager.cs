@@ -1,9 +1,7 @@
 using EPiServer;
 using EPiServer.Core;
-using EPiServer.Core.Transfer;
 using EPiServer.DataAccess;
 using EPiServer.DataAbstraction;
-using EPiServer.Framework.Serialization;
 using EPiServer.Logging;
 using EPiServer.Security;
 using EPiServer.ServiceLocation;
@@ -15,11 +13,10 @@ using TalbeRio.Connect;
 using TalbeRio.Connect.Config;
 using TalbeRio.Connect.Model;
 using TalbeRio.Connect.RestClient;
-using TalbeRio.Connect.RestClient.Exception;
 using TalbeRio.Connect.RestClient.Request;
-using TalbeRio.Connect.RestClient.Response;
 using TalbeRio.Translation.Common;
 using TalbeRio.Translation.PropertyHandlers;
+using BuildInProperty = TalbeRio.Translation.PropertyHandlers.BuildInProperty;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
@@ -794,7 +791,7 @@ namespace TalbeRio.Translation.Core
                         log(1, gcExchange.getConfig().apiUrl, "CreatePreview(" + pageUrl + ")");
 
                         string archiveFilepath = TalbeRio.Connect.Pss.GLPss.CreateZip(pageUrl);
-                        TalbeRio.Connect.RestClient.Request.UploadFileContextRequest req = new TalbeRio.Connect.RestClient.Request.UploadFileContextRequest(archiveFilepath, TalbeRio.Connect.RestClient.Request.UploadFileContextRequest.ContextType.PageSnapshot);
+                        TalbeRio.Connect.RestClient.Request.UploadFileContextRequest req = new TalbeRio.Connect.RestClient.Request.UploadFileContextRequest(archiveFilepath, TalbeRio.Connect.RestClient.Request.UploadFileContextRequest.ContextType.ZIP);
                         var previewUrl = gcExchange.uploadContext(req);
                         var cleanup = settings.Where(x => x.name.Equals(Constants.GLSETTING_PSS_CLEANUP)).FirstOrDefault();
                         if (cleanup == null || cleanup.value.Equals("1"))

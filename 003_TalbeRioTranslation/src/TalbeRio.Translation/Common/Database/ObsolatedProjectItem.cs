@@ -588,6 +588,14 @@ namespace TalbeRio.Translation.Common
         }
     }
 
+    /// <summary>
+    /// A page of an exported translation document, as archived in the store GLProjectItem.
+    /// </summary>
+    [Serializable]
+    public class ArchiveTranslationJobItem : TranslationXmlItem
+    {
+    }
+
     #endregion Translation Job classes
 }
 

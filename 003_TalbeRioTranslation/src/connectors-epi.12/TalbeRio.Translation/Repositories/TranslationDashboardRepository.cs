@@ -13,7 +13,6 @@ using EPiServer.DataAccess;
 using EPiServer.Scheduler;
 using EPiServer.Security;
 using EPiServer.ServiceLocation;
-using EPiServer.ApplicationModules;
 using EPiServer.Core;
 using EPiServer.Web;
 using System.Linq.Expressions;
@@ -294,12 +293,12 @@ namespace TalbeRio.Translation.Repositories
 						for (int it = 0; it < lastBatchSize; it++)
 						{
 							List<Guid> jobLangs = jobLangsByStatus.Skip(it * batchSize).Take(batchSize).ToList();
-							translationLangJobs.AddRange(langJobStore.Items<TalbeRioLanguageJob>().Where(items => items.TalbeRioJobId.Equals(job.guid) && jobLangs.Contains(items.guid)).ToList());
+							translationLangJobs.AddRange(langJobStore.Items<TalbeRioLanguageJob>().Where(items => items.TalbeRioJobId.Equals(job.guid.ToString()) && jobLangs.Contains(items.guid)).ToList());
 						}
 					}
 					else
 					{
-						translationLangJobs = langJobStore.Items<TalbeRioLanguageJob>().Where(items => items.TalbeRioJobId.Equals(job.guid) && jobLangsByStatus.Contains(items.guid)).ToList();
+						translationLangJobs = langJobStore.Items<TalbeRioLanguageJob>().Where(items => items.TalbeRioJobId.Equals(job.guid.ToString()) && jobLangsByStatus.Contains(items.guid)).ToList();
 					}
 					foreach (var tranj in translationLangJobs)
 					{
@@ -483,10 +482,10 @@ namespace TalbeRio.Translation.Repositories
 				{
 					using (var storeLang = GetDBMethods.getStore("TalbeRioLangJob"))
 					{
-						var subId = storeLang.Items<TalbeRioLanguageJob>().Where(x => ids.Equals(x.guid)).ToList().Select(x => x.TalbeRioJobId).FirstOrDefault();
+						var subId = storeLang.Items<TalbeRioLanguageJob>().Where(x => ids.Equals(x.guid.ToString())).ToList().Select(x => x.TalbeRioJobId).FirstOrDefault();
 						if (subId != null)
 						{
-							var sub = store.Items<TalbeRioJob>().Where(items => subId.Equals(items.guid)).ToList().FirstOrDefault();
+							var sub = store.Items<TalbeRioJob>().Where(items => subId.Equals(items.guid.ToString())).ToList().FirstOrDefault();
 							if (sub != null)
 							{
 								Manager.log((int)GLLogLevel.SubmissionInfo, "Cloning  submission " + sub.JobName, "CloneSubmission(" + subId + "," + ids + ")");
@@ -599,7 +598,7 @@ namespace TalbeRio.Translation.Repositories
 
 									tp.Locale.ProjectTicket = sub.ProjectTicket;
 									tp.Locale.SourceLocale = sub.SourceLocale;
-									var itemLangJobs = storeLang.Items<TalbeRioLanguageJob>().Where(items => items.TalbeRioJobId.Equals(sub.guid)).ToList();
+									var itemLangJobs = storeLang.Items<TalbeRioLanguageJob>().Where(items => items.TalbeRioJobId.Equals(sub.guid.ToString())).ToList();
 									tp.Locale.TargetLocales = String.Join(",", itemLangJobs.Select(x => x.TargetLocale).Distinct().ToList());
 								}
 								Manager.log((int)GLLogLevel.SubmissionInfo, "Saving", "CloneSubmission(" + ids + ")");
@@ -705,7 +704,7 @@ namespace TalbeRio.Translation.Repositories
 								{
 									try
 									{
-										var listIds = store2.Items<TalbeRioJobItem>().Where(x => job.guid.Equals(x.LanguageJobId)).ToList()
+										var listIds = store2.Items<TalbeRioJobItem>().Where(x => job.guid.ToString().Equals(x.LanguageJobId)).ToList()
 										.Select(x => x.guid.ToString());
 										Manager.log((int)GLLogLevel.Info, $"Cancelling job {job.EpiProjectName}({job.guid.ToString()}) in lang {job.TargetLocale}. ", "CancelJob(" + ids + ")");
 										CancelTargets(String.Join(",", listIds));
@@ -761,7 +760,7 @@ namespace TalbeRio.Translation.Repositories
 							var idArr = ConvertString2ListTuple(ids, ',');
 							foreach (var jid in idArr.Select(x => Guid.Parse(x.Item1)).ToList())
 							{
-								var itempFiltered = store2.Items<TalbeRioJobItem>().Where(x => x.status == (int)publishedStatus && jid.Equals(x.LanguageJobId)).ToList();
+								var itempFiltered = store2.Items<TalbeRioJobItem>().Where(x => x.status == (int)publishedStatus && jid.ToString().Equals(x.LanguageJobId)).ToList();
 
 								foreach (var itp in itempFiltered)
 								{
@@ -1031,7 +1030,7 @@ namespace TalbeRio.Translation.Repositories
 						{
 							//Get status from all translation lang job status
 							var statusAvailables = store2.Items<TalbeRioJobItem>()
-							.Where(x => x.LanguageJobId.Equals(tranLang.guid))
+							.Where(x => x.LanguageJobId.Equals(tranLang.guid.ToString()))
 							.ToList().Select(x => (TranslationStatus)x.status).Distinct().ToList();
 
 							if (statusAvailables.Count() == 1)
@@ -1214,7 +1213,7 @@ namespace TalbeRio.Translation.Repositories
 						.Where(x => x.guid == gid)
 						.ToList().FirstOrDefault();
 						var statusAvailables = store.Items<TalbeRioLanguageJob>()
-						.Where(x => x.TalbeRioJobId.Equals(tranJob.guid))
+						.Where(x => x.TalbeRioJobId.Equals(tranJob.guid.ToString()))
 						.ToList().Select(x => x.Status).Distinct().ToList().Count();
 						if (statusAvailables == 1 && !tranJob.Status.Equals(updatedJob.Status))
 						{
@@ -1265,7 +1264,7 @@ namespace TalbeRio.Translation.Repositories
 				{
 					var tranJob = store2.Items<TalbeRioJob>().Where(x => x.guid == translationJobId).ToList().FirstOrDefault();
 					var statusAvailables = store.Items<TalbeRioLanguageJob>()
-					.Where(x => x.TalbeRioJobId.Equals(tranJob.guid))
+					.Where(x => x.TalbeRioJobId.Equals(tranJob.guid.ToString()))
 					.ToList().Select(x => x.Status).Distinct().ToList().Count();
 					if (statusAvailables == 1 && !tranJob.Status.Equals(updatedStatus))
 					{

@@ -21,7 +21,6 @@ using System.Linq;
 using System.Security.Principal;
 using System.CodeDom;
 using System.Linq.Expressions;
-using System.Reflection.Metadata;
 using System.Collections.ObjectModel;
 using TalbeRio.Connect.RestClient;
 

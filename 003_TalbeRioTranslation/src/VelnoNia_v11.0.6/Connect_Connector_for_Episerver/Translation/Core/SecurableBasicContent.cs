@@ -1,5 +1,4 @@
 using EPiServer.Core;
-using EPiServer.Core.Internal;
 using EPiServer.DataAbstraction;
 using EPiServer.Framework;
 using EPiServer.Security;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using EPiServer.Core;
 using EPiServer.ServiceLocation;
-using EPiServer.Framework.Localization;
 using EPiServer.Framework.TypeScanner;
 
 namespace TalbeRio.Translation.Core
