@@ -16,6 +16,8 @@ namespace TalbeRio.Stubs.Site
         public ResponseData Process(RequestData request)
         {
             SiteModule.SiteUrl = request.SiteUrl;
+            // System.Web takes no ':' in a virtual path; a REST store id such as 6::addToJob reaches the store route escaped.
+            request.Path = request.Path.Replace(":", "%3A");
             var worker = new WorkerRequest(request);
             HttpRuntime.ProcessRequest(worker);
             worker.Done.Wait();
@@ -44,7 +46,9 @@ namespace TalbeRio.Stubs.Site
             public override string GetLocalAddress() => "127.0.0.1";
             public override int GetLocalPort() => new Uri(_request.SiteUrl).Port;
 
-            public override string GetKnownRequestHeader(int index) => Header(GetKnownRequestHeaderName(index));
+            // a body without a Content-Length header (an in-process caller) is still read: its length is known
+            public override string GetKnownRequestHeader(int index) =>
+                Header(GetKnownRequestHeaderName(index)) ?? (index == HeaderContentLength && _request.Body.Length > 0 ? _request.Body.Length.ToString() : null);
 
             public override string[][] GetUnknownRequestHeaders() =>
                 _request.Headers.Where(h => GetKnownRequestHeaderIndex(h[0]) < 0).ToArray();

@@ -2,8 +2,11 @@
 // editor in, and serves the index page, the job start and the add-ons' REST stores.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Web;
@@ -15,6 +18,7 @@ using EPiServer.PlugIn;
 using EPiServer.Scheduler;
 using EPiServer.ServiceLocation;
 using EPiServer.Shell.Navigation;
+using EPiServer.Shell.ObjectEditing;
 using EPiServer.Shell.ViewComposition;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -112,7 +116,12 @@ namespace TalbeRio.Stubs.Site
                 {
                     int id = c.ContentLink.ID;
                     string languages = string.Join(", ", versions.List(c.ContentLink).Select(v => v.LanguageBranch).Distinct());
-                    html.Append("<li>" + e(c.Name) + " [" + id + ", " + e(c.GetType().Name) + ", " + e(languages) + "]" + links("epi.cms.contentdata:///" + id, id.ToString()) + "<ul>");
+                    html.Append("<li>" + e(c.Name) + " [" + id + ", " + e(c.GetType().Name) + ", " + e(languages) + "]" + links("epi.cms.contentdata:///" + id, id.ToString()));
+                    if (HasChoices(c.GetType()))
+                    {
+                        Properties(html, (ContentData)c, "");
+                    }
+                    html.Append("<ul>");
                     Tree(c.ContentLink.ToReferenceWithoutVersion());
                     html.Append("</ul></li>");
                 }
@@ -130,6 +139,52 @@ namespace TalbeRio.Stubs.Site
                 html.Append("</ul></li>");
             }
             return html.Append("</ul></body></html>").ToString();
+        }
+
+        /// <summary>Content whose properties offer choices from selection factories, as the CMS edit view offers them.</summary>
+        private static bool HasChoices(Type type) => type.GetProperties().Any(p => Factory(p) != null || typeof(BlockData).IsAssignableFrom(p.PropertyType) && HasChoices(p.PropertyType));
+
+        private static Type Factory(PropertyInfo p) =>
+            p.GetCustomAttribute<SelectOneAttribute>()?.SelectionFactoryType ?? p.GetCustomAttribute<ClientEditorAttribute>()?.SelectionFactoryType;
+
+        /// <summary>The properties an editor sees (block properties nested), read-only, each with its choices and the chosen ones selected.</summary>
+        private static void Properties(StringBuilder html, ContentData content, string prefix)
+        {
+            Func<string, string> e = HttpUtility.HtmlEncode;
+            html.Append("<dl>");
+            foreach (PropertyData property in content.Property.Where(p => !p.IsMetaData))
+            {
+                PropertyInfo info = content.GetType().GetProperty(property.Name);
+                if (info == null || info.GetCustomAttribute<ScaffoldColumnAttribute>()?.Scaffold == false)
+                {
+                    continue;
+                }
+                string name = prefix + property.Name;
+                html.Append("<dt>" + e(name) + "</dt><dd>");
+                Type factory = Factory(info);
+                if (property.Value is ContentData block)
+                {
+                    Properties(html, block, name + ".");
+                }
+                else if (factory != null)
+                {
+                    string[] chosen = (property.Value as string ?? "").Split(',');
+                    html.Append("<select name=\"" + e(name) + "\" disabled" + (info.IsDefined(typeof(SelectOneAttribute)) ? "" : " multiple") + ">");
+                    foreach (ISelectItem item in ((ISelectionFactory)Activator.CreateInstance(factory)).GetSelections(new ExtendedMetadata()))
+                    {
+                        string value = Convert.ToString(item.Value, CultureInfo.InvariantCulture);
+                        html.Append("<option value=\"" + e(value) + "\"" + (chosen.Contains(value) || value == (string)property.Value ? " selected" : "") + ">" + e(item.Text) + "</option>");
+                    }
+                    html.Append("</select>");
+                }
+                else
+                {
+                    html.Append(e(property.Value is ContentArea area ? string.Join(",", area.Items.Select(i => i.ContentLink))
+                        : property.Value is DateTime date ? date.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture) : Convert.ToString(property.Value, CultureInfo.InvariantCulture)));
+                }
+                html.Append("</dd>");
+            }
+            html.Append("</dl>");
         }
     }
 }

@@ -188,6 +188,15 @@ namespace TalbeRio.Translation.Core
         {
             bool ret = false;
             TalbeRioJobItem ji = GetDBMethods.getStore("TalbeRioJobItem").Items<TalbeRioJobItem>().Where(items => items.guid.Equals(id)).ToList().FirstOrDefault();
+            TalbeRioJob job = ji != null ? getProjectByWorkId(ji.workId) : null;
+            if (job != null)
+            {
+                TranslationProjectSerialized tp = job.getTranslationProject() ?? new TranslationProjectSerialized();
+                tp.PostTranslationAction = postAction.ToString();
+                job.epiProjectJson = JsonConvert.SerializeObject(tp);
+                addProject(job);
+                ret = true;
+            }
             return ret;
         }
         public static bool cancelTargetByRemoteId(string remoteId, string pdLang)
@@ -197,7 +206,7 @@ namespace TalbeRio.Translation.Core
             try
             {
                 DynamicDataStore store = GetDBMethods.getStore("TalbeRioJobItem");
-                List<TalbeRioJobItem> items = store.Items<TalbeRioJobItem>().Where(items => items.remoteId.Equals(remoteId) && items.status != (int)TranslationStatus.Cancelled && items.projectLanguage.Equals(epiLanguage)).ToList();
+                List<TalbeRioJobItem> items = store.Items<TalbeRioJobItem>().Where(items => remoteId.Equals(items.remoteId) && items.status != (int)TranslationStatus.Cancelled && items.projectLanguage.Equals(epiLanguage)).ToList();
                 foreach (TalbeRioJobItem item in items)
                 {
                     if (item != null)

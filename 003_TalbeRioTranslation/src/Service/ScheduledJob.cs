@@ -1,6 +1,5 @@
 using TalbeRio.Connect;
 using TalbeRio.Connect.Model;
-using TalbeRio.Connect.Utils;
 using TalbeRio.Translation.Common;
 using TalbeRio.Translation.Common.Database;
 using TalbeRio.Translation.Core;
@@ -8,10 +7,8 @@ using TalbeRio.Translation.Repositories;
 using TalbeRio.Translation.ui;
 using EPiServer;
 using EPiServer.Core;
-using EPiServer.Core.Internal;
 using EPiServer.DataAbstraction;
 using EPiServer.DataAccess;
-using EPiServer.Framework.DataAnnotations;
 using EPiServer.Logging;
 using EPiServer.PlugIn;
 using EPiServer.Scheduler;
@@ -28,6 +25,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Diagnostics;
 using EPiServer.Data;
+using Project = TalbeRio.Connect.Model.Project;
 
 namespace TalbeRio.Translation.Service
 {
@@ -397,7 +395,7 @@ namespace TalbeRio.Translation.Service
                             Manager.log(Constants.WARN, "Ticket " + tgts[targetIdx].documentTicket + "(" + tgts[targetIdx].documentName + ":" + tgts[targetIdx].ticket + ":" + tgts[targetIdx].submissionName + ") not found", "Scheduler");
                             if (notFoundAction.Equals("cancel"))
                             {
-                                String cancelState = pdClient.cancelDocument(tgts[targetIdx].ticket);
+                                String cancelState = pdClient.cancelDocument(tgts[targetIdx].documentTicket);
                                 Manager.log(Constants.WARN, "Cancelled target: " + cancelState + " for content: " + tgts[targetIdx].documentName, "Scheduler");
                                 this.mailSuccessMessage.Append("Cancelled non existing target " + tgts[targetIdx].documentTicket + "(" + tgts[targetIdx].documentName + ":" + tgts[targetIdx].ticket + ":" + tgts[targetIdx].submissionName + ") \n");
                                 mailData.Add(new NotifyEmailData { Status = "Cancelled", PageName = tgts[targetIdx].documentName, JobNameLocale = tgts[targetIdx].submissionName + " [" + tgts[targetIdx].targetLocale + "]" });
@@ -506,7 +504,7 @@ namespace TalbeRio.Translation.Service
                                 fullData.Add(data);
                                 try
                                 {
-                                    if (data.status != (int)(TranslationStatus.WaitingToCancel) && data.status != (int)(TranslationStatus.Cancelled))
+                                    if (data.status != (int)(TranslationStatus.ToCancel) && data.status != (int)(TranslationStatus.Cancelled))
                                     {
                                         Manager.log(Constants.WARN, "Iterations for translation  " + data.pageType + ": " + data.pageName + ". Lang:" + data.projectLanguage + "@" + epiTargetLang + "; RemoteId:" + data.remoteId, "Scheduler");
                                         Manager.log(Constants.DEBUG, "Downloading Target with ticket:" + tgts[targetIdx].ticket, "Scheduler");
@@ -532,7 +530,7 @@ namespace TalbeRio.Translation.Service
                                             try
                                             {
                                                 TranslationProjectSerialized transProj = project.getTranslationProject();
-                                                updatedData = Manager.ImportPage(project, data, data1, transProj != null ? (PostTranslationAction)Enum.Parse(typeof(PostTranslationAction), transProj.PostTranslationAction) : 0, ref mailErrorMessage, ref mailSuccessMessage);
+                                                updatedData = Manager.ImportPage(project, data, data1, transProj != null && !string.IsNullOrWhiteSpace(transProj.PostTranslationAction) ? (PostTranslationAction)Enum.Parse(typeof(PostTranslationAction), transProj.PostTranslationAction) : 0, ref mailErrorMessage, ref mailSuccessMessage);
                                             }
                                             catch (Exception e)
                                             {
@@ -617,9 +615,9 @@ namespace TalbeRio.Translation.Service
                 var jItems = fullData.Where((TalbeRioJobItem d) => d.workId == project.workId);
                 foreach (string lang in jItems.Select((TalbeRioJobItem d) => d.projectLanguage).Distinct())
                 {
-                    jItems.Where((TalbeRioJobItem j) => j.projectLanguage == lang);
+                    var langItems = jItems.Where((TalbeRioJobItem j) => j.projectLanguage == lang);
                     var itemList = string.Join(Environment.NewLine,
-                        jItems.Select((TalbeRioJobItem d) => (string)$"{d.pageName} from \"{project.JobName} [{lang}]\"<br/>").Distinct());
+                        langItems.Select((TalbeRioJobItem d) => (string)$"{d.pageName} from \"{project.JobName} [{lang}]\"<br/>").Distinct());
                     var emailBody =
                         $"<p>Dear,<br/>\r\n<br/>\r\nBelow are the pages sent to TalbeRio for translations are now ready for your review.<br/>\r\n<br/>\r\n{itemList}\r\n<br/>\r\n<br/>\r\nPlease visit {GetDashboardUrl()} for futher actions.<br/>\r\n<br/>\r\nThanks,<br/>\r\nTalbeRio team.</p>";
                     var targetLangMapping = Manager.getTargetLanguages().FirstOrDefault(l => l.isTarget.Equals("true", StringComparison.OrdinalIgnoreCase) && l.EPiLanguageLocale.Equals(lang, StringComparison.OrdinalIgnoreCase));
@@ -640,7 +638,7 @@ namespace TalbeRio.Translation.Service
         public void doCancelInPD(GLExchange pdClient)
         {
             Stopwatch t = Stopwatch.StartNew();
-            List<TalbeRioJobItem> datasMarkedForCancel = Manager.GetProjectDatasByStatus((int)TranslationStatus.WaitingToCancel);
+            List<TalbeRioJobItem> datasMarkedForCancel = Manager.GetProjectDatasByStatus((int)TranslationStatus.ToCancel);
             foreach (TalbeRioJobItem data in datasMarkedForCancel)
             {
                 try
@@ -654,6 +652,7 @@ namespace TalbeRio.Translation.Service
                         Manager.log(Constants.WARN, "Cancelled target " + data.pageName + " (" + data.pageLink + "," + data.remoteId + ") from submission " + data.subname + ". No remoteId. Cancelled Count: " + cancelledCount.ToString(), "Scheduler");
                         mailSuccessMessage.Append("Cancelled target " + data.pageName + " (" + data.pageLink + "," + data.remoteId + ") from submission " + data.subname + ". No remoteId \n");
                         mailData.Add(new NotifyEmailData { Status = "Cancelled", PageName = data.pageName, JobNameLocale = data.subname + " [" + data.projectLanguage + "]" });
+                        continue;
                     }
                     if (pdClient.cancelDocument(data.remoteId, Manager.getPDLanguage(data.projectLanguage)) != null)
                     {
@@ -747,7 +746,7 @@ namespace TalbeRio.Translation.Service
         /// </summary>
         /// <param name="projectId">ID (guid) of the TalbeRioJob</param>
         /// <returns>TalbeRioJob info that was executed</returns>
-        public TalbeRioJob doSendProject1(Guid projectId, int sendType, bool isSendInBackground = false, List<TalbeRioJobItemWithData> itemsToCreate = null)
+        public TalbeRioJob doSendProject(Guid projectId, int sendType, bool isSendInBackground = false, List<TalbeRioJobItemWithData> itemsToCreate = null)
         {
             int MAXRETRIES = 90;
             int idx = 0;
@@ -770,7 +769,7 @@ namespace TalbeRio.Translation.Service
             try
             {
                 project = Manager.GetTranslationProject2(projectId);
-                if (project.Status == TranslationStatus.NOT_TRANSLATED || project.Status == TranslationStatus.WaitingToSend || project.Status == TranslationStatus.ExportError)
+                if (project.Status == TranslationStatus.Created || project.Status == TranslationStatus.WaitingToSend || project.Status == TranslationStatus.ExportError)
                 {
                     GLExchange pdClient = Manager.getPDWSClient();
                     if (pdClient != null)
@@ -928,10 +927,10 @@ namespace TalbeRio.Translation.Service
             submission.project = pdProject;
             TranslationProjectSerialized transProj = project.getTranslationProject();
 
-            if (transProj != null && !string.IsNullOrWhiteSpace(transProj.CustomAttributes))
+            if (transProj != null)
             {
                 List<CustomAttribute> pdAttrs = pdProject.customAttributes != null ? pdProject.customAttributes.ToList() : new List<CustomAttribute>();
-                List<GLCustomAttribute> glAttrs = JsonConvert.DeserializeObject<GLCustomAttribute[]>(transProj.CustomAttributes).ToList();
+                List<GLCustomAttribute> glAttrs = JsonConvert.DeserializeObject<GLCustomAttribute[]>(string.IsNullOrWhiteSpace(transProj.CustomAttributes) ? "[]" : transProj.CustomAttributes).ToList();
                 foreach (CustomAttribute pdA in pdAttrs)
                 {
                     if (pdA.mandatory && pdA.type.Equals("COMBO", StringComparison.CurrentCultureIgnoreCase))
@@ -986,7 +985,7 @@ namespace TalbeRio.Translation.Service
 
             foreach (TalbeRioJobItem data in datas)
             {
-                if (data.status == (int)TranslationStatus.Created)
+                if (data.status == (int)TranslationStatus.Created || data.status == (int)TranslationStatus.WaitingToSend)
                 {
                     if (!groupedItems.ContainsKey(data.pageLink))
                     {
@@ -1195,7 +1194,7 @@ namespace TalbeRio.Translation.Service
                 int errorItems = 0;
                 foreach (TalbeRioJobItem data in datas)
                 {
-                    if (data.status == (int)TranslationStatus.NOT_TRANSLATED || data.status == (int)TranslationStatus.Created)
+                    if (data.status == (int)TranslationStatus.WaitingToSend || data.status == (int)TranslationStatus.Created)
                     {
                         createdItems++;
                     }
@@ -1263,6 +1262,10 @@ namespace TalbeRio.Translation.Service
         {
             foreach (TalbeRioJobItem data in itemDatas)
             {
+                if (data.status == (int)TranslationStatus.Cancelled)
+                {
+                    continue;
+                }
                 Manager.SetRemoteID2(data, docTicket, userAgent);
                 Manager.log(Constants.WARN, "Setting status: " + data.pageName + " to SentAhead", "Scheduler");
                 Manager.updateSentItemData2(data, (int)(TranslationStatus.Sent), project.Creator);
@@ -1323,7 +1326,7 @@ namespace TalbeRio.Translation.Service
                 {
                     foreach (TalbeRioJobItem item in itemDatas)
                     {
-                        if (item.status == (int)(TranslationStatus.Created))
+                        if (item.status == (int)(TranslationStatus.Created) || item.status == (int)(TranslationStatus.WaitingToSend))
                         {
                             Manager.SetLanguagePageStatus2(item.guid, TranslationStatus.Cancelled, Manager.getConfiguration().scheduleruser);
                             item.status = (int)(TranslationStatus.Cancelled);
@@ -1356,7 +1359,7 @@ namespace TalbeRio.Translation.Service
                         }
                         foreach (TalbeRioJobItem item in itemDatas)
                         {
-                            if (item.status == (int)(TranslationStatus.Created))
+                            if (item.status == (int)(TranslationStatus.Created) || item.status == (int)(TranslationStatus.WaitingToSend))
                             {
                                 IContent page2 = (IContent)page;
                                 String versionRef2 = null;

@@ -78,11 +78,8 @@ namespace EPiServer.Core
 
         public ContentReference ToReferenceWithoutVersion() => new ContentReference(ID, 0, ProviderName);
 
-        public int CompareToIgnoreWorkID(ContentReference contentReference)
-        {
-            int c = ID.CompareTo(contentReference?.ID ?? 0);
-            return c != 0 ? c : string.CompareOrdinal(ProviderName, contentReference?.ProviderName);
-        }
+        public bool CompareToIgnoreWorkID(ContentReference contentReference) =>
+            ID == (contentReference?.ID ?? 0) && string.CompareOrdinal(ProviderName, contentReference?.ProviderName) == 0;
 
         public override string ToString()
         {

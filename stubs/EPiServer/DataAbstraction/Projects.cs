@@ -131,7 +131,7 @@ namespace EPiServer.DataAbstraction
 
         public override IEnumerable<ProjectItem> GetItems(IEnumerable<ContentReference> contentReferences)
         {
-            lock (_projects) return _items.Where(i => contentReferences.Any(r => r.CompareToIgnoreWorkID(i.ContentLink) == 0)).ToList();
+            lock (_projects) return _items.Where(i => contentReferences.Any(r => r.CompareToIgnoreWorkID(i.ContentLink))).ToList();
         }
 
         public override void SaveItems(IEnumerable<ProjectItem> projectItems)

@@ -231,7 +231,7 @@ namespace TalbeRio.Translation.Core
                 Locale.ProjectTicket = JsonConvert.SerializeObject(allProjects.First(p => p.Ticket == glConfiguration.cmsProject));
                 Locale.CustomAttributes = JsonConvert.SerializeObject(allProjects.First(p => p.Ticket == glConfiguration.cmsProject).CustomAttributes);
             }
-            else
+            else if (allProjects.Any())
             {
                 Locale.ProjectTicket = JsonConvert.SerializeObject(allProjects.First());
                 Locale.CustomAttributes = JsonConvert.SerializeObject(allProjects.First().CustomAttributes);

@@ -281,7 +281,7 @@ logger?.LogInformation("setting gccLogLevel to "+logLevelGcc+" from value "+pssL
                     {
                         try
                         {
-                            logLevelGcc = Int32.Parse(pssLogLevel);
+                            logLevelGcc = Int32.Parse(convertLogLevel(pssLogLevel));
                         }
                         catch (Exception pe)
                         {

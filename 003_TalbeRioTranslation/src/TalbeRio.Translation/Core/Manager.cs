@@ -267,7 +267,7 @@ namespace TalbeRio.Translation.Core
                         TalbeRioJobItemWithData matchingExistingItem = existingItems.Find(p => p.pageLink.Equals(pItemM.pageLink));
                         foreach (TranslationLanguageMap langMap in pItemM.langMap)
                         {
-                            if (langMap.isUnavailable)
+                            if (langMap.isUnavailable || langMap.isChecked == 0)
                             {
                                 continue;
                             }

@@ -19,18 +19,18 @@ namespace TalbeRio.Translation.Core
         {
             bool hasAccessToDashboard = true;
             bool hasAccessToConfig = true;
-            var urlMainItem = new UrlMenuItem("TalbeRio", menuPath, TranslationExtensions.GetCmsUrl("TalbeRio.Translation/Dashboard"))
+            var urlMainItem = new UrlMenuItem("TalbeRio", menuPath, _modules.ResolvePath("TalbeRio.Translation", "views/ui/Dashboard.aspx"))
             {
  
                 IsAvailable = request => { return hasAccessToDashboard; }
             };
             TranslationExtensions.TestCmsUrl();
-            var urlSubItem2 = new UrlMenuItem("TalbeRio Config", $"{menuPath}/main", TranslationExtensions.GetCmsUrl("TalbeRio.Translation/Dashboard/Config"))
+            var urlSubItem2 = new UrlMenuItem("TalbeRio Config", $"{menuPath}/main", _modules.ResolvePath("TalbeRio.Translation", "views/ui/Configuration.aspx"))
             {
                 IsAvailable = request => { return hasAccessToConfig; },
                 SortIndex = 110
             };
-            var urlSubItem = new UrlMenuItem("Dashboard", $"{menuPath}/dashboard", TranslationExtensions.GetCmsUrl("TalbeRio.Translation/Dashboard"))
+            var urlSubItem = new UrlMenuItem("Dashboard", $"{menuPath}/dashboard", _modules.ResolvePath("TalbeRio.Translation", "views/ui/Dashboard.aspx"))
             {
 
                 IsAvailable = request => { return hasAccessToDashboard; },

@@ -474,5 +474,42 @@ namespace TalbeRio.Translation.Core
 
             return returnStr;
         }
+
+        /// <summary>
+        /// Archives job items imported, received or cancelled up to the date (M/d/yyyy), and their jobs
+        /// </summary>
+        /// <param name="date"></param>
+        /// <returns>message for the user</returns>
+        public static string Archive(string date)
+        {
+            log(2, "Archiving submissions before date " + date, "Archive");
+            int rows = 0;
+            int subs = 0;
+            try
+            {
+                DateTime dateDueDate;
+                var minimalDate = DateTime.Now.AddYears(-20);
+                var translationRepo = EPiServer.ServiceLocation.ServiceLocator.Current.GetInstance<Repositories.ITranslationDashboardRepository>();
+                DateTime.TryParseExact(date, "M/d/yyyy", null, System.Globalization.DateTimeStyles.None, out dateDueDate);
+
+                var store = GetDBMethods.getStore("TalbeRioJobItem");
+                var itemList = store.Items<TalbeRioJobItem>().Where(items => items.status != (int)TranslationStatus.Archived && ((items.importDate > minimalDate && items.importDate <= dateDueDate) || (items.cancelDate > minimalDate && items.cancelDate <= dateDueDate) || (items.receivedDate > minimalDate && items.receivedDate <= dateDueDate))).ToList();
+                foreach (var item in itemList)
+                {
+                    item.status = (int)TranslationStatus.Archived;
+                    store.Save(item);
+                    rows++;
+                    if (translationRepo.UpdateParentsFromTalbeRioJobITem(item, TranslationStatus.Archived))
+                    {
+                        subs++;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                log(3, "Archive(" + date + ")", "Archive", e);
+            }
+            return (subs > 0 || rows > 0) ? "Archived " + subs + " jobs and " + rows + " jobItems" : "Nothing archived";
+        }
     }
 }

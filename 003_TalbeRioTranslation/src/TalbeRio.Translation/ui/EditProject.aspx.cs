@@ -7,6 +7,7 @@ using EPiServer.Core;
 using EPiServer;
 using TalbeRio.Translation.Core;
 using TalbeRio.Translation.Common;
+using TalbeRio.Translation.Common.Database;
 using TalbeRio.Connect;
 using TalbeRio.Connect.Model;
 using TalbeRio.Translation.Service;
@@ -24,15 +25,34 @@ namespace TalbeRio.Translation.ui
 {
     public partial class TranslateProject : System.Web.UI.Page
     {
-        private GLConfiguration _config;
-        private TalbeRio.Connect.Model.Project[] projects;
-        private String projectId = null;
-        private static Guid SessionID { get; set; }
+        /*
+         * the state of every open wizard, kept between its postbacks under the wizard's SessionID (in its view state)
+         */
+        private static readonly Dictionary<Guid, WizardData> wizardDataDic = new Dictionary<Guid, WizardData>();
+        private WizardData data
+        {
+            get
+            {
+                lock (wizardDataDic)
+                {
+                    WizardData d;
+                    if (!wizardDataDic.TryGetValue(SessionID, out d))
+                    {
+                        wizardDataDic[SessionID] = d = new WizardData();
+                    }
+                    return d;
+                }
+            }
+        }
+        private GLConfiguration _config { get { return data._config; } set { data._config = value; } }
+        private static TalbeRio.Connect.Model.Project[] projects;
+        private String projectId { get { return data.selectedId; } set { data.selectedId = value; } }
+        private Guid SessionID { get { return ViewState["SessionID"] == null ? Guid.Empty : (Guid)ViewState["SessionID"]; } set { ViewState["SessionID"] = value; } }
         private int counter = 0;
-        private List<string> availableLanguages3 { get; set; }
-        private List<TranslationJobItemWithData> existingItems3 { get; set; }
-        private List<TranslationJobItemWithData> projectItems3 { get; set; }
-        private List<String> _processedItems { get; set; }
+        private List<string> availableLanguages3 { get { return data.availableLanguages3; } set { data.availableLanguages3 = value; } }
+        private List<TalbeRioJobItemWithData> existingItems3 { get { return data.existingItems3; } set { data.existingItems3 = value; } }
+        private List<TalbeRioJobItemWithData> projectItems3 { get { return data.projectItems3; } set { data.projectItems3 = value; } }
+        private List<String> _processedItems { get { return data._processedItems; } set { data._processedItems = value; } }
         private string userName = "";
 
 
@@ -43,9 +63,17 @@ namespace TalbeRio.Translation.ui
             if (!IsPostBack)
             {
                 Manager.log(Constants.LOGLEVEL_INFO, "Starting New project wizard", "EditProject.Page_Load()");
-                projectItems3 = new List<TranslationJobItemWithData>();
+                lock (wizardDataDic)
+                {
+                    foreach (Guid key in wizardDataDic.Keys.Where(k => wizardDataDic[k].createTime.AddHours(8) < DateTime.Now).ToList())
+                    {
+                        wizardDataDic.Remove(key);
+                    }
+                }
+                SessionID = Guid.NewGuid();
+                projectItems3 = new List<TalbeRioJobItemWithData>();
                 _processedItems = new List<String>();
-                existingItems3 = new List<TranslationJobItemWithData>();
+                existingItems3 = new List<TalbeRioJobItemWithData>();
                 availableLanguages3 = new List<string>();
                 projects = null;
                 projectId = Request.Params["id"];
@@ -54,8 +82,6 @@ namespace TalbeRio.Translation.ui
                 {
                     projectId = projectId.Substring(0, projectId.IndexOf(","));
                 }
-
-                SessionID = Guid.NewGuid();
 
                 try
                 {
@@ -355,7 +381,7 @@ namespace TalbeRio.Translation.ui
             String name = name2;
             try
             {
-                TranslationJobItemWithData prjItm = projectItems3.Find(delegate (TranslationJobItemWithData pItem)
+                TalbeRioJobItemWithData prjItm = projectItems3.Find(delegate (TalbeRioJobItemWithData pItem)
                 {
                     if (pItem.pageLink.Equals(pageLink.ToString()))
                     {
@@ -403,7 +429,7 @@ namespace TalbeRio.Translation.ui
                     {
                         Manager.log(Constants.LOGLEVEL_WARN, "Problem checking is content non-translable.", "addContent(" + pageLink + "," + name + ")", ctEx);
                     }
-                    TranslationJobItemWithData item = new TranslationJobItemWithData();
+                    TalbeRioJobItemWithData item = new TalbeRioJobItemWithData();
 
                     Regex r = new Regex("[;\\/:*?\"<>|&']");
                     newName = r.Replace(name, " ");
@@ -451,7 +477,7 @@ namespace TalbeRio.Translation.ui
                             }
 
                             Boolean existing = false;
-                            TranslationJobItemWithData projItem = existingItems3.Find(p => (item.pageLink.Equals(p.pageLink) || item.pageLink.Equals(p.baseLink)));
+                            TalbeRioJobItemWithData projItem = existingItems3.Find(p => (item.pageLink.Equals(p.pageLink) || item.pageLink.Equals(p.baseLink)));
 
                             if (projItem != null && (projItem.langMap.Find(p => p.localeId.Equals(target.Value))) != null)
                             {
@@ -492,7 +518,7 @@ namespace TalbeRio.Translation.ui
         private void showHideFinish()
         {
             bool show = false;
-            foreach (TranslationJobItemWithData item in projectItems3)
+            foreach (TalbeRioJobItemWithData item in projectItems3)
             {
                 foreach (TranslationLanguageMap map in item.langMap)
                 {
@@ -527,7 +553,7 @@ namespace TalbeRio.Translation.ui
                 {
                     Guid itemId = Guid.Parse(GridView1.DataKeys[row1.RowIndex].Value.ToString());
 
-                    TranslationJobItemWithData dataItem = projectItems3.Find(i => i.Id.Equals(itemId));
+                    TalbeRioJobItemWithData dataItem = projectItems3.Find(i => i.Id.Equals(itemId));
 
                     foreach (TranslationLanguageMap item in dataItem.langMap)
                     {
@@ -544,32 +570,32 @@ namespace TalbeRio.Translation.ui
                 dueDate = dueDate.AddHours(20);
                 Guid pId = Guid.NewGuid();
 
-                TranslationJob project = new TranslationJob()
+                TranslationProjectSerialized tp = new TranslationProjectSerialized() { PostTranslationAction = (AutoPublish.Checked ? (PostTranslationAction)1 : (PostTranslationAction)0).ToString() };
+                TalbeRioJob project = new TalbeRioJob()
                 {
-                    Id = pId,
+                    guid = pId,
                     JobName = submissionName.Text,
                     workId = SessionID,
                     SourceLocale = lstSourceLanguage.SelectedValue,
                     Instructions = transInstruction.Text,
-                    PostAction = AutoPublish.Checked ? (PostTranslationAction)1 : (PostTranslationAction)0,
+                    epiProjectJson = Newtonsoft.Json.JsonConvert.SerializeObject(tp),
                     createdDate = System.DateTime.Now,
                     Creator = txtUserName.Text,
                     DueDate = dueDate,
-                    ProjectTicket = projectTicket,
-                    pdProjectName = pdProjName
+                    ProjectTicket = projectTicket
                 };
                 if (!isCancelExisting.Checked)
                 {
-                    existingItems3 = new List<TranslationJobItemWithData>();
+                    existingItems3 = new List<TalbeRioJobItemWithData>();
                 }
-                Manager.addProjectLanguagesAndItems(project, projectItems3.FindAll(i => i.status == Constants.JOB_STATUS_READY), existingItems3);
+                Manager.addProjectLanguagesAndItems(project, projectItems3.FindAll(i => i.status == Constants.JOB_STATUS_READY), existingItems3, tp);
                 Manager.addProject(project);
-                Manager.log(Constants.LOGLEVEL_INFO, "TranslationJob created. LocalId:" + project.Id, "WizardFinished()");
+                Manager.log(Constants.LOGLEVEL_INFO, "TranslationJob created. LocalId:" + project.guid, "WizardFinished()");
                 Label3.Text = "TranslationJob is created";
                 if (_config.pushToPD.Equals("1"))
                 {
                     Manager.log(Constants.LOGLEVEL_INFO, "Submission will be pushed to PD immediately", "EdiProject.WizardFinished");
-                    sendToPD(project.Id);
+                    sendToPD(project.guid);
                 }
                 else
                 {
@@ -707,7 +733,7 @@ namespace TalbeRio.Translation.ui
                 }
             }
 
-            TranslationJobItemWithData prjItm = projectItems3.Find(delegate (TranslationJobItemWithData pItem)
+            TalbeRioJobItemWithData prjItm = projectItems3.Find(delegate (TalbeRioJobItemWithData pItem)
             {
                 if (pItem.pageLink.Equals(pageLink.ToString()))
                 {
@@ -754,7 +780,7 @@ namespace TalbeRio.Translation.ui
                     Manager.log(Constants.LOGLEVEL_DEBUG, "Going to second step", "StepChanged()");
 
                     // clear existing items in case if user change the options
-                    existingItems3 = new List<TranslationJobItemWithData>();
+                    existingItems3 = new List<TalbeRioJobItemWithData>();
                     List<string> selLang = new List<string>();
                     foreach (ListItem item in lstTarget.Items)
                     {
@@ -821,7 +847,7 @@ namespace TalbeRio.Translation.ui
                 ItemTemplate = new GridViewTemplate(DataControlRowType.DataRow, "Content", "ContentName", "Label")
             };
             GridView1.Columns.Insert(index++, field);
-            foreach (TranslationJobItemWithData item1 in projectItems3)
+            foreach (TalbeRioJobItemWithData item1 in projectItems3)
             {
                 foreach (TranslationLanguageMap map in item1.langMap)
                 {
@@ -850,7 +876,7 @@ namespace TalbeRio.Translation.ui
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
                 IContentLanguageSettingsHandler langSet = ServiceLocator.Current.GetInstance<IContentLanguageSettingsHandler>();
-                TranslationJobItemWithData item2 = e.Row.DataItem as TranslationJobItemWithData;
+                TalbeRioJobItemWithData item2 = e.Row.DataItem as TalbeRioJobItemWithData;
                 var langEn = false;
                 bool singleExist = false;
                 foreach (TranslationLanguageMap item3 in item2.langMap)
@@ -968,7 +994,7 @@ namespace TalbeRio.Translation.ui
         protected void sourceChanged(object sender, EventArgs e)
         {
             bindLanguages();
-            projectItems3 = new List<TranslationJobItemWithData>();
+            projectItems3 = new List<TalbeRioJobItemWithData>();
             _processedItems = new List<String>();
         }
 
@@ -1018,7 +1044,7 @@ namespace TalbeRio.Translation.ui
         {
             try
             {
-                foreach (TranslationJobItemWithData item in projectItems3)
+                foreach (TalbeRioJobItemWithData item in projectItems3)
                 {
                     List<TranslationLanguageMap> newMap = new List<TranslationLanguageMap>();
                     foreach (ListItem itemNew in lstTarget.Items)
@@ -1065,7 +1091,7 @@ namespace TalbeRio.Translation.ui
 
         protected void includeBlocks_changed(object sender, EventArgs e)
         {
-            projectItems3 = new List<TranslationJobItemWithData>();
+            projectItems3 = new List<TalbeRioJobItemWithData>();
             _processedItems = new List<String>();
         }
 

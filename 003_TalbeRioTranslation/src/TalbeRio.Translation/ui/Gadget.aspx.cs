@@ -1,6 +1,8 @@
+using EPiServer;
 using EPiServer.Core;
 using EPiServer.DataAbstraction;
 using EPiServer.ServiceLocation;
+using EPiServer.Shell.ViewComposition;
 using TalbeRio.Translation.Common;
 using System;
 using System.Text;
@@ -11,6 +13,7 @@ using System.Web.UI.WebControls;
 
 namespace TalbeRio.Translation.ui
 {
+    [IFrameComponent(Url = "views/ui/Gadget.aspx", Title = "TalbeRio Translation", ReloadOnContextChange = true, SortOrder = 90, Categories = "content", MaxHeight = 0)]
     public class Gadget : Page
     {
         protected HtmlHead Head1;
@@ -79,7 +82,7 @@ namespace TalbeRio.Translation.ui
                             }
                             if (!string.IsNullOrWhiteSpace(uri) && uri.StartsWith("epi.cms.project"))
                             {
-                                currentContent.Text = uri;
+                                currentContent.Text = id;
 
                                 viewDashboard.Visible = false;
                                 viewDashboard2.Visible = false;

@@ -18,6 +18,7 @@ using EPiServer.Security;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using TalbeRio.Translation.Common;
+using TalbeRio.Translation.Common.Database;
 using TalbeRio.Translation.uidata;
 using TalbeRio.Translation.Service;
 using log4net;
@@ -508,7 +509,7 @@ namespace TalbeRio.Translation.ui
             }
         }
 
-        private void addContent(TranslationJobItemWithData newitem, Boolean isChild, ref WizardData data)
+        private void addContent(TalbeRioJobItemWithData newitem, Boolean isChild, ref WizardData data)
         {
             try
             {
@@ -550,7 +551,7 @@ namespace TalbeRio.Translation.ui
                         Manager.log(1, "Unchecking " + newitem.pageName + " - in list of non-translatable", "addContent(" + newitem.pageLink + "," + newitem.pageName + ")");
                     }
 
-                    TranslationJobItemWithData item = new TranslationJobItemWithData();
+                    TalbeRioJobItemWithData item = new TalbeRioJobItemWithData();
 
                     item.Id = newitem.Id;
                     item.indent = newitem.indent;
@@ -621,7 +622,7 @@ namespace TalbeRio.Translation.ui
                         //check is version exists
                         try
                         {
-                            TranslationJobItemWithData existing = data.existingItems3.Find(p => item.pageLink.Equals(p.pageLink) || item.pageLink.Equals(p.baseLink));
+                            TalbeRioJobItemWithData existing = data.existingItems3.Find(p => item.pageLink.Equals(p.pageLink) || item.pageLink.Equals(p.baseLink));
                             if (existing != null && existing.langMap.Find(p => p.localeId.Equals(target)) != null)
                             {
                                 isexist = true;
@@ -711,7 +712,7 @@ namespace TalbeRio.Translation.ui
         {
             String transDueDate = data.selectedDueDate;
 
-            List<TranslationJobItemWithData> jobItems = data.projectItems3.FindAll(i => i.status == (int)ETempItemStatus.EItemCreated);
+            List<TalbeRioJobItemWithData> jobItems = data.projectItems3.FindAll(i => i.status == (int)ETempItemStatus.EItemCreated);
 
             Manager.log(1, "Started creating project. Items:" + jobItems.Count + ". " + sessionId, "WizardFinished()");
 
@@ -722,30 +723,30 @@ namespace TalbeRio.Translation.ui
             }
             date = date.AddHours(20);
 
-            TranslationJob newproj = new TranslationJob()
+            TranslationProjectSerialized tp = new TranslationProjectSerialized() { PostTranslationAction = data.PostAction.ToString() };
+            TalbeRioJob newproj = new TalbeRioJob()
             {
-                Id = System.Guid.NewGuid(),
+                guid = System.Guid.NewGuid(),
                 JobName = data.selectedSubmissionname,
                 workId = Guid.Parse(sessionId),
                 SourceLocale = data.selectedSourceLanguage,
                 Instructions = data.selectedInstructions,
-                PostAction = data.PostAction,
+                epiProjectJson = Newtonsoft.Json.JsonConvert.SerializeObject(tp),
                 createdDate = DateTime.Now,
                 Creator = data.selectedCreator,
                 DueDate = date,
-                ProjectTicket = data.selectedProjectTicket,
-                pdProjectName = data.selectedProjectName
+                ProjectTicket = data.selectedProjectTicket
             };
 
             if (!isCancelExisting.Checked)
             {
-                data.existingItems3 = new List<TranslationJobItemWithData>();
+                data.existingItems3 = new List<TalbeRioJobItemWithData>();
             }
 
-            Manager.addProjectLanguagesAndItems(newproj, jobItems, data.existingItems3);
+            Manager.addProjectLanguagesAndItems(newproj, jobItems, data.existingItems3, tp);
             Manager.addProject(newproj);
 
-            Manager.log(2, "TranslationJob created. ProjectId:" + newproj.Id, "WizardFinished()");
+            Manager.log(2, "TranslationJob created. ProjectId:" + newproj.guid, "WizardFinished()");
 
             if (data._config == null)
             {
@@ -758,7 +759,7 @@ namespace TalbeRio.Translation.ui
             if (forceSend)
             {
                 Manager.log(2, "Submission will be pushed to PD immediately", "EdiProject.WizardFinished");
-                sendToPD(newproj.Id);
+                sendToPD(newproj.guid);
             }
             else
             {
@@ -832,7 +833,7 @@ namespace TalbeRio.Translation.ui
             }
         }
 
-        private void processContentArea(ContentArea area, TranslationJobItemWithData item, ref WizardData data, int indent, int currentDepth, int maxDepth)
+        private void processContentArea(ContentArea area, TalbeRioJobItemWithData item, ref WizardData data, int indent, int currentDepth, int maxDepth)
         {
             foreach (ContentAreaItem nr in area.Items)
             {
@@ -849,7 +850,7 @@ namespace TalbeRio.Translation.ui
 
                         if (newpage != null)
                         {
-                            TranslationJobItemWithData newitem = addItem(newpage.ContentLink, null, newpage.Name, indent, item, "CA in " + item.pageLink, ref data);
+                            TalbeRioJobItemWithData newitem = addItem(newpage.ContentLink, null, newpage.Name, indent, item, "CA in " + item.pageLink, ref data);
                             if (newitem != null)
                             {
                                 addBlocksToProject(newitem, ref data, indent + 1, currentDepth + 1, maxDepth);
@@ -864,10 +865,10 @@ namespace TalbeRio.Translation.ui
             }
         }
 
-        private TranslationJobItemWithData addItem(ContentReference reference, String contentType2,
-            String name, int indent, TranslationJobItemWithData item, String referenceType, ref WizardData data)
+        private TalbeRioJobItemWithData addItem(ContentReference reference, String contentType2,
+            String name, int indent, TalbeRioJobItemWithData item, String referenceType, ref WizardData data)
         {
-            TranslationJobItemWithData newitem = createItem(reference, contentType2, name, indent, item, Guid.Parse(sessionId), referenceType, data);
+            TalbeRioJobItemWithData newitem = createItem(reference, contentType2, name, indent, item, Guid.Parse(sessionId), referenceType, data);
 
             if (newitem.expiredLanguages.Contains(data.selectedSourceLanguage) ||
                     newitem.expiredLanguages.Count == data.selectedTargetLanguages.Count)
@@ -894,7 +895,7 @@ namespace TalbeRio.Translation.ui
             return null;
         }
 
-        private void addBlocksToProject(TranslationJobItemWithData item, ref WizardData data, int indent, int currentDepth, int maxDepth)
+        private void addBlocksToProject(TalbeRioJobItemWithData item, ref WizardData data, int indent, int currentDepth, int maxDepth)
         {
             if (currentDepth <= maxDepth)
             {
@@ -905,7 +906,7 @@ namespace TalbeRio.Translation.ui
         }
 
         private void processProp(IContentRepository rep, Object value,
-            TranslationJobItemWithData item, ref WizardData wdata, int indent, int currentDepth, int maxDepth)
+            TalbeRioJobItemWithData item, ref WizardData wdata, int indent, int currentDepth, int maxDepth)
         {
             //ContentReference
             if (value is ContentReference)
@@ -914,7 +915,7 @@ namespace TalbeRio.Translation.ui
                 if (selected != null && selected.ToString().Trim().Length > 0)
                 {
                     IContent selectedPage = Manager.getContentVersion(selected, wdata.selectedSourceLanguage);
-                    TranslationJobItemWithData newitem = addItem(selected, null, selectedPage.Name, indent, item, "CR in " + item.pageLink, ref wdata);
+                    TalbeRioJobItemWithData newitem = addItem(selected, null, selectedPage.Name, indent, item, "CR in " + item.pageLink, ref wdata);
                     if (newitem != null)
                     {
                         addBlocksToProject(newitem, ref wdata, indent + 1, currentDepth + 1, maxDepth);
@@ -931,7 +932,7 @@ namespace TalbeRio.Translation.ui
                     if (fr is ContentFragment)
                     {
                         IContent selectedPage = Manager.getContentVersion((fr as ContentFragment).ContentLink, wdata.selectedSourceLanguage);
-                        TranslationJobItemWithData newitem = addItem(selectedPage.ContentLink, null, selectedPage.Name, indent, item, "CR in " + item.pageLink, ref wdata);
+                        TalbeRioJobItemWithData newitem = addItem(selectedPage.ContentLink, null, selectedPage.Name, indent, item, "CR in " + item.pageLink, ref wdata);
                         if (newitem != null)
                         {
                             addBlocksToProject(newitem, ref wdata, indent + 1, currentDepth + 1, maxDepth);
@@ -964,7 +965,7 @@ namespace TalbeRio.Translation.ui
 
                         if (selectedPage != null)
                         {
-                            TranslationJobItemWithData newitem = addItem(selectedPage.ContentLink, null, selectedPage.Name, indent, item, "Link in " + item.pageLink, ref wdata);
+                            TalbeRioJobItemWithData newitem = addItem(selectedPage.ContentLink, null, selectedPage.Name, indent, item, "Link in " + item.pageLink, ref wdata);
                             if (newitem != null)
                             {
                                 addBlocksToProject(newitem, ref wdata, indent + 1, currentDepth + 1, maxDepth);
@@ -984,7 +985,7 @@ namespace TalbeRio.Translation.ui
                     if (reference != null)
                     {
                         IContent selectedPage = Manager.getContentVersion(reference, wdata.selectedSourceLanguage);
-                        TranslationJobItemWithData newitem = addItem(selectedPage.ContentLink, null, selectedPage.Name, indent, item, "Link in " + item.pageLink, ref wdata);
+                        TalbeRioJobItemWithData newitem = addItem(selectedPage.ContentLink, null, selectedPage.Name, indent, item, "Link in " + item.pageLink, ref wdata);
                         if (newitem != null)
                         {
                             addBlocksToProject(newitem, ref wdata, indent + 1, currentDepth + 1, maxDepth);
@@ -1000,7 +1001,7 @@ namespace TalbeRio.Translation.ui
                 foreach (ContentReference nr in images)
                 {
                     IContent selectedPage = Manager.getContentVersion(nr, wdata.selectedSourceLanguage);
-                    TranslationJobItemWithData newitem = addItem(selectedPage.ContentLink, null, selectedPage.Name, indent, item, "CR in " + item.pageLink, ref wdata);
+                    TalbeRioJobItemWithData newitem = addItem(selectedPage.ContentLink, null, selectedPage.Name, indent, item, "CR in " + item.pageLink, ref wdata);
                     if (newitem != null)
                     {
                         addBlocksToProject(newitem, ref wdata, indent + 1, currentDepth + 1, maxDepth);
@@ -1009,7 +1010,7 @@ namespace TalbeRio.Translation.ui
             }
         }
 
-        private void processProps(PropertyDataCollection props, TranslationJobItemWithData item, ref WizardData wdata, int indent, int currentDepth, int maxDepth)
+        private void processProps(PropertyDataCollection props, TalbeRioJobItemWithData item, ref WizardData wdata, int indent, int currentDepth, int maxDepth)
         {
             IContentRepository rep = ServiceLocator.Current.GetInstance<IContentRepository>();
 
@@ -1125,10 +1126,10 @@ namespace TalbeRio.Translation.ui
             return contentType;
         }
 
-        private TranslationJobItemWithData createItem(ContentReference pageLink, String contentType2,
-            String name, int indent, TranslationJobItemWithData parent, Guid sessionID, String refType, WizardData data)
+        private TalbeRioJobItemWithData createItem(ContentReference pageLink, String contentType2,
+            String name, int indent, TalbeRioJobItemWithData parent, Guid sessionID, String refType, WizardData data)
         {
-            TranslationJobItemWithData item = new TranslationJobItemWithData();
+            TalbeRioJobItemWithData item = new TalbeRioJobItemWithData();
 
             //define expired languages
             //check is this page expired - expired pages are not sent
@@ -1248,8 +1249,8 @@ namespace TalbeRio.Translation.ui
         private void processRoot(ContentReference pageLink, String contentType2,
             String name, int indent, ContentReference parentLink, ref WizardData data)
         {
-            List<TranslationJobItemWithData> items = new List<TranslationJobItemWithData>();
-            TranslationJobItemWithData rootParent = createItem(pageLink, contentType2, name, indent, null, Guid.Parse(sessionId), "", data);
+            List<TalbeRioJobItemWithData> items = new List<TalbeRioJobItemWithData>();
+            TalbeRioJobItemWithData rootParent = createItem(pageLink, contentType2, name, indent, null, Guid.Parse(sessionId), "", data);
             rootParent.parentLink = parentLink.ToString();
 
             items.Add(rootParent);
@@ -1286,10 +1287,10 @@ namespace TalbeRio.Translation.ui
             updateWizardData(data);
 
             //only variations from root and from parents
-            List<TranslationJobItemWithData> varparents = new List<TranslationJobItemWithData>();
+            List<TalbeRioJobItemWithData> varparents = new List<TalbeRioJobItemWithData>();
             if (includeVariations.Checked)
             {
-                foreach (TranslationJobItemWithData item in items)
+                foreach (TalbeRioJobItemWithData item in items)
                 {
                     varparents.Add(item);
                     if (!item.expiredLanguages.Contains(data.selectedSourceLanguage) && item.expiredLanguages.Count < data.selectedTargetLanguages.Count)
@@ -1305,7 +1306,7 @@ namespace TalbeRio.Translation.ui
 
             updateWizardData(data);
 
-            foreach (TranslationJobItemWithData item in varparents)
+            foreach (TalbeRioJobItemWithData item in varparents)
             {
                 addContent(item, true, ref data);
 
@@ -1323,9 +1324,9 @@ namespace TalbeRio.Translation.ui
             }
         }
 
-        private List<TranslationJobItemWithData> addChildVariations(TranslationJobItemWithData item, int indent, ref WizardData data)
+        private List<TalbeRioJobItemWithData> addChildVariations(TalbeRioJobItemWithData item, int indent, ref WizardData data)
         {
-            List<TranslationJobItemWithData> subitems = new List<TranslationJobItemWithData>();
+            List<TalbeRioJobItemWithData> subitems = new List<TalbeRioJobItemWithData>();
 
             try
             {
@@ -1336,7 +1337,7 @@ namespace TalbeRio.Translation.ui
 
                     if (!data._processedItems.Contains(variation) && !data._processedItems.Contains(test.ContentLink.ToReferenceWithoutVersion().ToString()))
                     {
-                        TranslationJobItemWithData newitem = createItem(
+                        TalbeRioJobItemWithData newitem = createItem(
                                                                 test.ContentLink,
                                                                 "Variation",
                                                                 test.Name,
@@ -1361,7 +1362,7 @@ namespace TalbeRio.Translation.ui
         }
 
         //assign fields from parentPageItem to newly created item
-        private List<TranslationJobItemWithData> getChildItems(TranslationJobItemWithData item, int indent, ref WizardData data)
+        private List<TalbeRioJobItemWithData> getChildItems(TalbeRioJobItemWithData item, int indent, ref WizardData data)
         {
             return getSubPagesWithLanguage(item, data.selectedSourceLanguage, indent + 1, ref data);
         }
@@ -1424,7 +1425,7 @@ namespace TalbeRio.Translation.ui
                     overlay.Visible = true;
 
                     data.cleanUp();
-                    data.existingItems3 = new List<TranslationJobItemWithData>();
+                    data.existingItems3 = new List<TalbeRioJobItemWithData>();
                     data.isFinished = false;
                     data.selectedSourceLanguage = lstSourceContent.SelectedValue;
 
@@ -1565,7 +1566,7 @@ namespace TalbeRio.Translation.ui
             refield.ItemTemplate = new Common.GridViewTemplate(DataControlRowType.DataRow, "Reference", "parentType", "Label");
             GridView1.Columns.Insert(i++, refield);
 
-            foreach (TranslationJobItemWithData itemphp in data.projectItems3)
+            foreach (TalbeRioJobItemWithData itemphp in data.projectItems3)
             {
                 foreach (TranslationLanguageMap map in itemphp.langMap)
                 {
@@ -1645,7 +1646,7 @@ namespace TalbeRio.Translation.ui
             {
                 IContentLanguageSettingsHandler lstHandler = ServiceLocator.Current.GetInstance<IContentLanguageSettingsHandler>();
 
-                TranslationJobItemWithData row = e.Row.DataItem as TranslationJobItemWithData;
+                TalbeRioJobItemWithData row = e.Row.DataItem as TalbeRioJobItemWithData;
                 Boolean layoutChkParent = false;
                 Boolean layoutChkEnable = false;
                 Boolean layoutChkParentExists = false;
@@ -1760,9 +1761,9 @@ namespace TalbeRio.Translation.ui
             }
         }
 
-        private List<TranslationJobItemWithData> getParentPages(TranslationJobItemWithData parent, int indent, ref WizardData data)
+        private List<TalbeRioJobItemWithData> getParentPages(TalbeRioJobItemWithData parent, int indent, ref WizardData data)
         {
-            List<TranslationJobItemWithData> items = new List<TranslationJobItemWithData>();
+            List<TalbeRioJobItemWithData> items = new List<TalbeRioJobItemWithData>();
 
             IContentRepository rep = ServiceLocator.Current.GetInstance<IContentRepository>();
 
@@ -1770,7 +1771,7 @@ namespace TalbeRio.Translation.ui
 
             foreach (ReferenceInformation reference in refs)
             {
-                TranslationJobItemWithData newitem = createItem(reference.OwnerID, null, reference.OwnerName, indent, parent, Guid.Parse(sessionId), "Ref to " + parent.pageLink, data);
+                TalbeRioJobItemWithData newitem = createItem(reference.OwnerID, null, reference.OwnerName, indent, parent, Guid.Parse(sessionId), "Ref to " + parent.pageLink, data);
 
                 //check for source or any target language is expired
                 if (!newitem.expiredLanguages.Contains(data.selectedSourceLanguage) &&
@@ -1787,9 +1788,9 @@ namespace TalbeRio.Translation.ui
             return items;
         }
 
-        private List<TranslationJobItemWithData> getSubPagesWithLanguage(TranslationJobItemWithData parent, String language, int indent, ref WizardData data)
+        private List<TalbeRioJobItemWithData> getSubPagesWithLanguage(TalbeRioJobItemWithData parent, String language, int indent, ref WizardData data)
         {
-            List<TranslationJobItemWithData> items = new List<TranslationJobItemWithData>();
+            List<TalbeRioJobItemWithData> items = new List<TalbeRioJobItemWithData>();
 
             IContentRepository rep = ServiceLocator.Current.GetInstance<IContentRepository>();
 
@@ -1800,7 +1801,7 @@ namespace TalbeRio.Translation.ui
                 try
                 {
                     IContent version = Manager.getContentVersion(page.ContentLink, data.selectedSourceLanguage);
-                    TranslationJobItemWithData newitem = createItem(version.ContentLink,
+                    TalbeRioJobItemWithData newitem = createItem(version.ContentLink,
                                                                                 null,
                                                                                 version.Name,
                                                                                 indent,

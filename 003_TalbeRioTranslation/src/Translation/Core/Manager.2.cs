@@ -498,7 +498,7 @@ namespace TalbeRio.Translation.Core
 
             try
             {
-                targets = GetDBMethods.getStore("TalbeRioJobItem").Items<TalbeRioJobItem>().Where(item => item.remoteId.Equals(ticket)).ToList();
+                targets = GetDBMethods.getStore("TalbeRioJobItem").Items<TalbeRioJobItem>().Where(item => ticket.Equals(item.remoteId)).ToList();
             
                 // Filter by userAgent
                 if (userAgent == null)

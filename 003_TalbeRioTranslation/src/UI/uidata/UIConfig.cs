@@ -12,7 +12,7 @@ using System.Linq;
 
 namespace TalbeRio.Translation.uidata
 {
-    public class UIConfig
+    public partial class UIConfig
     {
         public static List<string> boolSettings = new List<string>(new string[] {
             Constants.GLSETTING_USERAGENT_AS_IDENTIFIER,

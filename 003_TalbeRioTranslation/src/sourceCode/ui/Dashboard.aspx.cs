@@ -10,7 +10,6 @@ using EPiServer.Core;
 using EPiServer.ServiceLocation;
 using TalbeRio.Translation.Common;
 using TalbeRio.Translation.Core;
-using EPiServer.Framework.Localization;
 
 namespace TalbeRio.Translation.ui
 {
@@ -280,7 +279,7 @@ namespace TalbeRio.Translation.ui
             {
                 ContentData targetContent = contentRepository.Get<ContentData>(ContentReference.Parse(epiVersion));
                 targetContent = (ContentData)targetContent.CreateWritableClone();
-                contentRepository.Save(targetContent, EPiServer.DataAccess.SaveAction.Publish, EPiServer.Security.AccessLevel.NoAccess);
+                contentRepository.Save((IContent)targetContent, EPiServer.DataAccess.SaveAction.Publish, EPiServer.Security.AccessLevel.NoAccess);
                 // update target record
                 Manager.SetLanguagePageStatus2(targetData.Id, TranslationStatus.Published, currentUser);
                 Manager.log((int)LogLevel.DEBUG, "Content " + targetData.pageName + "(" + targetData.pageLink + ") Published", "PublishPage(" + dataId + ")");

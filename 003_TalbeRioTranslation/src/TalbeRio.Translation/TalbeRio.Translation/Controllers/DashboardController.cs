@@ -1,5 +1,4 @@
 using EPiServer.Security;
-using EPiServer.Shell.Web.Mvc;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -22,7 +21,7 @@ using EPiServer.DataAbstraction;
 using TalbeRio.Translation.uidata;
 using Newtonsoft.Json;
 using EPiServer.Scheduler;
-using EPiServer.Cms.Shell;
+using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 
 namespace TalbeRio.Translation.Controllers
 {
@@ -146,7 +145,7 @@ namespace TalbeRio.Translation.Controllers
                 DateTime.TryParseExact(dataToSave, "M/d/yyyy", (IFormatProvider)null, System.Globalization.DateTimeStyles.None, out dateDueDate);
 
                 var store = GetDBMethods.getStore("TalbeRioJobItem");
-                var itemList = store.Items<TalbeRioJobItem>().Where(items => items.status != TranslationStatus.Archived && ((items.importDate > minimalDate && items.importDate < dateDueDate) || (items.cancelDate > minimalDate && items.cancelDate < dateDueDate) || (items.receivedDate > minimalDate && items.receivedDate < dateDueDate))).ToList();
+                var itemList = store.Items<TalbeRioJobItem>().Where(items => items.status != (int)TranslationStatus.Archived && ((items.importDate > minimalDate && items.importDate < dateDueDate) || (items.cancelDate > minimalDate && items.cancelDate < dateDueDate) || (items.receivedDate > minimalDate && items.receivedDate < dateDueDate))).ToList();
                 Manager.log(LogLevel.Debug, "Archiving " + (itemList != null ? itemList.Count.ToString() : "-1")+" jobitems", "archiveSub");
                 foreach (var item in itemList)
                 {
@@ -158,7 +157,7 @@ namespace TalbeRio.Translation.Controllers
                                 || (item.receivedDate > minimalDate && item.receivedDate.CompareTo(dateDueDate) <= 0)
                             )
                         {
-                            item.status = TranslationStatus.Archived;
+                            item.status = (int)TranslationStatus.Archived;
                             store.Save(item);
                             rows++;
                         }
@@ -413,7 +412,7 @@ namespace TalbeRio.Translation.Controllers
             {
                 if (key.IndexOf(":") > 0)
                 {
-                    string[] tmp = key.Split(":");
+                    string[] tmp = key.Split(':');
                     string contentId = tmp[0];
                     string propId = tmp[1];
 
@@ -524,7 +523,7 @@ namespace TalbeRio.Translation.Controllers
 
                     foreach (var job in scheduler.List())
                     {
-                        if (job.AssemblyName.Equals("TalbeRio.Translation", StringComparison.CurrentCultureIgnoreCase))
+                        if (job.AssemblyName.Equals("TalbeRio.Translation", StringComparison.CurrentCultureIgnoreCase) && job.TypeName == typeof(Service.ScheduledJob).FullName)
                         {
                             if (job.IsRunning)
                             {
@@ -893,7 +892,7 @@ namespace TalbeRio.Translation.Controllers
                     if (kp.Value != null && kp.Value.Count > 0)
                     {
                         // write comma separated list, as split string
-                        Manager.addOrUpdateGLSettings(kp.Key, String.Join(',', kp.Value) ?? "");
+                        Manager.addOrUpdateGLSettings(kp.Key, String.Join(",", kp.Value) ?? "");
                     }
                     else
                     {

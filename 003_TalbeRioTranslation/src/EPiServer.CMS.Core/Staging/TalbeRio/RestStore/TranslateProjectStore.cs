@@ -96,7 +96,7 @@ namespace TalbeRio.Translation.RestStore
                     var targetLangMaps = Core.Manager.getTargetLanguages();
                     var prSource = tp.Locale.SourceLocale;
                     if (!String.IsNullOrWhiteSpace(prSource)) {
-                        prSource = prSource.Split(":")[0];
+                        prSource = prSource.Split(':')[0];
                     }
                     var source = langMaps.Where(s => s.EPiLanguageLocale.Equals(prSource)).FirstOrDefault();
                     if (prj != null && source != null)
@@ -228,9 +228,9 @@ namespace TalbeRio.Translation.RestStore
 
         private ActionResult handleAction(string id)
         {
-            string projectId = id.Split(":")[1];
-            string contentId = id.Split(":")[0];
-            string action = id.Split(":")[2];
+            string projectId = id.Split(':')[1];
+            string contentId = id.Split(':')[0];
+            string action = id.Split(':')[2];
 
             if (action != null && "addToJob".Equals(action))
             {
@@ -601,13 +601,14 @@ namespace TalbeRio.Translation.RestStore
                 (System.DateTime.Now.Hour < 10 ? "0" : "") + System.DateTime.Now.Hour +
                 (System.DateTime.Now.Minute < 10 ? "0" : "") + System.DateTime.Now.Minute;
                 var newTP = CreateNewTranslationProject(projectName, null);
+                projectId = newTP.ContentLink.ID.ToString();
             }
             tp = TalbeRio.Translation.Core.Manager.GetTranslationProject(projectId);
 
             var verRepos = ServiceLocator.Current.GetInstance<IContentVersionRepository>();
             ContentVersion itemVer = verRepos.Load(itemAsRef);
             ContentVersion itemPubVer = verRepos.LoadPublished(itemAsRef, Core.Manager.getLocaleSource(tp));
-            if (!versionlessRef.Equals(contentId) && (itemPubVer == null || !(itemPubVer.ToString().Equals(itemAsRef))))
+            if (!versionlessRef.Equals(contentId) && (itemPubVer == null || !(itemPubVer.ContentLink.ToString().Equals(contentId))))
             {
                 if (itemVer != null)
                 {
@@ -716,7 +717,7 @@ namespace TalbeRio.Translation.RestStore
                 (System.DateTime.Now.Day < 10 ? "0" : "") + System.DateTime.Now.Day + "_" +
                 (System.DateTime.Now.Hour < 10 ? "0" : "") + System.DateTime.Now.Hour +
                 (System.DateTime.Now.Minute < 10 ? "0" : "") + System.DateTime.Now.Minute;
-                CreateNewTranslationProject(projectName, null);
+                projectId = CreateNewTranslationProject(projectName, null).ContentLink.ID.ToString();
             }
             tp = TalbeRio.Translation.Core.Manager.GetTranslationProject(projectId);
             string projLocale =  TalbeRio.Translation.Core.Manager.getLocaleSource(tp);
@@ -789,7 +790,7 @@ namespace TalbeRio.Translation.RestStore
         public ActionResult Post(string projectId, string contentId, string action)
         {
             TalbeRio.Translation.Core.Manager.log(2, "Post to store:" + projectId + "," + contentId + "," + action, "TranslateProjectStorePost");
-            return handleAction(projectId+":"+contentId+":"+action);
+            return handleAction(contentId+":"+projectId+":"+action);
         }
 
         private TranslationProject CreateNewTranslationProject(string projectName, IEnumerable<ContentReference> projectItems)
@@ -861,7 +862,7 @@ namespace TalbeRio.Translation.RestStore
                 var prSource = tp.Locale.SourceLocale;
                 if (!String.IsNullOrWhiteSpace(prSource))
                 {
-                    prSource = prSource.Split(":")[0];
+                    prSource = prSource.Split(':')[0];
                 }
                 var source = langMaps.Where(s => s.EPiLanguageLocale.Equals(prSource)).FirstOrDefault();
                 if (prj != null && source != null)

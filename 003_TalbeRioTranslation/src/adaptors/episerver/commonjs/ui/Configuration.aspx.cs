@@ -21,15 +21,15 @@ using System.Reflection;
 using System.ComponentModel.DataAnnotations;
 using System.Net.Http;
 using System.Configuration;
-using glcapi.rest.entity;
-using glcapi.rest;
+using TalbeRio.Connect;
+using TalbeRio.Connect.Config;
 using System.Security.AccessControl;
 using EPiServer.ServiceLocation;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Schema;
 using System.Text;
 using System.Collections;
-using glcapi.rest.request;
+using Project = TalbeRio.Connect.Model.Project;
 using System.Drawing;
 using System.IO.Packaging;
 using System.IO.Compression;
@@ -52,7 +52,7 @@ namespace TalbeRio.Translation.ui
         // the string to show for a password that the user doesn't have to re-enter.
         private const string PASSWORD_PLACEHOLDER = "******";
 
-        private static List<FullProject> projects;
+        private static List<Project> projects;
 
         private const long BUFFER_SIZE = 4096;
 
@@ -386,7 +386,7 @@ namespace TalbeRio.Translation.ui
                     lblProjects.Text = "Projects:" + jobStore.Items().Count();
                     lblItemDatas.Text = "TalbeRioJob itemdatas:" +
                         projectItemsStore.Items().Count() + " (History:" + projectItemsStore.Items<TalbeRioJobItem>()
-                            .Where(its => its.status == (int)ItemStatus.Imported || its.status == (int)ItemStatus.ImportError || its.status == (int)ItemStatus.Archived || its.status == (int)ItemStatus.Published).Count() + ")";
+                            .Where(its => its.status == (int)TranslationStatus.Imported || its.status == (int)TranslationStatus.ImportError || its.status == (int)TranslationStatus.Archived || its.status == (int)TranslationStatus.Published).Count() + ")";
 
                     Manager.log((int)LogLevel.DEBUG, lblProjects.Text + ";" + lblProjectItems.Text + lblItemDatas.Text, "Configuration");
                 }
@@ -406,15 +406,15 @@ namespace TalbeRio.Translation.ui
                 lstCommProject.Items.Clear();
                 lstCommFileFormat.Items.Clear();
                 var commerceFileFormats = new List<string>();
-                foreach (FullProject project in projects)
+                foreach (Project project in projects)
                 {
-                    lstCommProject.Items.Add(new ListItem(project.name, project.projectId.ToString()));
+                    lstCommProject.Items.Add(new ListItem(project.name, project.ticket));
 
-                    if (project.fileFormatProfiles != null)
+                    if (project.fileFormats != null)
                     {
-                        foreach (FileFormatProfile ffp in project.fileFormatProfiles)
+                        foreach (string ffp in project.fileFormats)
                         {
-                            commerceFileFormats.Add(ffp.name);
+                            commerceFileFormats.Add(ffp);
                         }
                     }
                 }
@@ -993,19 +993,14 @@ namespace TalbeRio.Translation.ui
                     lstLogSort.SelectedValue = "newestBottom";
                 }
 
-                ProjectDirectorApiClient myPdClient = Manager.getPDWSClient();
+                GLExchange myPdClient = Manager.getPDWSClient();
                 projects = null; // remove any old copy
                 if (myPdClient != null)
                 {
                     try
                     {
                         // Get all projects as full projects (languages and file formats)
-                        List<Project> locProjects = myPdClient.GetProjects(null);
-                        projects = new List<FullProject>();
-                        foreach (var pr in locProjects)
-                        {
-                            projects.Add(myPdClient.GetProjectById(pr.projectId));
-                        }
+                        projects = myPdClient.getProjects().ToList();
                     }
                     catch (Exception ex)
                     {
@@ -1018,12 +1013,12 @@ namespace TalbeRio.Translation.ui
                     lstCmsProject.Items.Clear();
                     Dictionary<string, Dictionary<string, List<string>>> projectDir =
                         new Dictionary<string, Dictionary<string, List<string>>>();
-                    foreach (FullProject project in projects)
+                    foreach (Project project in projects)
                     {
-                        lstCmsProject.Items.Add(new ListItem(project.name, project.projectId.ToString()));
-                        lstAutoSubProject.Items.Add(new ListItem(project.name, project.projectId.ToString()));
+                        lstCmsProject.Items.Add(new ListItem(project.name, project.ticket));
+                        lstAutoSubProject.Items.Add(new ListItem(project.name, project.ticket));
                         var lds = new Dictionary<string, List<string>>();
-                        foreach (var ld in project.projectLanguageDirections)
+                        foreach (var ld in project.languageDirections)
                         {
                             if (!lds.ContainsKey(ld.sourceLanguage))
                             {
@@ -1031,7 +1026,7 @@ namespace TalbeRio.Translation.ui
                             }
                             lds[ld.sourceLanguage].Add(ld.targetLanguage);
                         }
-                        projectDir.Add(project.projectId.ToString(), lds);
+                        projectDir.Add(project.ticket, lds);
                     }
 
                     // used for limited auto sub target languages on project selection
@@ -1783,9 +1778,9 @@ namespace TalbeRio.Translation.ui
         {
             try
             {
-                ProjectDirectorConfig config = new ProjectDirectorConfig(txtURL.Text, txtUsername.Text, getPassword(), basicAuthUser.Text, getAuthPassword(), Manager.getUserAgent(null));
-                var pdClient = new ProjectDirectorApiClient(config);
-                var projs = pdClient.GetProjects(null).Select(p => pdClient.GetProjectById(p.projectId)).ToList();
+                ProjectDirectorConfig config = new ProjectDirectorConfig { url = txtURL.Text, username = txtUsername.Text, password = getPassword(), userAgent = Manager.getUserAgent() };
+                var pdClient = new GLExchange(config);
+                var projs = pdClient.getProjects().ToList();
                 CacheTalbeRioProjects(projs, pdClient);
                 BindLangs();
 
@@ -1795,11 +1790,11 @@ namespace TalbeRio.Translation.ui
                     bool supported = false;
                     if (txtFileFormat.Text.Length > 0)
                     {
-                        foreach (FullProject fp in projs)
+                        foreach (Project fp in projs)
                         {
-                            foreach (FileFormatProfile ffp in fp.fileFormatProfiles)
+                            foreach (string ffp in fp.fileFormats)
                             {
-                                if (ffp.name.Equals(txtFileFormat.Text))
+                                if (ffp.Equals(txtFileFormat.Text))
                                 {
                                     supported = true;
                                     break;
@@ -1840,13 +1835,13 @@ namespace TalbeRio.Translation.ui
             }
         }
 
-        private void CacheTalbeRioProjects(List<FullProject> projects, ProjectDirectorApiClient pdClient)
+        private void CacheTalbeRioProjects(List<Project> projects, GLExchange pdClient)
         {
             List<GLProject> glProjects = new List<GLProject>();
-            foreach (FullProject fproject in projects)
+            foreach (Project fproject in projects)
             {
-                var attributes = pdClient.GetProjectCustomAttributes(fproject.projectId);
-                GLProject proj = new GLProject(fproject, attributes);
+                // the project carries its custom attributes
+                GLProject proj = new GLProject(fproject);
                 glProjects.Add(proj);
             }
             string serializedProjects = JsonConvert.SerializeObject(glProjects);
@@ -2047,7 +2042,7 @@ namespace TalbeRio.Translation.ui
                 configuration.mailServer = txtSmtpHost.Text.Trim();
                 try
                 {
-                    configuration.mailPort = short.Parse(txtSmtpPort.Text.Trim());
+                    configuration.mailPort = int.Parse(txtSmtpPort.Text.Trim());
                 }
                 catch (Exception)
                 {
@@ -2224,7 +2219,7 @@ namespace TalbeRio.Translation.ui
                     String message = "Job started";
                     foreach (EPiServer.DataAbstraction.ScheduledJob t in jobrepr.List())
                     {
-                        if (t.AssemblyName.Equals("TalbeRio.Translation", StringComparison.CurrentCultureIgnoreCase))
+                        if (t.AssemblyName.Equals("TalbeRio.Translation", StringComparison.CurrentCultureIgnoreCase) && t.TypeName == typeof(Service.ScheduledJob).FullName)
                         {
                             if (t.IsRunning)
                             {
@@ -2486,7 +2481,7 @@ namespace TalbeRio.Translation.ui
                 catch (Exception ex2)
                 {
                     Manager.log((int)LogLevel.WARN, "btnSave15_Click()", ex2);
-                    setSaved(12, "ERROR: Value " + txtLastLogSize.Text.Trim() + " is incorrect. Must be integer");
+                    setSaved(15, "ERROR: Value " + txtLastLogSize.Text.Trim() + " is incorrect. Must be integer");
                 }
             }
         }
@@ -2524,7 +2519,7 @@ namespace TalbeRio.Translation.ui
                 configuration.mailServer = txtSmtpHost.Text.Trim();
                 try
                 {
-                    configuration.mailPort = short.Parse(txtSmtpPort.Text.Trim());
+                    configuration.mailPort = int.Parse(txtSmtpPort.Text.Trim());
                 }
                 catch (Exception)
                 {
@@ -2685,8 +2680,8 @@ namespace TalbeRio.Translation.ui
                 lblProjects.Text = "Jobs:" +  jobStore.Items().Count();
                 lblItemDatas.Text = "Items:" +
                     projectItemsStore.Items().Count() + " (History:"+projectItemsStore.Items<TalbeRioJobItem>()
-                        .Where(items => items.status == (int)ItemStatus.Imported || items.status == (int)ItemStatus.ImportError ||
-                            items.status == (int)ItemStatus.Archived || items.status == (int)ItemStatus.Published).Count()+")";
+                        .Where(items => items.status == (int)TranslationStatus.Imported || items.status == (int)TranslationStatus.ImportError ||
+                            items.status == (int)TranslationStatus.Archived || items.status == (int)TranslationStatus.Published).Count()+")";
                 setSaved(6, message);
             }
             catch (Exception ex)
