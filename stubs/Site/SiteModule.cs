@@ -114,7 +114,7 @@ namespace TalbeRio.Stubs.Site
             {
                 foreach (IContent c in loader.GetChildren<IContent>(parent))
                 {
-                    int id = c.ContentLink.ID;
+                    string id = c.ContentLink.ToReferenceWithoutVersion().ToString();
                     string languages = string.Join(", ", versions.List(c.ContentLink).Select(v => v.LanguageBranch).Distinct());
                     html.Append("<li>" + e(c.Name) + " [" + id + ", " + e(c.GetType().Name) + ", " + e(languages) + "]" + links("epi.cms.contentdata:///" + id, id.ToString()));
                     if (HasChoices(c.GetType()))

@@ -5,6 +5,8 @@ using System.Globalization;
 using System.Security.Principal;
 using System.Threading;
 using EPiServer;
+using EPiServer.Commerce.Catalog.ContentTypes;
+using EPiServer.Commerce.Catalog.Linking;
 using EPiServer.Core;
 using EPiServer.DataAbstraction;
 using EPiServer.DataAccess;
@@ -42,6 +44,30 @@ namespace TalbeRio.Stubs.Site
         public virtual ContentArea Items { get; set; }
 
         public virtual ContentReference Link { get; set; }
+    }
+
+    [ContentType(DisplayName = "Fashion node", GroupName = "Catalog")]
+    public class FashionNode : NodeContent
+    {
+        [CultureSpecific]
+        public virtual string DisplayName { get; set; }
+    }
+
+    [ContentType(DisplayName = "Fashion product", GroupName = "Catalog")]
+    public class FashionProduct : ProductContent
+    {
+        [CultureSpecific]
+        public virtual string DisplayName { get; set; }
+
+        [CultureSpecific]
+        public virtual XhtmlString Description { get; set; }
+    }
+
+    [ContentType(DisplayName = "Fashion variant", GroupName = "Catalog")]
+    public class FashionVariant : VariationContent
+    {
+        [CultureSpecific]
+        public virtual string DisplayName { get; set; }
     }
 
     public static class SiteStartup
@@ -83,7 +109,7 @@ namespace TalbeRio.Stubs.Site
             }
         }
 
-        /// <summary>A start page with two child pages and a teaser block, in English, and one CMS project with two items.</summary>
+        /// <summary>A start page with two child pages and a teaser block, in English, one CMS project with two items, and a catalog.</summary>
         public static void Seed()
         {
             var repository = ServiceLocator.Current.GetInstance<IContentRepository>();
@@ -118,6 +144,35 @@ namespace TalbeRio.Stubs.Site
             var project = new Project { Name = "Spring campaign" };
             projects.Save(project);
             projects.SaveItems(new[] { new ProjectItem(project.ID, about), new ProjectItem(project.ID, teaserClone) });
+
+            SeedCatalog(repository);
+        }
+
+        /// <summary>A catalog with a node, a product and its two variations, in English.</summary>
+        private static void SeedCatalog(IContentRepository repository)
+        {
+            ContentReference catalog = Publish<CatalogContent>(repository, ContentReference.RootPage, "Fashion", c => { });
+            ContentReference node = Publish<FashionNode>(repository, catalog, "Shirts", n => n.DisplayName = "Shirts");
+            ContentReference product = Publish<FashionProduct>(repository, node, "Oxford shirt", p =>
+            {
+                p.DisplayName = "Oxford shirt";
+                p.Description = new XhtmlString("<p>A shirt of woven cotton.</p>");
+            });
+            var links = ServiceLocator.Current.GetInstance<ILinksRepository>();
+            foreach (string colour in new[] { "white", "blue" })
+            {
+                ContentReference variant = Publish<FashionVariant>(repository, node, "Oxford shirt, " + colour, v => v.DisplayName = "Oxford shirt in " + colour);
+                links.UpdateRelation(new ProductVariation { Source = product, Target = variant });
+            }
+        }
+
+        private static ContentReference Publish<T>(IContentRepository repository, ContentReference parent, string name, Action<T> fill) where T : CatalogContentBase
+        {
+            T item = repository.GetDefault<T>(parent);
+            item.Name = name;
+            item.Language = CultureInfo.GetCultureInfo("en");
+            fill(item);
+            return repository.Save(item, SaveAction.Publish, AccessLevel.NoAccess).ToReferenceWithoutVersion();
         }
 
         private static StandardPage Page(IContentRepository repository, ContentReference parent, string name, string urlSegment, string body)

@@ -69,8 +69,33 @@ namespace TalbeRio.Translation.Tests
             Assert.Equal(new[] { "de-DE", "en-US", "fr-FR", "sv-SE" }, Options(fresh, "lstTargets").OrderBy(l => l).ToArray());
         }
 
+        /// <summary>Runs <paramref name="test"/> with a CMS language that no mapping holds, as adding a mapping needs: when the
+        /// mappings the other jobs keep hold every language of the site, the last one is taken off and put back after.</summary>
+        private static void WithFreeLanguage(Action test)
+        {
+            string html = Connect();
+            var taken = Options(html, "lstSource").Any() ? default : MappingRows(html).Last();
+            if (taken.box != null)
+            {
+                Post(html, taken.box, "on", "btnDelete2", "Delete");
+            }
+            try
+            {
+                test();
+            }
+            finally
+            {
+                if (taken.box != null)
+                {
+                    Func<string, string> box = cell => string.Equals(cell, "True", StringComparison.OrdinalIgnoreCase) ? "on" : null;
+                    Post(SitePages.Get(Page), "lstSource", taken.cells[2], "lstTargets", taken.cells[4], "chkAvSource", box(taken.cells[5]), "chkAvTarget", box(taken.cells[6]),
+                        "txtEmailReviewers", taken.cells[7], "btnAdd2", "Add");
+                }
+            }
+        }
+
         [Fact]
-        public void Tab2_adds_a_language_mapping_and_deletes_it()
+        public void Tab2_adds_a_language_mapping_and_deletes_it() => WithFreeLanguage(() =>
         {
             string html = Connect();
             string source = Options(html, "lstSource").First(), reviewer = "rev-" + Guid.NewGuid().ToString("N") + "@example.com";
@@ -83,7 +108,7 @@ namespace TalbeRio.Translation.Tests
             html = Post(SitePages.Get(Page), MappingRows(SitePages.Get(Page)).Single(r => r.cells.Contains(reviewer)).box, "on", "btnDelete2", "Delete");
             Assert.DoesNotContain(MappingRows(html), r => r.cells.Contains(reviewer));
             Assert.Contains(source, Options(html, "lstSource"));
-        }
+        });
 
         [Fact]
         public void Tab3_saves_the_general_settings()
@@ -146,11 +171,12 @@ namespace TalbeRio.Translation.Tests
         }
 
         [Fact]
-        public void Tab5_is_hidden_without_Commerce_and_saves()
+        public void Tab5_saves_the_commerce_defaults()
         {
-            string html = SitePages.Get(Page);
-            Assert.DoesNotContain("id=\"actionTab5\"", html);
-            Assert.Equal("Changes saved", Text(Post(html, "btnSave5", "Save"), "lblStatus5"));
+            string html = Connect();
+            Assert.Contains("id=\"actionTab5\"", html);
+            Assert.Equal("Changes saved", Text(Post(html, "lstCommProject", "PRJ-SHOP", "btnSave5", "Save"), "lblStatus5"));
+            Assert.Equal(new[] { "PRJ-SHOP" }, Selected(SitePages.Get(Page), "lstCommProject"));
         }
 
         [Fact]
@@ -158,7 +184,8 @@ namespace TalbeRio.Translation.Tests
         {
             string html = Connect();
             html = Post(html, "cleanType", "cleanTypeHistory", "cleanPassword", "CLEAN_secret", "btnClearDB", "Clean");
-            Assert.Matches("^INFO: (No history submissions deleted|.*deleted.*)", Text(html, "lblErorrStatus6"));
+            // the history the other jobs left is deleted (a count on the status line), or there is none (an info on the error line)
+            Assert.Matches("^(INFO: No history submissions deleted|\\d+ items were deleted.*)$", Text(html, "lblErorrStatus6") + Text(html, "lblStatus6"));
             Assert.Matches("^Jobs:\\d+$", Text(html, "lblProjects"));
             Assert.Equal("Done", Text(Post(html, "btnRemap", "Remap"), "lblStatus6"));
         }
@@ -254,7 +281,7 @@ namespace TalbeRio.Translation.Tests
         }
 
         [Fact]
-        public void Tab14_saves_the_auto_submission()
+        public void Tab14_saves_the_auto_submission() => WithFreeLanguage(() =>
         {
             string reviewer = "auto-" + Guid.NewGuid().ToString("N") + "@example.com", mapped = Connect();
             mapped = Post(mapped, "lstSource", Options(mapped, "lstSource").First(), "lstTargets", "de-DE", "txtEmailReviewers", reviewer, "btnAdd2", "Add");
@@ -270,7 +297,7 @@ namespace TalbeRio.Translation.Tests
             Assert.Equal("AUTO", Value(fresh, "txtAutoSubPrefix"));
             Post(fresh, "chkAutoSubEnabled", null, "btnSave14", "Save");
             Post(fresh, MappingRows(fresh).Single(r => r.cells.Contains(reviewer)).box, "on", "btnDelete2", "Delete");
-        }
+        });
 
         [Fact]
         public void Tab15_watches_the_log()
@@ -320,7 +347,7 @@ namespace TalbeRio.Translation.Tests
         [Fact]
         public void Clean_up_needs_the_clean_password_and_valid_input()
         {
-            string html = SitePages.Get(Page);
+            string html = Connect();
             Assert.Equal("ERROR: Password incorrect", Text(Post(html, "cleanType", "cleanType1", "cleanPassword", "secret", "btnClearDB", "Clean"), "lblErorrStatus6"));
             Assert.Equal("ERROR: TalbeRioJob Id 'abc' is incorrect", Text(Post(html, "cleanType", "cleanType4", "cleanProjectId", "abc", "cleanPassword", "CLEAN_secret", "btnClearDB", "Clean"), "lblErorrStatus6"));
             Assert.Equal("ERROR: Error parsing date 31/12/2020", Text(Post(html, "cleanType", "cleanType3", "cleanDateHidden", "31/12/2020", "cleanPassword", "CLEAN_secret", "btnClearDB", "Clean"), "lblErorrStatus6"));

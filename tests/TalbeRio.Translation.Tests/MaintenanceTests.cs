@@ -92,6 +92,7 @@ namespace TalbeRio.Translation.Tests
         {
             var (page, _) = CoreJobs.NewPage("Dump page");
             TalbeRioJob job = CoreJobs.NewJob("Dump job", PostTranslationAction.NONE, new[] { "sv" }, page);
+            Manager.getConfiguration(); // the stored configuration is brought to the current version when it is first read
 
             string dump = Encoding.UTF8.GetString(Manager.downloadDB());
 

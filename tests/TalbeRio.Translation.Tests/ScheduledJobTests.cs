@@ -234,6 +234,12 @@ namespace TalbeRio.Translation.Tests
 
         private static void Map(string epi, string pd, string source, string target, string reviewers)
         {
+            // a mapping of the language that another job made otherwise (another locale, role or reviewers) gives way
+            foreach (LangMap other in Manager.getLanguageMapping().Where(m => m.EPiLanguageLocale == epi && (m.PDLanguageLocale != pd || (m.Reviewers ?? "") != reviewers
+                || !string.Equals(m.isSource, source, StringComparison.OrdinalIgnoreCase) || !string.Equals(m.isTarget, target, StringComparison.OrdinalIgnoreCase))))
+            {
+                Manager.deleteFromLanguageMap(other.Id);
+            }
             if (!Manager.getLanguageMapping().Any(m => m.EPiLanguageLocale == epi))
             {
                 Manager.addToLangMap(epi, epi, pd, pd, source, target, reviewers);

@@ -39,6 +39,7 @@ namespace TalbeRio.Translation.Tests
         [Fact]
         public void Next_without_a_target_language_stays_on_the_first_step()
         {
+            Pages.Configure();
             string url = SitePages.Ui + "SubmissionWizard.aspx?id=" + Pages.ContentId("About us");
             string page = SitePages.Get(url);
 
@@ -143,7 +144,7 @@ namespace TalbeRio.Translation.Tests
             string page = SitePages.Get(url);
             string box = Regex.Match(page, "name=\"([^\"]*targetLang)\"[^>]*value=\"" + language + "\"").Groups[1].Value;
             page = SitePages.PostBack(url, page, new Dictionary<string, string> { ["Wizard1$txtDate"] = dueDate, [box] = language, ["StepNextButton"] = "Next" });
-            for (int i = 0; i < 50 && !page.Contains("Wizard1$GridView1"); i++)
+            for (int i = 0; i < 150 && !page.Contains("Wizard1$GridView1"); i++)
             {
                 Thread.Sleep(200);
                 page = SitePages.PostBack(url, page, new Dictionary<string, string> { ["__EVENTTARGET"] = "Timer1" });

@@ -5,7 +5,11 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.IO;
 using System.Data;
-using Mediachase.MetaDataPlus.Common;
+using System.Linq;
+using EPiServer.Commerce.Catalog.ContentTypes;
+using EPiServer.ServiceLocation;
+using Mediachase.Commerce.Catalog;
+using TalbeRio.Translation.Common.Database;
 
 namespace TalbeRio.Commerce
 {
@@ -14,7 +18,7 @@ namespace TalbeRio.Commerce
     /// When performing the reflection invovation, ensure all the assemblies in this project are also loaded by
     /// .NET. This project should not have direct assembly references to CM and its dependencies.
     /// </summary>
-    public class ApiController
+    public class ApiController : ICommerceAdapter
     {
         /// <summary>
         /// Check if EPCommerce is installed.
@@ -100,7 +104,7 @@ namespace TalbeRio.Commerce
             }
             try
             {
-                object[] parametersArray = new object[] { projectId };
+                object[] parametersArray = new object[] { projectId, 0, false, null };
                 object classInstance = Activator.CreateInstance(cmsClass);
                 cmsClass.InvokeMember("doSendProject", BindingFlags.InvokeMethod, null, classInstance, parametersArray);
             }
@@ -113,7 +117,7 @@ namespace TalbeRio.Commerce
         /// <summary>
         /// Invokes generateProjectItemDocument() in CMS Manager
         /// </summary>
-        public static MemoryStream generateDocument(ProjectItemData item, string sourceLanguage)
+        public static MemoryStream generateDocument(TalbeRioJobItem item, string sourceLanguage)
         {
             Type cmsClass = getCMSAssembly("Manager");
             if (cmsClass == null)
@@ -122,7 +126,7 @@ namespace TalbeRio.Commerce
             }
             try
             {
-                object[] parametersArray = new object[] { sourceLanguage, item };
+                object[] parametersArray = new object[] { sourceLanguage, item, false };
                 object classInstance = Activator.CreateInstance(cmsClass);
                 return (MemoryStream)cmsClass.InvokeMember("generateProjectItemDocument", BindingFlags.InvokeMethod, null, classInstance, parametersArray);
             }
@@ -161,13 +165,13 @@ namespace TalbeRio.Commerce
             Assembly asm = null;
             try
             {
-                asm = Assembly.LoadFrom(AppDomain.CurrentDomain.BaseDirectory + @"modulesbin\TalbeRio.Translation.dll");
+                asm = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "modulesbin", "TalbeRio.Translation.dll"));
             }
             catch (System.Exception)
             {
                 try
                 {
-                    asm = Assembly.LoadFrom(AppDomain.CurrentDomain.BaseDirectory + @"bin\TalbeRio.Translation.dll");
+                    asm = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin", "TalbeRio.Translation.dll"));
                 }
                 catch (System.Exception)
                 {
@@ -194,6 +198,44 @@ namespace TalbeRio.Commerce
                 Logger.log(4, "Scheduled job not found, not sending", "getCMSAssembly()");
             }
             return null;
+        }
+
+        string ICommerceAdapter.IsInstalled() => isInstalled();
+
+        List<TranslatableProperty> ICommerceAdapter.GetProperties(string pageLink, string pageType, string sourceLanguage) => getProperties(pageLink, pageType, sourceLanguage);
+
+        /// <summary>
+        /// Child content and variations, each once: level 0 only the direct ones, -1 any level; at most maxValues of them (0 no limit)
+        /// </summary>
+        List<string> ICommerceAdapter.GetChilds(string contentLink, int level, int maxValues)
+        {
+            IEnumerable<string> childs = getChilds(ContentReference.Parse(contentLink), level < 0 ? int.MaxValue : level + 1, maxValues)
+                .Select(c => ContentReference.Parse(c).ToReferenceWithoutVersion().ToString()).Distinct();
+            return (maxValues > 0 ? childs.Take(maxValues) : childs).ToList();
+        }
+
+        List<string> ICommerceAdapter.GetVariations(string contentLink) => getVariations(ContentReference.Parse(contentLink));
+
+        /// <summary>
+        /// "Node", "Product" or "Variation" for catalog content, empty for the catalog root and content outside the catalog
+        /// </summary>
+        string ICommerceAdapter.GetCommerceContentType(string contentLink)
+        {
+            ContentReference link = ContentReference.Parse(contentLink);
+            if (!link.ToString().EndsWith("_CatalogContent"))
+            {
+                return "";
+            }
+            switch (ServiceLocator.Current.GetInstance<ReferenceConverter>().GetContentType(link))
+            {
+                case CatalogContentType.CatalogEntry:
+                    return ServiceLocator.Current.GetInstance<EPiServer.IContentLoader>().Get<IContent>(link) is VariationContent ? Constants.TYPE_VARIATION : Constants.TYPE_PRODUCT;
+                case CatalogContentType.CatalogNode:
+                case CatalogContentType.Catalog:
+                    return Constants.TYPE_NODE;
+                default:
+                    return "";
+            }
         }
     }
 }

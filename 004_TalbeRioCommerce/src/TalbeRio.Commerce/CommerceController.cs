@@ -2,7 +2,6 @@ using TalbeRio.Translation.Common;
 using Mediachase.Commerce.Catalog;
 using Mediachase.Commerce.Catalog.Dto;
 using Mediachase.Commerce.Catalog.Managers;
-using Mediachase.Commerce.Storage;
 using Mediachase.MetaDataPlus.Configurator;
 using Mediachase.MetaDataPlus;
 using System;

@@ -14,11 +14,11 @@ namespace TalbeRio.Commerce
             DynamicDataStore store = DynamicDataStoreFactory.Instance.GetStore(storeName);
             if(store == null){
                 if(storeName.Equals("GLProject"))
-                    store = DynamicDataStoreFactory.Instance.CreateStore("GLProject", typeof(TalbeRio.Translation.Common.Project));
+                    store = DynamicDataStoreFactory.Instance.CreateStore("GLProject", typeof(TalbeRio.Translation.Common.ObsolatedGLProject));
                 else if (storeName.Equals("GLProjectItem"))
-                    store = DynamicDataStoreFactory.Instance.CreateStore("GLProjectItem", typeof(TalbeRio.Translation.Common.ProjectItem2));
+                    store = DynamicDataStoreFactory.Instance.CreateStore("GLProjectItem", typeof(TalbeRio.Translation.Common.ArchiveTranslationJobItem));
                 else if (storeName.Equals("GLProjectItemData"))
-                    store = DynamicDataStoreFactory.Instance.CreateStore("GLProjectItemData", typeof(TalbeRio.Translation.Common.ProjectItemData));
+                    store = DynamicDataStoreFactory.Instance.CreateStore("GLProjectItemData", typeof(TalbeRio.Translation.Common.ObsolatedProjectItemData));
                 else if (storeName.Equals("GLTranslationLanguageMap"))
                     store = DynamicDataStoreFactory.Instance.CreateStore("GLTranslationLanguageMap", typeof(TalbeRio.Translation.Common.TranslationLanguageMap));
                 else if (storeName.Equals("GLProjectLanguage"))

@@ -1,4 +1,4 @@
-// Stand-in for EPiServer.Core.ContentReference/PageReference: references in the CMS string form ID[_WorkID[_Provider]].
+// Stand-in for EPiServer.Core.ContentReference/PageReference: references in the CMS string form ID[_WorkID][_Provider] (5__CatalogContent).
 using System;
 using System.Globalization;
 
@@ -60,7 +60,7 @@ namespace EPiServer.Core
             }
             int work = 0;
             string provider = null;
-            if (parts.Length > 1 && !int.TryParse(parts[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out work))
+            if (parts.Length > 1 && parts[1].Length > 0 && !int.TryParse(parts[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out work))
             {
                 if (parts.Length > 2)
                 {
@@ -84,9 +84,9 @@ namespace EPiServer.Core
         public override string ToString()
         {
             string s = ID.ToString(CultureInfo.InvariantCulture);
-            if (WorkID != 0)
+            if (WorkID != 0 || ProviderName != null)
             {
-                s += "_" + WorkID.ToString(CultureInfo.InvariantCulture);
+                s += "_" + (WorkID != 0 ? WorkID.ToString(CultureInfo.InvariantCulture) : "");
             }
             return ProviderName == null ? s : s + "_" + ProviderName;
         }

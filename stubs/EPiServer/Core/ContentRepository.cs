@@ -1,5 +1,6 @@
 // Stand-in for the EPiServer content repository (IContentLoader, IContentRepository, IContentVersionRepository,
-// IContentEvents, DataFactory): an in-memory content tree with language branches, versions, save actions and events.
+// IContentEvents, DataFactory): an in-memory content tree with language branches, versions, save actions and events;
+// catalog content's links carry the CatalogContent provider.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -78,6 +79,7 @@ namespace EPiServer
             public Guid Guid;
             public int Parent;
             public string Master;
+            public string Provider;
             public readonly List<Version> Versions = new List<Version>();
         }
 
@@ -193,6 +195,7 @@ namespace EPiServer
                         Guid = content.ContentGuid == Guid.Empty ? Guid.NewGuid() : content.ContentGuid,
                         Parent = content.ParentLink?.ID ?? 0,
                         Master = ((ILocalizable)content).Language?.Name ?? ContentLanguage.PreferredCulture.Name,
+                        Provider = content is Commerce.Catalog.ContentTypes.CatalogContentBase ? Commerce.Catalog.ContentTypes.CatalogContentBase.ProviderName : null,
                     };
                     _nodes.Add(node.ID, node);
                 }
@@ -215,7 +218,7 @@ namespace EPiServer
                 }
                 if (v == null)
                 {
-                    v = new Version { Info = new ContentVersion { ContentLink = new ContentReference(node.ID, _nextWorkId++, null), LanguageBranch = language, Status = VersionStatus.CheckedOut } };
+                    v = new Version { Info = new ContentVersion { ContentLink = new ContentReference(node.ID, _nextWorkId++, node.Provider), LanguageBranch = language, Status = VersionStatus.CheckedOut } };
                     node.Versions.Add(v);
                 }
                 if (action == SaveAction.Publish)
@@ -238,7 +241,7 @@ namespace EPiServer
                 v.Info.Saved = _lastSaved;
                 link = v.Info.ContentLink;
 
-                content.ContentLink = new ContentReference(link.ID, link.WorkID, null);
+                content.ContentLink = new ContentReference(link.ID, link.WorkID, link.ProviderName);
                 content.ContentGuid = node.Guid;
                 content.ParentLink = new ContentReference(node.Parent);
                 localizable.Language = CultureInfo.GetCultureInfo(language);

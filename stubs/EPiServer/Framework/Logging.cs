@@ -4,7 +4,7 @@ using System;
 
 namespace EPiServer.Logging
 {
-    public enum Level { Information, Error }
+    public enum Level { Information, Error, Debug, Warning, Critical }
 
     public interface ILogger
     {
@@ -25,6 +25,21 @@ namespace EPiServer.Logging
     {
         public static void Log(this ILogger logger, Level level, string message, params object[] args) =>
             logger.Log(level, args == null || args.Length == 0 ? message : string.Format(message, args), (Exception)null);
+
+        public static void Debug(this ILogger logger, string message, Exception exception = null) => logger.Log(Level.Debug, message, exception);
+
+        public static void Information(this ILogger logger, string message, Exception exception = null) => logger.Log(Level.Information, message, exception);
+
+        public static void Warning(this ILogger logger, string message, Exception exception = null) => logger.Log(Level.Warning, message, exception);
+
+        public static void Error(this ILogger logger, string message, Exception exception = null) => logger.Log(Level.Error, message, exception);
+
+        public static void Critical(this ILogger logger, string message, Exception exception = null) => logger.Log(Level.Critical, message, exception);
+    }
+
+    public static class LogManager
+    {
+        public static ILogger GetLogger(Type type) => new ConsoleLogger(type.FullName);
     }
 }
 

@@ -95,6 +95,14 @@ namespace TalbeRio.Translation.Core
         }
 
         /// <summary>
+        /// The active targets of a catalog item and its sub-items, as a table for the commerce gadget's CSV export.
+        /// </summary>
+        public static DataSet ImportDashboardDataFromCommerce(string pageLink)
+        {
+            return ImportDashboardData(ContentReference.Parse(pageLink), "0", -1, 7, false);
+        }
+
+        /// <summary>
         /// The history targets of the content and its sub-items (or of the whole site without content), as a table for CSV export.
         /// </summary>
         public static DataSet ImportCSVData(ContentReference content, string language, int status, int pageType, bool isPage)

@@ -345,11 +345,7 @@ namespace TalbeRio.Translation.Core
             {
                 using (DynamicDataStore committedTranslationsStore = GetDBMethods.getStore("TalbeRioJobItem"))
                 {
-                    string baseLink = item.pageLink;
-                    if (baseLink.IndexOf('_') > 0)
-                    {
-                        baseLink = baseLink.Substring(0, baseLink.IndexOf('_'));
-                    }
+                    string baseLink = getBaseLink(item.pageLink);
                     TalbeRioJobItem cT = new TalbeRioJobItem() { EPiServerId = (EPiServer.Data.Identity)Guid.NewGuid(), guid = Guid.NewGuid(), LanguageJobId = langJob.guid.ToString(), projectLanguage = language, status = (int)newStatus, pageLink = item.pageLink, baseLink = baseLink, parentLink = item.parentLink, pageType = item.pageType, workId = langJob.workId, pageName = item.pageName, subname = subname };
                     committedTranslationsStore.Save(cT);
                 }

@@ -18,7 +18,6 @@ using EPiServer.ServiceLocation;
 using TalbeRio.Translation.Common;
 using Mediachase.Commerce.Catalog;
 using EPiServer.Security;
-using EPiServer.Framework.Localization;
 
 using TalbeRio.Commerce;
 using System.IO;
