@@ -114,7 +114,7 @@ namespace TalbeRio.Translation.Tests
         public void Tab3_saves_the_general_settings()
         {
             string original = SitePages.Get(Page);
-            string html = Post(original, "txtSchedulerUser", "scheduler-admin", "lstRetrieveType", "submissions", "lstTicketNotFound", "confirm", "lstLogLevel", "DEBUG", "btnSave3", "Save");
+            string html = Post(original, "txtSchedulerUser", "scheduler-admin", "lstRetrieveType", "submissions", "lstTicketNotFound", "confirm", "lstLogLevel", "DEBUG", "txtGrantedRoles", "WebEditors,Translators", "btnSave3", "Save");
             Assert.Equal("Changes saved", Text(html, "lblStatus3"));
 
             string fresh = SitePages.Get(Page);
@@ -122,6 +122,7 @@ namespace TalbeRio.Translation.Tests
             Assert.Equal(new[] { "submissions" }, Selected(fresh, "lstRetrieveType"));
             Assert.Equal(new[] { "confirm" }, Selected(fresh, "lstTicketNotFound"));
             Assert.Equal(new[] { "DEBUG" }, Selected(fresh, "lstLogLevel"));
+            Assert.Equal("WebEditors,Translators", Value(fresh, "txtGrantedRoles"));
             Post(original, "btnSave3", "Save");
         }
 

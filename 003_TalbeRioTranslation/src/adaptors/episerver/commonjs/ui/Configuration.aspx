@@ -125,6 +125,7 @@
     <asp:UpdatePanel ID="UpdatePanel3" runat="server"><ContentTemplate>
         <asp:Label ID="lblStatus3" runat="server" /><br />
         <label>Scheduler user</label><asp:TextBox ID="txtSchedulerUser" runat="server" /><br />
+        <label>Gadget roles (comma-separated)</label><asp:TextBox ID="txtGrantedRoles" runat="server" /><br />
         <label>Submit</label><asp:DropDownList ID="lstSubmitType" runat="server" /><br />
         <label>Retrieve by</label><asp:DropDownList ID="lstRetrieveType" runat="server" /><br />
         <label>Ticket not found</label><asp:DropDownList ID="lstTicketNotFound" runat="server" /><br />

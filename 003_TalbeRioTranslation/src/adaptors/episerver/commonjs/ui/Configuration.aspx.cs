@@ -101,6 +101,7 @@ namespace TalbeRio.Translation.ui
         protected UpdatePanel UpdatePanel3;
         protected Label lblStatus3;
         protected TextBox txtSchedulerUser;
+        protected TextBox txtGrantedRoles;
         protected DropDownList lstSubmitType;
         protected DropDownList lstRetrieveType;
         protected DropDownList lstTicketNotFound;
@@ -666,6 +667,7 @@ namespace TalbeRio.Translation.ui
                 txtFileFormat.Text = config.fileFormat;
                 txtMaxTargets.Text = config.maxTargets;
                 txtSchedulerUser.Text = config.scheduleruser;
+                txtGrantedRoles.Text = config.grantedRoles2;
                 txtExclude.Text = config.propertyImportExcludes;
                 txtSmtpHost.Text = config.mailServer;
                 txtSmtpPort.Text = config.mailPort.ToString();
@@ -1985,6 +1987,7 @@ namespace TalbeRio.Translation.ui
                 }
                 config2.allowCancel = cancel;
                 config2.scheduleruser = txtSchedulerUser.Text;
+                config2.grantedRoles2 = txtGrantedRoles.Text;
                 config2.logLevel = Manager.convertLogLevel(lstLogLevel.SelectedValue);
                 config2.keepOnUninstall = mysetting;
                 Core.Manager.updateConfiguration(config2);
