@@ -19,7 +19,7 @@ namespace TalbeRio.Translation.Core
         {
             bool hasAccessToDashboard = true;
             bool hasAccessToConfig = true;
-            var urlMainItem = new UrlMenuItem("TalbeRio", menuPath, _modules.ResolvePath("TalbeRio.Translation", "views/ui/Dashboard.aspx"))
+            var urlMainItem = new UrlMenuItem("TalbeRio", menuPath, _modules.ResolvePath("TalbeRio.Translation", "views/ui/Dashboard.aspx") + "?id=" + EPiServer.Core.ContentReference.RootPage.ID)
             {
  
                 IsAvailable = request => { return hasAccessToDashboard; }
@@ -30,7 +30,7 @@ namespace TalbeRio.Translation.Core
                 IsAvailable = request => { return hasAccessToConfig; },
                 SortIndex = 110
             };
-            var urlSubItem = new UrlMenuItem("Dashboard", $"{menuPath}/dashboard", _modules.ResolvePath("TalbeRio.Translation", "views/ui/Dashboard.aspx"))
+            var urlSubItem = new UrlMenuItem("Dashboard", $"{menuPath}/dashboard", _modules.ResolvePath("TalbeRio.Translation", "views/ui/Dashboard.aspx") + "?id=" + EPiServer.Core.ContentReference.RootPage.ID)
             {
 
                 IsAvailable = request => { return hasAccessToDashboard; },
