@@ -70,14 +70,14 @@ namespace Mediachase.Commerce.Catalog.Managers
 {
     public class CatalogNodeResponseGroup
     {
-        public enum ResponseGroup { CatalogNodeInfo, CatalogNodeFull }
+        public enum ResponseGroup { CatalogNodeFull }
 
         public CatalogNodeResponseGroup(ResponseGroup responseGroup) { }
     }
 
     public class CatalogEntryResponseGroup
     {
-        public enum ResponseGroup { CatalogEntryInfo, CatalogEntryFull }
+        public enum ResponseGroup { CatalogEntryFull }
 
         public CatalogEntryResponseGroup(ResponseGroup responseGroup) { }
     }
@@ -175,7 +175,7 @@ namespace Mediachase.MetaDataPlus.Configurator
 {
     public enum MetaDataType
     {
-        Char, ShortString, VarChar, NVarChar, NChar, LongHtmlString, LongString, NText, Text, Int, DateTime
+        Char, ShortString, VarChar, NVarChar, NChar, LongHtmlString, LongString, NText, Text
     }
 
     public class MetaField

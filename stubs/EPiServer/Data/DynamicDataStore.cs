@@ -102,7 +102,7 @@ namespace EPiServer.Data.Dynamic
             {
                 if (!_stores.TryGetValue(storeName, out DynamicDataStore store))
                 {
-                    _stores[storeName] = store = new DynamicDataStore(storeName, type);
+                    _stores[storeName] = store = new DynamicDataStore(type);
                 }
                 return store;
             }
@@ -120,13 +120,7 @@ namespace EPiServer.Data.Dynamic
         private readonly Dictionary<Identity, object> _items = new Dictionary<Identity, object>();
         private readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, Identity> _handedOut = new System.Runtime.CompilerServices.ConditionalWeakTable<object, Identity>();
 
-        internal DynamicDataStore(string name, Type type)
-        {
-            Name = name;
-            StoreType = type;
-        }
-
-        public string Name { get; }
+        internal DynamicDataStore(Type type) => StoreType = type;
 
         internal Type StoreType { get; }
 

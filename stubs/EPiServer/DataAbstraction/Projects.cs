@@ -71,7 +71,6 @@ namespace EPiServer.DataAbstraction
             Language = (content as ILocalizable)?.Language;
         }
 
-        public int ID { get; internal set; }
         public int ProjectID { get; }
         public ContentReference ContentLink { get; }
         public CultureInfo Language { get; }
@@ -140,7 +139,6 @@ namespace EPiServer.DataAbstraction
             {
                 foreach (ProjectItem item in projectItems.Where(i => !_items.Contains(i)))
                 {
-                    item.ID = _items.Count == 0 ? 1 : _items.Max(i => i.ID) + 1;
                     _items.Add(item);
                 }
             }

@@ -4,16 +4,11 @@ using System.Threading.Tasks;
 
 namespace EPiServer.Notification
 {
-    public interface INotificationUser
-    {
-        string UserName { get; }
-    }
+    public interface INotificationUser { }
 
     public class NotificationUser : INotificationUser
     {
-        public NotificationUser(string userName) => UserName = userName;
-
-        public string UserName { get; }
+        public NotificationUser(string userName) { }
     }
 
     public class NotificationMessage
