@@ -116,8 +116,8 @@ namespace TalbeRio.Stubs.Site
                 {
                     string id = c.ContentLink.ToReferenceWithoutVersion().ToString();
                     string languages = string.Join(", ", versions.List(c.ContentLink).Select(v => v.LanguageBranch).Distinct());
-                    html.Append("<li>" + e(c.Name) + " [" + id + ", " + e(c.GetType().Name) + ", " + e(languages) + "]" + links("epi.cms.contentdata:///" + id, id.ToString()));
-                    if (HasChoices(c.GetType()))
+                    html.Append("<li>" + e(c.Name) + " [" + id + ", " + e(c.GetOriginalType().Name) + ", " + e(languages) + "]" + links("epi.cms.contentdata:///" + id, id.ToString()));
+                    if (HasChoices(c.GetOriginalType()))
                     {
                         Properties(html, (ContentData)c, "");
                     }
@@ -154,7 +154,7 @@ namespace TalbeRio.Stubs.Site
             html.Append("<dl>");
             foreach (PropertyData property in content.Property.Where(p => !p.IsMetaData))
             {
-                PropertyInfo info = content.GetType().GetProperty(property.Name);
+                PropertyInfo info = content.GetOriginalType().GetProperty(property.Name);
                 if (info == null || info.GetCustomAttribute<ScaffoldColumnAttribute>()?.Scaffold == false)
                 {
                     continue;

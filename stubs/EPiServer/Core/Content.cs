@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using EPiServer;
 using EPiServer.Security;
 
 namespace EPiServer.Core
@@ -74,7 +75,7 @@ namespace EPiServer.Core
             {
                 clone.StoredValues[pair.Key] = PropertyData.CopyValue(pair.Value);
             }
-            foreach (PropertyInfo p in PropertyDataCollection.ModelProperties(GetType()))
+            foreach (PropertyInfo p in PropertyDataCollection.ModelProperties(this.GetOriginalType()))
             {
                 object v = p.GetValue(this);
                 object copy = PropertyData.CopyValue(v);
@@ -107,7 +108,7 @@ namespace EPiServer.Core
 
         public int ContentTypeID
         {
-            get => _contentTypeID != 0 ? _contentTypeID : DataAbstraction.ContentTypeRepository.IdOf(GetType());
+            get => _contentTypeID != 0 ? _contentTypeID : DataAbstraction.ContentTypeRepository.IdOf(this.GetOriginalType());
             set => _contentTypeID = value;
         }
     }

@@ -51,7 +51,24 @@ namespace EPiServer
 
     public static class ContentExtensions
     {
-        public static Type GetOriginalType(this object instance) => instance.GetType();
+        // The CMS hands out content as run-time subclasses of the content classes (its proxies); the class is their base type.
+        public static Type GetOriginalType(this object instance) => instance.GetType().Assembly.IsDynamic ? instance.GetType().BaseType : instance.GetType();
+
+        private static readonly System.Reflection.Emit.ModuleBuilder Proxies = System.Reflection.Emit.AssemblyBuilder
+            .DefineDynamicAssembly(new System.Reflection.AssemblyName("Castle.Proxies"), System.Reflection.Emit.AssemblyBuilderAccess.Run).DefineDynamicModule("Castle.Proxies");
+        private static readonly Dictionary<Type, Type> ProxyTypes = new Dictionary<Type, Type>();
+
+        internal static object NewContent(Type type)
+        {
+            lock (ProxyTypes)
+            {
+                if (!ProxyTypes.TryGetValue(type, out Type proxy))
+                {
+                    ProxyTypes[type] = proxy = Proxies.DefineType("Castle.Proxies." + type.Name + "Proxy", System.Reflection.TypeAttributes.Public, type).CreateType();
+                }
+                return Activator.CreateInstance(proxy);
+            }
+        }
 
         public static ContentReference Save(this IContentRepository repository, IContent content) => repository.Save(content, SaveAction.Save, AccessLevel.Edit);
 
@@ -155,7 +172,7 @@ namespace EPiServer
 
         public T GetDefault<T>(ContentReference parentLink) where T : IContentData
         {
-            var content = (T)Activator.CreateInstance(typeof(T));
+            var content = (T)ContentExtensions.NewContent(typeof(T));
             ContentType type = ServiceLocator.Current.GetInstance<IContentTypeRepository>().Load(typeof(T));
             if (content is IContent c)
             {
@@ -391,7 +408,7 @@ namespace EPiServer
             }
             foreach (PropertyData p in content.Property.Where(p => p.Type == PropertyDataType.Block && p.Value == null && !p.PropertyValueType.IsAbstract))
             {
-                var block = (ContentData)Activator.CreateInstance(p.PropertyValueType);
+                var block = (ContentData)ContentExtensions.NewContent(p.PropertyValueType);
                 CreateBlocks(block);
                 p.Value = block;
             }
@@ -407,7 +424,7 @@ namespace EPiServer
         private static T Cast<T>(ContentData data)
         {
             ContentData copy = Copy(data);
-            return copy is T t ? t : throw new TypeMismatchException("Content is " + copy.GetType().Name + ", not " + typeof(T).Name);
+            return copy is T t ? t : throw new TypeMismatchException("Content is " + copy.GetOriginalType().Name + ", not " + typeof(T).Name);
         }
 
         private static ContentVersion CopyInfo(ContentVersion v) => new ContentVersion

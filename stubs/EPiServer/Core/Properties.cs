@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Reflection;
+using EPiServer;
 using EPiServer.DataAbstraction;
 using EPiServer.SpecializedProperties;
 
@@ -121,9 +122,9 @@ namespace EPiServer.Core
                 AddStored(owner, Meta<PropertyString>("PageURLSegment", PropertyDataType.String, typeof(string), true));
                 AddStored(owner, Meta<PropertyString>("PageExternalURL", PropertyDataType.String, typeof(string), true));
             }
-            foreach (PropertyInfo p in ModelProperties(owner.GetType()))
+            foreach (PropertyInfo p in ModelProperties(owner.GetOriginalType()))
             {
-                PropertyDefinition def = ContentTypeRepository.DefinitionOf(owner.GetType(), p.Name);
+                PropertyDefinition def = ContentTypeRepository.DefinitionOf(owner.GetOriginalType(), p.Name);
                 var data = (PropertyData)Activator.CreateInstance(def.Type.DefinitionType);
                 data.Name = p.Name;
                 data.Type = def.Type.DataType;
