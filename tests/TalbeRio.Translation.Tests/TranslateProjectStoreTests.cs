@@ -278,21 +278,7 @@ namespace TalbeRio.Translation.Tests
         /// <summary>Jobs shaped as an editor shapes them in the CMS, checked by the store; the store route and its filter under other users.</summary>
         private static class Rules
         {
-            public static void Configure()
-            {
-                GLConfiguration config = Manager.getConfiguration();
-                config.pdurl = StandIns.ProjectDirector.Url;
-                config.username = "editor";
-                config.password = "secret";
-                Manager.updateConfiguration(config);
-                foreach (string[] map in new[] { new[] { "en", "en-US", "true", "false" }, new[] { "sv", "sv-SE", "false", "true" }, new[] { "de", "de-DE", "false", "true" } })
-                {
-                    if (!Manager.getLanguageMapping().Any(m => m.EPiLanguageLocale == map[0]))
-                    {
-                        Manager.addToLangMap(map[0], map[0], map[1], map[1], map[2], map[3], "");
-                    }
-                }
-            }
+            public static void Configure() => Job.Configure();
 
             public static ui.GLProject Project(string ticket) =>
                 ServiceLocator.Current.GetInstance<ITalbeRioProjectRepository>().GetProjects().Single(p => p.Ticket == ticket);
