@@ -5,6 +5,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
+using Newtonsoft.Json.Linq;
 using TalbeRio.Connect.RestClient.Model;
 using TalbeRio.Connect.RestClient.Operation;
 using TalbeRio.Connect.RestClient.Request;
@@ -128,6 +129,10 @@ namespace TalbeRio.Connect.RestClient.Tests
             var de = tasks.Single(t => t.targetLocale.locale == "de-DE");
             var fr = tasks.Single(t => t.targetLocale.locale == "fr-FR");
             Assert.Equal("<page><title>[de-DE] Spring <b>[de-DE] sale</b></title></page>", Encoding.UTF8.GetString(x.taskDownload(new TaskRequest(de.taskId))));
+            var json = x.uploadContent(new UploadContentRequest(Encoding.UTF8.GetBytes("{\"title\":\"Spring sale\"}"), "sale.json", "json", "download-json"));
+            var jsonSubmission = x.submitContent(new ContentSubmit.SubmissionsSubmitRequest("download-json", DateTime.UtcNow.AddDays(7), "en-US", new[] { "de-DE" }, new[] { json.contentId }));
+            var jsonTask = x.getSubmissionTasks(new SubmissionsTasks.SubmissionsTasksRequest(jsonSubmission.submissionId)).submissionsTasksList.Single();
+            Assert.Equal("[de-DE] Spring sale", (string)JObject.Parse(Encoding.UTF8.GetString(x.taskDownload(new TaskRequest(jsonTask.taskId))))["title"]);
             Assert.True(x.confirmTaskDelivery(new TaskRequest(de.taskId)));
             var failed = x.updateTaskMetadata(new UpdateTasksMetadataRequest(new List<long> { de.taskId, 999999 }, new Dictionary<string, object> { ["imported"] = "yes" }));
             Assert.Equal(999999, failed.Single().taskId);

@@ -351,7 +351,7 @@ namespace TalbeRio.Connect.RestClient
             }
             catch (Exception)
             { }
-            if (errResponse != null && errResponse.status != 200)
+            if (errResponse != null && errResponse.status != 0 && errResponse.status != 200)
             {
                 // Throw exception for status code 401
                 if (errResponse.status == 401)
