@@ -168,12 +168,12 @@ namespace TalbeRio.Translation.ui
                             gid = Guid.Parse(GridView1.DataKeys[row.RowIndex].Value.ToString());
                             if (updateAll)
                             {
-                                Manager.updateAutoPublish(gid, isAll);
+                                Manager.updateAutoPublish(gid, isAll ? PostTranslationAction.AUTO_PUBLISH : PostTranslationAction.NONE);
                             }
                             else
                             {
                                 CheckBox cb = (CheckBox)row.FindControl("chkAutoPublish");
-                                if (Manager.updateAutoPublish(gid, cb.Checked))
+                                if (Manager.updateAutoPublish(gid, cb.Checked ? PostTranslationAction.AUTO_PUBLISH : PostTranslationAction.NONE))
                                 {
                                     break;
                                 }
@@ -299,7 +299,7 @@ protected void GridView1_sizeChanged(Object sender, EventArgs e)
     private void PublishPage(Guid dataId) 
     {
         string currentUser = Context.User.Identity.Name;
-        ProjectItemData data = Manager.getItemDataById(dataId);
+        TranslationJobItem data = Manager.getItemDataById(dataId);
         string epiVersion = data.epiVersion;
 
         IContentRepository contentRepository = ServiceLocator.Current.GetInstance<IContentRepository>();
@@ -312,7 +312,7 @@ protected void GridView1_sizeChanged(Object sender, EventArgs e)
             d = (ContentData)d.CreateWritableClone();
             contentRepository.Save((IContent)d, EPiServer.DataAccess.SaveAction.Publish, EPiServer.Security.AccessLevel.Publish);
 
-            Manager.SetLanguagePageStatus(data.projectItemId, data.projectLanguage, TranslationStatus.TRANSLATED_PUBLISHED, currentUser);
+            Manager.SetLanguagePageStatus2(data.Id, TranslationStatus.Published, currentUser);
             Manager.log(Manager.LEVEL_INFO, "Content " + data.pageName + "(" + data.pageLink + ") Published", "PublishPage(" + dataId + ")");
         } else {
             Manager.log(Manager.LEVEL_WARN, "Could not find episerver version associated with this target", "PublishPage(" + dataId + ")");
@@ -424,17 +424,17 @@ protected void GridView1_sizeChanged(Object sender, EventArgs e)
 
     private void CancelPage(Guid dataId)
     {
-        ProjectItemData data = Manager.getItemDataById(dataId);
-        TranslationStatus status = Manager.GetLanguagePageStatus(data.projectItemId, data.projectLanguage);
+        TranslationJobItem data = Manager.getItemDataById(dataId);
+        TranslationStatus status = Manager.GetLanguagePageStatus2(data.Id);
         switch(status) {
-            case TranslationStatus.IN_TRANSLATION:
-            case TranslationStatus.COMMPLETED:
-            case TranslationStatus.DOWNLOADED:
-                Manager.SetLanguagePageStatus(data.projectItemId, data.projectLanguage, TranslationStatus.CANCELLED, Context.User.Identity.Name);
+            case TranslationStatus.Sent:
+            case TranslationStatus.SentAhead:
+                Manager.SetLanguagePageStatus2(data.Id, TranslationStatus.ToCancel, Context.User.Identity.Name);
                 break;
-            case TranslationStatus.CONTENT_IN_DRAFT:
-            case TranslationStatus.READY_TO_TRANSLATE:
-                Manager.SetLanguagePageStatus(data.projectItemId, data.projectLanguage, TranslationStatus.USER_CANCELLED, Context.User.Identity.Name);
+            case TranslationStatus.WaitingToSend:
+            case TranslationStatus.ReadyForImport:
+            case TranslationStatus.Sending:
+                Manager.SetLanguagePageStatus2(data.Id, TranslationStatus.Cancelled, Context.User.Identity.Name);
                 break;
         }
     }
@@ -447,8 +447,8 @@ protected void GridView1_sizeChanged(Object sender, EventArgs e)
     private void DeletePage(Guid dataId)
     {
         string currentUser = Context.User.Identity.Name;
-        ProjectItemData data = Manager.getItemDataById(dataId);
-        Manager.SetLanguagePageStatus(data.projectItemId, data.projectLanguage, TranslationStatus.CANCELLED, currentUser);
+        TranslationJobItem data = Manager.getItemDataById(dataId);
+        Manager.SetLanguagePageStatus2(data.Id, TranslationStatus.Cancelled, currentUser);
     }
 
     protected void Binddata ()
@@ -473,7 +473,7 @@ protected void GridView1_sizeChanged(Object sender, EventArgs e)
             List<GridRow> count = null,count2 = null;
             if (multiTabs.ActiveViewIndex == 1)
             {
-                count=Manager.GetRelatedProjects(_content != null ? _content.ContentLink : null, sl, status,pageType, true,txtPageName.Text, allProjects, _sortExpression, _sortDirection, isCMS);                
+                count=Manager.GetRelatedProjects(_content != null ? _content.ContentLink : null, sl, status,pageType, true,txtPageName.Text, allProjects, _sortExpression, _sortDirection, isCMS, _content == null);                
                 GridView2.DataSource = count;
                 GridView2.DataBind();
                 pnlGetcount.Visible = true;
@@ -488,7 +488,7 @@ protected void GridView1_sizeChanged(Object sender, EventArgs e)
             }
             else
             {
-                count2 = Manager.GetRelatedProjects(_content != null ? _content.ContentLink.ToPageReference() : null, sl, status, pageType, false, txtPageName.Text, allProjects, _sortExpression, _sortDirection, isCMS);
+                count2 = Manager.GetRelatedProjects(_content != null ? _content.ContentLink.ToPageReference() : null, sl, status, pageType, false, txtPageName.Text, allProjects, _sortExpression, _sortDirection, isCMS, _content == null);
                 if (count2.Count > 0)
                 {
                     pnlGetcount.Visible = true;
@@ -625,7 +625,7 @@ protected void GridView1_sizeChanged(Object sender, EventArgs e)
         for (int i = 0; i < GridView1.Rows.Count; i++)
         {
             CheckBox cb = (CheckBox)(GridView1.Rows[i].Cells[0].FindControl("chkAutoPublish"));
-            Manager.updateAutoPublish(Guid.Parse(GridView1.DataKeys[i].Value.ToString()), cb.Checked);
+            Manager.updateAutoPublish(Guid.Parse(GridView1.DataKeys[i].Value.ToString()), cb.Checked ? PostTranslationAction.AUTO_PUBLISH : PostTranslationAction.NONE);
         }
     }
 

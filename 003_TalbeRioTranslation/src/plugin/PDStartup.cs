@@ -4,6 +4,7 @@ using EPiServer.Core;
 using EPiServer.ServiceLocation;
 using TalbeRio.Connect;
 using TalbeRio.Translation.Common;
+using TalbeRio.Translation.Common.Database;
 using log4net;
 using EPiServer.Personalization;
 using EPiServer.PlugIn;
@@ -74,15 +75,12 @@ namespace TalbeRio.Translation.Core
                 GLExchange client = Manager.getPDWSClient();
                 if(client != null) {
 					   logger.Info("Cancelling content with pageLink=" + e.ContentLink);
-                       foreach (ProjectItem item in Manager.getPagesByPageLink(e.ContentLink.ToPageReference().ToString())) 
+                       foreach (TalbeRioJobItem data in Manager.getPagesByPageLink(e.ContentLink.ToPageReference().ToString())) 
                        {
-                            foreach(ProjectItemData data in Manager.getDataForItemId(item.Id)) 
-                            {
 						        logger.Debug("Cancelling PD target with ID=" + data.remoteId + " and language=" + data.projectLanguage);
                                 if(client.cancelDocument(data.remoteId, Manager.getPDLanguage(data.projectLanguage)) != null) {
-                                    Manager.SetLanguagePageStatus(item.Id, data.projectLanguage, TranslationStatus.CANCELLED, EPiServerProfile.Current.UserName);
+                                    Manager.SetLanguagePageStatus2(data.guid, TranslationStatus.Cancelled, EPiServerProfile.Current.UserName);
 							    }
-                            }
                     }
                 }
             }

@@ -40,6 +40,8 @@ namespace EPiServer
     public interface IContentEvents
     {
         event EventHandler<ContentEventArgs> PublishedContent;
+        event EventHandler<DeleteContentEventArgs> DeletedContent;
+        event EventHandler<ContentEventArgs> MovedContent;
     }
 
     public class ContentEventArgs : EventArgs
@@ -47,6 +49,11 @@ namespace EPiServer
         public ContentEventArgs(ContentReference contentLink) => ContentLink = contentLink;
 
         public ContentReference ContentLink { get; }
+    }
+
+    public class DeleteContentEventArgs : ContentEventArgs
+    {
+        public DeleteContentEventArgs(ContentReference contentLink) : base(contentLink) { }
     }
 
     public static class ContentExtensions
@@ -107,6 +114,8 @@ namespace EPiServer
         private DateTime _lastSaved = DateTime.MinValue;
 
         public event EventHandler<ContentEventArgs> PublishedContent;
+        public event EventHandler<DeleteContentEventArgs> DeletedContent; // nothing deletes content here: emptying the recycle bin is not stood in for
+        public event EventHandler<ContentEventArgs> MovedContent;
 
         public ContentStore()
         {
@@ -289,6 +298,7 @@ namespace EPiServer
                     ((IContent)v.Data).IsDeleted = deleted;
                 }
             }
+            MovedContent?.Invoke(this, new ContentEventArgs(contentLink.ToReferenceWithoutVersion()));
         }
 
         public IEnumerable<ReferenceInformation> GetReferencesToContent(ContentReference contentLink, bool includeDescendents)

@@ -101,3 +101,16 @@ namespace EPiServer.Security
             Task.FromResult<IPrincipal>(new ClaimsPrincipal(new GenericIdentity(userName ?? string.Empty, "Impersonation")));
     }
 }
+
+namespace EPiServer.Personalization
+{
+    /// <summary>The current user's profile; the stand-in keeps no profile data, so the display name is the user name.</summary>
+    public class EPiServerProfile
+    {
+        public static EPiServerProfile Current => new EPiServerProfile { UserName = Security.PrincipalInfo.CurrentPrincipal?.Identity?.Name };
+
+        public string UserName { get; private set; }
+
+        public string DisplayName => UserName;
+    }
+}

@@ -9,6 +9,7 @@ using EPiServer;
 using EPiServer.Core;
 using EPiServer.DataAbstraction.RuntimeModel;
 using EPiServer.Logging;
+using Level = EPiServer.Logging.Level;
 using EPiServer.ServiceLocation;
 using EPiServer.Web;
 using EPiServer.Web.Routing;

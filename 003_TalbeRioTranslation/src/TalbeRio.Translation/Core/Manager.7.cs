@@ -45,6 +45,16 @@ namespace TalbeRio.Translation.Core
         }
 
         /// <summary>
+        /// The targets (one per language) of the same content item in the same submission as the given target.
+        /// </summary>
+        public static List<Guid> getItemDatasFromOtherItem(Guid id)
+        {
+            List<TalbeRioJobItem> items = GetDBMethods.getStore("TalbeRioJobItem").Items<TalbeRioJobItem>().ToList();
+            TalbeRioJobItem target = items.FirstOrDefault(i => i.guid.Equals(id));
+            return target == null ? new List<Guid>() : items.Where(i => i.workId.Equals(target.workId) && i.pageLink == target.pageLink).Select(i => i.guid).ToList();
+        }
+
+        /// <summary>
         /// The dashboard's targets of the content and its sub-items (to the configured dashboard level, or all of them),
         /// or of the whole site; active ones or the history (imported, published, cancelled), filtered and sorted.
         /// </summary>

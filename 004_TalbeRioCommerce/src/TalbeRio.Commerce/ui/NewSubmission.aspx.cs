@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Mediachase.Commerce.Catalog;
 using System.Xml;
-using TalbeRio.Commerce.Common;
 using TalbeRio.Connect;
 using TalbeRio.Connect.Config;
 using EPiServer;
@@ -17,17 +16,22 @@ using System.IO;
 using EPiServer.Commerce.Catalog.Linking;
 using Mediachase.Commerce.Catalog.Dto;
 using TalbeRio.Translation.Common;
+using TalbeRio.Translation.Common.Database;
+using TalbeRio.Translation.Core;
+using TalbeRio.Translation.ui;
 using TalbeRio.Connect.Model;
 using System.Text.RegularExpressions;
 
 namespace TalbeRio.Commerce.ui
 {
+    using Constants = TalbeRio.Translation.Common.Constants;
+
     public partial class NewSubmission : System.Web.UI.Page
     {
         private static GLConfiguration _config;
         private static Guid _sessionId = Guid.Empty;
-        public static List<ProjectItemWithData> _projectItems { get; set; }
-        public static List<ProjectItemWithData> existingItems3 { get; set; }
+        public static List<TalbeRioJobItemWithData> _projectItems { get; set; }
+        public static List<TalbeRioJobItemWithData> existingItems3 { get; set; }
         private static List<string> _processedItems { get; set; }
         private static IContent _currentContent;
         private static string _contentType;
@@ -52,8 +56,8 @@ namespace TalbeRio.Commerce.ui
                     Logger.log(2, "Wizard started", "NewSubmission.Page_Load()");
                     ReferenceConverter reference = EPiServer.ServiceLocation.ServiceLocator.Current.GetInstance<ReferenceConverter>();
                     _sessionId = Guid.NewGuid();
-                    _projectItems = new List<ProjectItemWithData>();
-                    existingItems3 = new List<ProjectItemWithData>();
+                    _projectItems = new List<TalbeRioJobItemWithData>();
+                    existingItems3 = new List<TalbeRioJobItemWithData>();
                     _processedItems = new List<string>();
                     countPages = 0;
                     countBlocks = 0;
@@ -75,9 +79,9 @@ namespace TalbeRio.Commerce.ui
                     cfg.url = url;
                     cfg.username = _config.username;
                     cfg.password = _config.password;
-                    String userAgent = DDSController.getGLSettingValue(Constants.GLSETTING_USER_AGENT);
+                    String userAgent = Manager.getGLSettingValue(Constants.GLSETTING_USER_AGENT);
                     if (String.IsNullOrEmpty(userAgent))
-                        userAgent = Constants.DEFAULT_USER_AGENT;
+                        userAgent = Manager.getUserAgent();
                     cfg.userAgent = userAgent;
                     try
                     {
@@ -179,7 +183,7 @@ namespace TalbeRio.Commerce.ui
                 projectsList.SelectedIndex = 0;
             else
                 projectsList.SelectedValue = _config.cmsProject;
-            foreach (GLSetting s in DDSController.getGLSettings())
+            foreach (GLSetting s in Manager.getGLSettings())
             {
                 Boolean val = "1".Equals(s.value, StringComparison.CurrentCultureIgnoreCase) || "true".Equals(s.value, StringComparison.CurrentCultureIgnoreCase);
                 if (Constants.GLSETTING_AUTOPUBLISH.Equals(s.name))
@@ -291,7 +295,7 @@ namespace TalbeRio.Commerce.ui
                 }
                 Logger.log(1, "Default epi locale:" + epiSource, "BindLanguages()");
 
-                List<LangMap> languages = DDSController.getSourceLanguages();
+                List<LangMap> languages = Manager.getSourceLanguages();
                 if (languages == null || languages.Count == 0)
                 {
                     Logger.log(4, "No source languages configured", "BindLanguages()");
@@ -348,7 +352,7 @@ namespace TalbeRio.Commerce.ui
 
                 List<LangMap> ltargetLanguages = new List<LangMap>();
 
-                List<LangMap> targetLanguages2 = DDSController.getTargetLanguages();
+                List<LangMap> targetLanguages2 = Manager.getTargetLanguages();
                 if (targetLanguages2 == null || targetLanguages2.Count == 0)
                 {
                     Logger.log(4, "No target languages configured", "BindLanguages()");
@@ -401,15 +405,8 @@ namespace TalbeRio.Commerce.ui
         {
             try
             {
-                using (CatalogDto catDto = CatalogContext.Current.GetCatalogDto(Int32.Parse(_currentContent.Property["CatalogId"].Value.ToString())))
-                {
-
-                    CatalogDto.CatalogRow parentCatalog = catDto.Catalog.Single();
-                    List<String> languages = catDto.CatalogLanguage.Select(cl => cl.LanguageCode).Distinct().ToList();
-                    if (!languages.Contains(parentCatalog.DefaultLanguage))
-                        languages.Add(parentCatalog.DefaultLanguage);
-                    return languages;
-                }
+                IContentLanguageSettingsHandler languageSettings = EPiServer.ServiceLocation.ServiceLocator.Current.GetInstance<IContentLanguageSettingsHandler>();
+                return EPLangUtil.GetLanaguagesWithLocale().Select(l => l.Locale).Where(l => languageSettings.IsLanguageAllowed(_currentContent.ContentLink, l)).ToList();
             }
             catch (Exception ex)
             {
@@ -419,7 +416,7 @@ namespace TalbeRio.Commerce.ui
             }
             return null;
         }
-        public static MemoryStream generateDocument(ProjectItemWithData item, String sourceLanguage, List<TranslatableProperty> properties)
+        public static MemoryStream generateDocument(TalbeRioJobItemWithData item, String sourceLanguage, List<TranslatableProperty> properties)
         {
             List<PageProperty> configuredProperties = DDSController.getConfiguredPageProperties();
             MemoryStream retVal = new MemoryStream();
@@ -492,7 +489,7 @@ namespace TalbeRio.Commerce.ui
                         writer.WriteAttributeString("StringLength", "255");
                 }
 
-                if (prop.ToRawProperty().TypeName != null && prop.ToRawProperty().TypeName.Equals("Ixvodor.Corporate.Extensions.Modules.Edit"))
+                if (prop.GetType().FullName != null && prop.GetType().FullName.Equals("Ixvodor.Corporate.Extensions.Modules.Edit"))
                 {
                     //content property
                     writer.WriteAttributeString("name", p.name);
@@ -530,7 +527,7 @@ namespace TalbeRio.Commerce.ui
             writer.Flush();
             return retVal;
         }
-        private void addContent(ProjectItemWithData newitem, Boolean isChild)
+        private void addContent(TalbeRioJobItemWithData newitem, Boolean isChild)
         {
             try
             {
@@ -548,7 +545,7 @@ namespace TalbeRio.Commerce.ui
                         IContent content = EPiServer.ServiceLocation.ServiceLocator.Current.GetInstance<IContentRepository>().Get<IContent>(ContentReference.Parse(newitem.pageLink));
                         if (content.GetType().GetInterface(typeof(EPiServer.Core.ILocalizable).FullName) == null)
                             return;
-                        String notTranslatedType = DDSController.getGLSettingValue(Constants.GLSETTING_NT_CONTENTS);
+                        String notTranslatedType = Manager.getGLSettingValue(Constants.GLSETTING_NT_CONTENTS);
                         if (notTranslatedType != null)
                         {
                             foreach (String nt in notTranslatedType.Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries))
@@ -565,7 +562,7 @@ namespace TalbeRio.Commerce.ui
                     {
                         Logger.log(3, "Problem checking is content non-translable.", "addContent(" + newitem.pageLink + "," + newitem.pageName + ")", ex);
                     }
-                    ProjectItemWithData item = new ProjectItemWithData();
+                    TalbeRioJobItemWithData item = new TalbeRioJobItemWithData();
                     {
                         item.Id = newitem.Id;
                         item.indent = newitem.indent;
@@ -576,7 +573,7 @@ namespace TalbeRio.Commerce.ui
                         item.pageName = newitem.pageName;
                         item.workId = newitem.workId;
                         item.createdDate = DateTime.Now;
-                        item.status = NTContent ? Constants.PAGE_STATUS_NEW : Constants.PAGE_STATUS_NOTTRNSLT;
+                        item.status = NTContent ? (int)ETempItemStatus.EItemCreated : Constants.JOB_STATUS_NON_TRANSLATABLE;
                         item.pageType = newitem.pageType;
                         foreach (ListItem target in lstTarget.Items)
                         {
@@ -588,15 +585,15 @@ namespace TalbeRio.Commerce.ui
                                 {
                                     if (CheckDetection.Checked)
                                     {
-                                        APIController.getProperties(item.pageLink, item.pageType, lstSourceLanguage.SelectedValue);
-                                        MemoryStream ms = managerGenerateDocument(item, lstSourceLanguage.SelectedValue);
+                                        ApiController.getProperties(item.pageLink, item.pageType, lstSourceLanguage.SelectedValue);
+                                        MemoryStream ms = managerGenerateDocument(new TalbeRioJobItem { pageLink = item.pageLink, pageType = item.pageType, pageName = item.pageName }, lstSourceLanguage.SelectedValue);
                                         if (ms != null)
                                         {
                                             byte[] data = ms.ToArray();
                                             String s = System.Text.Encoding.UTF8.GetString(data);
                                             Logger.log(1, "compare:" + s, "addContent()");
                                             String md5 = GeneralMethods.encryptString(s);
-                                            isChecked = DDSController.checkMD5Status(target.Value, item.pageLink, md5) ? 1 : 0;
+                                            isChecked = Manager.CheckUniqueMD5(target.Value, item.pageLink, md5) ? 1 : 0;
                                         }
                                         else
                                         {
@@ -611,7 +608,7 @@ namespace TalbeRio.Commerce.ui
                                 }
                                 try
                                 {
-                                    ProjectItemWithData existingItem = existingItems3.Find(p => item.pageLink.Equals(p.pageLink) || item.pageLink.Equals(p.baseLink));
+                                    TalbeRioJobItemWithData existingItem = existingItems3.Find(p => item.pageLink.Equals(p.pageLink) || item.pageLink.Equals(p.baseLink));
                                     if (existingItem != null)
                                     {
                                         if (existingItem.langMap.Find(p => p.localeId.Equals(target.Value)) != null)
@@ -666,7 +663,7 @@ namespace TalbeRio.Commerce.ui
                 if (Wizard1.ActiveStep == ProjectPages)
                 {
                     Logger.log(2, "Going to second step", "StepChanged()");
-                    _projectItems = new List<ProjectItemWithData>();
+                    _projectItems = new List<TalbeRioJobItemWithData>();
                     _processedItems = new List<string>();
                     countPages = 0;
                     countBlocks = 0;
@@ -674,10 +671,10 @@ namespace TalbeRio.Commerce.ui
                     countNodes = 0;
                     countChilds = 0;
                     countRefs = 0;
-                    existingItems3 = new List<ProjectItemWithData>();
+                    existingItems3 = new List<TalbeRioJobItemWithData>();
                     if (isCancelExisting.Checked)
                     {
-                        existingItems3 = DDSController.getExistingItems(lstTarget.Items, lstSourceLanguage.SelectedValue);
+                        existingItems3 = Manager.getExistingItems(lstTarget.Items.Cast<ListItem>().Select(i => i.Value).ToList(), lstSourceLanguage.SelectedValue);
                     }
 
                     processRoot(_currentContent.ContentLink, _contentType, _currentContent.Name, 1, _currentContent.ParentLink);
@@ -731,9 +728,9 @@ namespace TalbeRio.Commerce.ui
             }
             return ContentType;
         }
-        private ProjectItemWithData createItem(ContentReference pageLink, String contentType2, String name, int indent, ContentReference parentLink, Boolean isChild)
+        private TalbeRioJobItemWithData createItem(ContentReference pageLink, String contentType2, String name, int indent, ContentReference parentLink, Boolean isChild)
         {
-            ProjectItemWithData item = new ProjectItemWithData();
+            TalbeRioJobItemWithData item = new TalbeRioJobItemWithData();
             var regexItem = new Regex("[;\\/:*?\"<>|&']");
             string sanitisedResult = regexItem.Replace(name, " ");
             item.Id = Guid.NewGuid();
@@ -753,9 +750,9 @@ namespace TalbeRio.Commerce.ui
         }
         private void processRoot(ContentReference pageLink, String contentType2, String name, int indent, ContentReference parentLink)
         {
-            List<ProjectItemWithData> processedItems = new List<ProjectItemWithData>();
+            List<TalbeRioJobItemWithData> processedItems = new List<TalbeRioJobItemWithData>();
             processedItems.AddRange(getChildItems(pageLink, contentType2, name, indent, parentLink));
-            foreach (ProjectItemWithData newitem in processedItems)
+            foreach (TalbeRioJobItemWithData newitem in processedItems)
             {
                 addContent(newitem, true);
                 if (includeVariations.Checked)
@@ -768,10 +765,10 @@ namespace TalbeRio.Commerce.ui
                 }
             }
         }
-        private List<ProjectItemWithData> getChildItems(ContentReference pageLink, String contentType2, String name, int indent, ContentReference parentLink)
+        private List<TalbeRioJobItemWithData> getChildItems(ContentReference pageLink, String contentType2, String name, int indent, ContentReference parentLink)
         {
-            List<ProjectItemWithData> retVal = new List<ProjectItemWithData>();
-            ProjectItemWithData newitem = createItem(pageLink, contentType2, name, indent, parentLink, true);
+            List<TalbeRioJobItemWithData> retVal = new List<TalbeRioJobItemWithData>();
+            TalbeRioJobItemWithData newitem = createItem(pageLink, contentType2, name, indent, parentLink, true);
             retVal.Add(newitem);
             _processedItems.Add(pageLink.ToString());
             _processedItems.Add(newitem.baseLink);
@@ -780,13 +777,13 @@ namespace TalbeRio.Commerce.ui
 
             return retVal;
         }
-        private ProjectItemWithData addItem(ContentReference reference, String contentType2, String name, int indent, ContentReference parentLink, ref Boolean added)
+        private TalbeRioJobItemWithData addItem(ContentReference reference, String contentType2, String name, int indent, ContentReference parentLink, ref Boolean added)
         {
             if (!_processedItems.Contains(reference.ToString()) && !_processedItems.Contains(reference.ToReferenceWithoutVersion().ToString()))
             {
                 _processedItems.Add(reference.ToString());
                 _processedItems.Add(reference.ToReferenceWithoutVersion().ToString());
-                ProjectItemWithData pitem = createItem(reference, contentType2, name, indent, parentLink, false);
+                TalbeRioJobItemWithData pitem = createItem(reference, contentType2, name, indent, parentLink, false);
                 if ((pitem.pageType.Equals("Page") && includePages.Checked) || (pitem.pageType.Equals("Media") && includeMedia.Checked) ||
                         (pitem.pageType.Equals("Block") && includeBlocks.Checked) || (pitem.pageType.Equals("Node") && includeNodes.Checked) ||
                         (pitem.pageType.Equals("Product") && includeProducts.Checked))
@@ -850,7 +847,6 @@ namespace TalbeRio.Commerce.ui
                                     IContent content2 = null;
                                     try
                                     {
-                                        new EPiServer.UrlBuilder((fragment as EPiServer.Core.Html.StringParsing.UrlFragment).GetViewFormat());
                                         Guid guid = EPiServer.Web.PermanentLinkUtility.GetGuid(fragment.GetViewFormat());
                                         if (Guid.Empty.Equals(guid))
                                             Logger.log(3, "Problem getting guid from url " + fragment.InternalFormat, "processProps(" + pageLink.ToString() + ")");
@@ -960,7 +956,7 @@ namespace TalbeRio.Commerce.ui
             GridView1.Columns.Insert(i++, tfield);
             if (_projectItems != null)
             {
-                foreach (ProjectItemWithData p in _projectItems)
+                foreach (TalbeRioJobItemWithData p in _projectItems)
                 {
                     foreach (TranslationLanguageMap map in p.langMap)
                     {
@@ -1005,7 +1001,7 @@ namespace TalbeRio.Commerce.ui
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
                 IContentLanguageSettingsHandler iLanSH = EPiServer.ServiceLocation.ServiceLocator.Current.GetInstance<IContentLanguageSettingsHandler>();
-                ProjectItemWithData projItem = e.Row.DataItem as ProjectItemWithData;
+                TalbeRioJobItemWithData projItem = e.Row.DataItem as TalbeRioJobItemWithData;
                 Boolean isChecked = false;
                 Boolean isEnabled = false;
                 Boolean hasExisting = false;
@@ -1095,9 +1091,9 @@ namespace TalbeRio.Commerce.ui
                 Logger.log(3, "addChildVariations(" + contentLink + ")", ex);
             }
         }
-        private List<ProjectItemWithData> addChildNodesAndEntries(ContentReference catalogNodeId, int indent)
+        private List<TalbeRioJobItemWithData> addChildNodesAndEntries(ContentReference catalogNodeId, int indent)
         {
-            List<ProjectItemWithData> retVal = new List<ProjectItemWithData>();
+            List<TalbeRioJobItemWithData> retVal = new List<TalbeRioJobItemWithData>();
             try
             {
                 IEnumerable<IContent> items = EPiServer.ServiceLocation.ServiceLocator.Current.GetInstance<IContentRepository>().GetChildren<IContent>(catalogNodeId, new LanguageSelector(lstSourceLanguage.SelectedValue));
@@ -1151,34 +1147,33 @@ namespace TalbeRio.Commerce.ui
                 DateTime date = DateTime.Now;
                 DateTime.TryParseExact(dueDate, "M/d/yyyy", null, System.Globalization.DateTimeStyles.None, out date);
 
-                TalbeRio.Translation.Common.Project project = new TalbeRio.Translation.Common.Project();
+                TranslationProjectSerialized tp = new TranslationProjectSerialized() { PostTranslationAction = (AutoPublish.Checked ? PostTranslationAction.AUTO_PUBLISH : PostTranslationAction.NONE).ToString() };
+                TalbeRioJob project = new TalbeRioJob();
                 {
-                    project.Id = Guid.NewGuid();
-                    project.projectName = submissionName.Text;
-                    project.projectStatus = 1;
+                    project.guid = Guid.NewGuid();
+                    project.JobName = submissionName.Text;
                     project.workId = _sessionId;
-                    project.sourceLanguage = lstSourceLanguage.SelectedValue;
-                    project.instructions = transInstruction.Text;
-                    project.autoPublish = AutoPublish.Checked;
+                    project.SourceLocale = lstSourceLanguage.SelectedValue;
+                    project.Instructions = transInstruction.Text;
+                    project.epiProjectJson = Newtonsoft.Json.JsonConvert.SerializeObject(tp);
                     project.createdDate = DateTime.Now;
-                    project.creator = txtUserName.Text;
-                    project.dueDate = date;
-                    project.projectTicket = projectTicket;
-                    project.pdProjectName = epTarget;
+                    project.Creator = txtUserName.Text;
+                    project.DueDate = date;
+                    project.ProjectTicket = projectTicket;
                 }
                 if (!isCancelExisting.Checked)
                 {
-                    existingItems3 = new List<ProjectItemWithData>();
+                    existingItems3 = new List<TalbeRioJobItemWithData>();
                 }
-                DDSController.addProjectLanguagesAndItems(project, lstTarget, _projectItems.FindAll(i => i.status == Constants.PAGE_STATUS_NEW), existingItems3);
-                DDSController.addProject(project);
+                Manager.addProjectLanguagesAndItems(project, _projectItems.FindAll(i => i.status == (int)ETempItemStatus.EItemCreated), existingItems3, tp);
+                Manager.addProject(project);
                 Logger.log(2, "Added new Project. " + project.asString(), "WizardFinished()");
 
                 Label3.Text = "Project created";
                 if (DDSController.getConfiguration().pushToPD.Equals("1"))
                 {
                     Logger.log(2, "Submission will be pushed to PD immediately", "WizardFinished()");
-                    sendToPD(project.Id);
+                    sendToPD(project.guid);
                 }
             }
             catch (Exception ex)
@@ -1193,7 +1188,7 @@ namespace TalbeRio.Commerce.ui
             Boolean enableFinish = false;
             if (_projectItems != null)
             {
-                foreach (ProjectItemWithData item in _projectItems)
+                foreach (TalbeRioJobItemWithData item in _projectItems)
                 {
                     foreach (TranslationLanguageMap map in item.langMap)
                     {
@@ -1214,16 +1209,16 @@ namespace TalbeRio.Commerce.ui
 
         private void sendToPD(Guid projectId)
         {
-            APIController.fireScheduledJobSend(projectId);
+            ApiController.fireScheduledJobSend(projectId);
         }
-        private MemoryStream managerGenerateDocument(ProjectItem item, String sourceLanguage)
+        private MemoryStream managerGenerateDocument(TalbeRioJobItem item, String sourceLanguage)
         {
-            return APIController.generateDocument(item, sourceLanguage);
+            return ApiController.generateDocument(item, sourceLanguage);
         }
         protected void projectChanged(object sender, EventArgs e)
         {
             bindLanguages();
-            _projectItems = new List<ProjectItemWithData>();
+            _projectItems = new List<TalbeRioJobItemWithData>();
             _processedItems = new List<string>();
         }
         protected void sourceChanged(object sender, EventArgs e)
@@ -1234,7 +1229,7 @@ namespace TalbeRio.Commerce.ui
             countNodes = 0;
             countChilds = 0;
             countRefs = 0;
-            _projectItems = new List<ProjectItemWithData>();
+            _projectItems = new List<TalbeRioJobItemWithData>();
             _processedItems = new List<string>();
             bindLanguages();
 
@@ -1347,7 +1342,7 @@ namespace TalbeRio.Commerce.ui
         {
             try
             {
-                foreach (ProjectItemWithData item in _projectItems)
+                foreach (TalbeRioJobItemWithData item in _projectItems)
                 {
                     List<TranslationLanguageMap> list = new List<TranslationLanguageMap>();
                     foreach (ListItem target in lstTarget.Items)
@@ -1393,7 +1388,7 @@ namespace TalbeRio.Commerce.ui
         }
         protected void includeChildren_changed(object sender, EventArgs e)
         {
-            _projectItems = new List<ProjectItemWithData>();
+            _projectItems = new List<TalbeRioJobItemWithData>();
             _processedItems = new List<string>();
             countPages = 0;
             countBlocks = 0;
@@ -1404,7 +1399,7 @@ namespace TalbeRio.Commerce.ui
         }
         protected void includeBlocks_changed(object sender, EventArgs e)
         {
-            _projectItems = new List<ProjectItemWithData>();
+            _projectItems = new List<TalbeRioJobItemWithData>();
             _processedItems = new List<string>();
             countPages = 0;
             countBlocks = 0;
@@ -1415,7 +1410,7 @@ namespace TalbeRio.Commerce.ui
         }
         protected void includeVariations_changed(object sender, EventArgs e)
         {
-            _projectItems = new List<ProjectItemWithData>();
+            _projectItems = new List<TalbeRioJobItemWithData>();
             _processedItems = new List<string>();
             countPages = 0;
             countBlocks = 0;
@@ -1426,13 +1421,13 @@ namespace TalbeRio.Commerce.ui
         }
         private void setPagesStatuses(Guid sessionID, String pageID, int status, ListBox targets)
         {
-            List<ProjectItemWithData> newItems = _projectItems.Where(pItem => pItem.workId.Equals(sessionID) && pItem.pageLink.Equals(pageID)).ToList();
-            foreach (ProjectItemWithData pitem in newItems)
+            List<TalbeRioJobItemWithData> newItems = _projectItems.Where(pItem => pItem.workId.Equals(sessionID) && pItem.pageLink.Equals(pageID)).ToList();
+            foreach (TalbeRioJobItemWithData pitem in newItems)
             {
                 pitem.status = status;
                 foreach (TranslationLanguageMap map in pitem.langMap)
                 {
-                    if (status == 0 || status == Constants.PAGE_STATUS_NOTTRNSLT)
+                    if (status == 0 || status == Constants.JOB_STATUS_NON_TRANSLATABLE)
                         map.isChecked = 0;
                     else
                         map.isChecked = 1;

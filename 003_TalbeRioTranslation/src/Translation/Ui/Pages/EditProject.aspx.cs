@@ -21,14 +21,13 @@ using EPiServer.DataAccess;
 using EPiServer.Web.Routing;
 using EPiServer.Security;
 using EPiServer.SpecializedProperties;
-using EPiServer.Web.PropertyControls;
 using EPiServer.Web;
 using EPiServer.ServiceLocation;
 using EPiServer.Shell.Services.Rest;
-using EPiServer.Web.Hosting;
 
 using System.Runtime.CompilerServices;
 using TalbeRio.Translation.Common;
+using TalbeRio.Translation.Common.Database;
 using TalbeRio.Translation.Core;
 using TalbeRio.Connect;
 using TalbeRio.Connect.Model;
@@ -569,11 +568,11 @@ namespace TalbeRio.Translation.ui
 
 		}//bind Languages
 
-		private void addContent(ProjectItemWithData newitem, bool isChild, ref WizardData data)
+		private void addContent(TalbeRioJobItemWithData newitem, bool isChild, ref WizardData data)
 		{
 			try
 			{
-				ProjectItemWithData dataItem = data.projectItems3.Find(delegate(ProjectItemWithData pItem)
+				TalbeRioJobItemWithData dataItem = data.projectItems3.Find(delegate(TalbeRioJobItemWithData pItem)
 				{
 					if ((pItem.pageLink.Equals(newitem.pageLink) || pItem.baseLink.Equals(newitem.baseLink)) && pItem.workId.Equals(newitem.workId))
 						return (pItem.pageType.Equals(newitem.pageType));
@@ -610,7 +609,7 @@ namespace TalbeRio.Translation.ui
 					}
 					
 
-					ProjectItemWithData item = new ProjectItemWithData();
+					TalbeRioJobItemWithData item = new TalbeRioJobItemWithData();
 					item.Id = newitem.Id;
 					item.indent = newitem.indent;
 					item.pageLink = newitem.pageLink;
@@ -638,7 +637,7 @@ namespace TalbeRio.Translation.ui
 							bool exists = false;
 							try
 							{
-								if (CheckDetection.Checked && !GetDBMethods.IsFileChanged(item.pageLink, target, item.workId, CheckDetection.Checked, item.pageType.Equals("Page")))
+								if (CheckDetection.Checked && !GetDBMethods.IsFileChanged(item.pageLink, target, CheckDetection.Checked, item.pageType))
 								{
 									check = 0;
 								}
@@ -658,7 +657,7 @@ namespace TalbeRio.Translation.ui
 							}
 							try
 							{
-								ProjectItemWithData existingItem = data.existingItems3.Find(p => item.pageLink.Equals(p.pageLink) || item.pageLink.Equals(p.baseLink));
+								TalbeRioJobItemWithData existingItem = data.existingItems3.Find(p => item.pageLink.Equals(p.pageLink) || item.pageLink.Equals(p.baseLink));
 								if (existingItem != null)
 								{
 									if (existingItem.langMap.Find(p => p.localeId.Equals(target)) != null)
@@ -740,7 +739,7 @@ namespace TalbeRio.Translation.ui
 		private void showHideFinish(WizardData data)
 		{
 			bool check=false;
-			foreach (ProjectItemWithData item in data.projectItems3)
+			foreach (TalbeRioJobItemWithData item in data.projectItems3)
 			{
 				foreach (TranslationLanguageMap langMap in item.langMap)
 				{
@@ -760,7 +759,7 @@ namespace TalbeRio.Translation.ui
 		}
 		private void sendToPD(Guid projectId)
 		{
-			ScheduledJob.doSendProject(projectId);
+			new TalbeRio.Translation.Service.ScheduledJob().doSendProject(projectId, 0, false, null);
 		}
 
 		private void prepareSubmission(ref WizardData data) {
@@ -770,7 +769,7 @@ namespace TalbeRio.Translation.ui
 			data.selectedSubmissionname = submissionName.Text;
 			data.selectedSourceLanguage = data.selectedSourceLanguage;
 			data.selectedInstructions = transInstruction.Text;
-			data.selectedAutoPublish = AutoPublish.Checked;
+			data.PostAction = AutoPublish.Checked ? PostTranslationAction.AUTO_PUBLISH : PostTranslationAction.NONE;
 			data.selectedCreator = txtUserName.Text;
 			data.selectedSkipCA = isSkipContentArea.Checked;
 		}
@@ -786,32 +785,30 @@ namespace TalbeRio.Translation.ui
 			DateTime.TryParseExact(wizardDueDate, "M/d/yyyy", null, System.Globalization.DateTimeStyles.None, out dDate);
 			dDate = dDate.AddHours(20);//due date at same day at 8PM
 
-			TalbeRio.Translation.Common.Project selectedProject = new TalbeRio.Translation.Common.Project()
+			TranslationProjectSerialized tp = new TranslationProjectSerialized() { PostTranslationAction = data.PostAction.ToString() };
+			TalbeRioJob selectedProject = new TalbeRioJob()
 			{
-				Id = Guid.NewGuid(),
-				projectName = data.selectedSubmissionname,
-				projectStatus = 1,
+				guid = Guid.NewGuid(),
+				JobName = data.selectedSubmissionname,
 				workId = Guid.Parse(sessionId),
-				sourceLanguage = data.selectedSourceLanguage,
-				instructions = data.selectedInstructions,
-				autoPublish = data.selectedAutoPublish,
+				SourceLocale = data.selectedSourceLanguage,
+				Instructions = data.selectedInstructions,
+				epiProjectJson = Newtonsoft.Json.JsonConvert.SerializeObject(tp),
 				createdDate = DateTime.Now,
-				creator = data.selectedCreator,
-				dueDate = dDate,
-				projectTicket = wizardProjectTicket,
-				pdProjectName = wizardProjectName,
-				skipContentArea = data.selectedSkipCA
+				Creator = data.selectedCreator,
+				DueDate = dDate,
+				ProjectTicket = wizardProjectTicket
 			};
 
 			if (!isCancelExisting.Checked)
 			{
-				data.existingItems3 = new List<ProjectItemWithData>();
+				data.existingItems3 = new List<TalbeRioJobItemWithData>();
 			}
 
-			Manager.addProjectLanguagesAndItems(selectedProject, data.projectItems3.FindAll(delegate(ProjectItemWithData i) { return ((i.status == 2)); }), data.existingItems3);
+			Manager.addProjectLanguagesAndItems(selectedProject, data.projectItems3.FindAll(delegate(TalbeRioJobItemWithData i) { return ((i.status == 2)); }), data.existingItems3, tp);
 
 			Manager.addProject(selectedProject);
-			Manager.log(Manager.LEVEL_INFO, "Project created. ProjectId:" + selectedProject.Id, "WizardFinished()");
+			Manager.log(Manager.LEVEL_INFO, "Project created. ProjectId:" + selectedProject.guid, "WizardFinished()");
 
 			if (data._config == null) {
 				data._config = Manager.getConfiguration();
@@ -822,7 +819,7 @@ namespace TalbeRio.Translation.ui
 			if (pushProjects)
 			{
 				Manager.log(Manager.LEVEL_INFO, "Submission will be pushed to PD immediately", "EdiProject.WizardFinished");
-				sendToPD(selectedProject.Id);
+				sendToPD(selectedProject.guid);
 			}else{
 				Manager.log(Manager.LEVEL_INFO, "'Automatically Push Submissions to TalbeRio' is disabled", "EdiProject.WizardFinished");
 			}
@@ -853,7 +850,7 @@ namespace TalbeRio.Translation.ui
 					{
 						Guid selectedId = Guid.Parse(GridView1.DataKeys[row.RowIndex].Value.ToString());
 
-						ProjectItemWithData item = data.projectItems3.Find(delegate(ProjectItemWithData i) { return (i.Id.Equals(selectedId)); });
+						TalbeRioJobItemWithData item = data.projectItems3.Find(delegate(TalbeRioJobItemWithData i) { return (i.Id.Equals(selectedId)); });
 
 						foreach (TranslationLanguageMap map in item.langMap)
 						{
@@ -889,7 +886,7 @@ namespace TalbeRio.Translation.ui
 		}
 
         /* also add referenced blocks to project ..*/
-        private void addBlocksToProject(ProjectItemWithData item, ref WizardData data, int indent, int currentDepth, int maxDepth)
+        private void addBlocksToProject(TalbeRioJobItemWithData item, ref WizardData data, int indent, int currentDepth, int maxDepth)
         {
 			if (currentDepth > maxDepth)
 				return;
@@ -897,7 +894,7 @@ namespace TalbeRio.Translation.ui
             processProps(page.Property, item, ref data, indent, currentDepth, maxDepth);
         }
 
-		private void processContentArea(ContentArea area, ProjectItemWithData item, ref WizardData data, int indent, int currentDepth, int maxDepth) {
+		private void processContentArea(ContentArea area, TalbeRioJobItemWithData item, ref WizardData data, int indent, int currentDepth, int maxDepth) {
 
 			foreach (ContentAreaItem contentAreaItem in area.Items) {
 				try{
@@ -909,7 +906,7 @@ namespace TalbeRio.Translation.ui
 					}
 
 					if(block != null){
-						ProjectItemWithData i = addItem(block.ContentLink, null, block.Name, indent, item, ref data);
+						TalbeRioJobItemWithData i = addItem(block.ContentLink, null, block.Name, indent, item, ref data);
 						if(i != null){
 							addBlocksToProject(i, ref data, indent + 1, currentDepth + 1, maxDepth);
 						}
@@ -921,9 +918,9 @@ namespace TalbeRio.Translation.ui
 
 		}
 
-		private ProjectItemWithData addItem(ContentReference reference, String contentType2, string name, int indent, ProjectItemWithData item, ref WizardData data){
+		private TalbeRioJobItemWithData addItem(ContentReference reference, String contentType2, string name, int indent, TalbeRioJobItemWithData item, ref WizardData data){
 
-			ProjectItemWithData newItem = createItem(reference, contentType2, name, indent, item, Guid.Parse(sessionId), false, data);
+			TalbeRioJobItemWithData newItem = createItem(reference, contentType2, name, indent, item, Guid.Parse(sessionId), false, data);
 			
 			if(newItem.expiredLanguages.Contains(data.selectedSourceLanguage) ||
 			   newItem.expiredLanguages.Count == data.selectedTargetLanguages.Count){
@@ -955,7 +952,7 @@ namespace TalbeRio.Translation.ui
 			}
 		}
 
-        private void processProps(PropertyDataCollection props, ProjectItemWithData item, ref WizardData wdata, int indent, int currentDepth, int maxDepth)
+        private void processProps(PropertyDataCollection props, TalbeRioJobItemWithData item, ref WizardData wdata, int indent, int currentDepth, int maxDepth)
         {
 
             IContentRepository rep = ServiceLocator.Current.GetInstance<IContentRepository>();
@@ -990,7 +987,7 @@ namespace TalbeRio.Translation.ui
                                 if (cr != null)
                                 {
                                     IContent ic = Manager.getContentVersion(cr, wdata.selectedSourceLanguage);
-                                    ProjectItemWithData i = addItem(cr, null, ic.Name, indent, item, ref wdata);
+                                    TalbeRioJobItemWithData i = addItem(cr, null, ic.Name, indent, item, ref wdata);
 
                                     if (i != null)
                                     {
@@ -1012,7 +1009,7 @@ namespace TalbeRio.Translation.ui
 
 									IContent ic = Manager.getContentVersion(cFragment.ContentLink, wdata.selectedSourceLanguage);
 
-                                    ProjectItemWithData i = addItem(cFragment.ContentLink, null, ic.Name, indent, item, ref wdata);
+                                    TalbeRioJobItemWithData i = addItem(cFragment.ContentLink, null, ic.Name, indent, item, ref wdata);
 
                                     if (i != null)
                                     {
@@ -1027,8 +1024,6 @@ namespace TalbeRio.Translation.ui
 
                                     try
                                     {
-                                        UrlBuilder urlBuilder = new UrlBuilder((fragment as EPiServer.Core.Html.StringParsing.UrlFragment).GetViewFormat());
-                                        
                                         Guid guid = PermanentLinkUtility.GetGuid(fragment.GetViewFormat());
                                         Guid guidEmpty = Guid.Empty;
                                         if (guidEmpty.Equals(guid))
@@ -1053,7 +1048,7 @@ namespace TalbeRio.Translation.ui
 
 									if (ic != null)
 									{
-										ProjectItemWithData i2 = addItem(ic.ContentLink, null, ic.Name, indent, item, ref wdata);
+										TalbeRioJobItemWithData i2 = addItem(ic.ContentLink, null, ic.Name, indent, item, ref wdata);
 										if (i2 != null)
 										{
                                             addBlocksToProject(i2, ref wdata, indent + 1, currentDepth + 1, maxDepth);
@@ -1076,7 +1071,7 @@ namespace TalbeRio.Translation.ui
                                 {
                                     IContent ic = Manager.getContentVersion(r, wdata.selectedSourceLanguage);
 									
-									ProjectItemWithData i = addItem(ic.ContentLink, null, ic.Name, indent, item, ref wdata);
+									TalbeRioJobItemWithData i = addItem(ic.ContentLink, null, ic.Name, indent, item, ref wdata);
 									if (i != null)
 									{
 										addBlocksToProject(i, ref wdata, indent + 1, currentDepth + 1, maxDepth);
@@ -1091,7 +1086,7 @@ namespace TalbeRio.Translation.ui
                             foreach (ContentReference cr in iCrefs)
                             {
                                 IContent ic = Manager.getContentVersion(cr, wdata.selectedSourceLanguage);
-								ProjectItemWithData i = addItem(ic.ContentLink, null, ic.Name, indent, item, ref wdata);
+								TalbeRioJobItemWithData i = addItem(ic.ContentLink, null, ic.Name, indent, item, ref wdata);
 								if (i != null)
 								{
 									addBlocksToProject(i, ref wdata, indent + 1, currentDepth + 1, maxDepth);
@@ -1159,9 +1154,9 @@ namespace TalbeRio.Translation.ui
 			return contentType;
 		}
 
-		private ProjectItemWithData createItem(ContentReference pageLink, String contentType2, string name, int indent, ProjectItemWithData parent, Guid sessionID, bool isChild, WizardData data)
+		private TalbeRioJobItemWithData createItem(ContentReference pageLink, String contentType2, string name, int indent, TalbeRioJobItemWithData parent, Guid sessionID, bool isChild, WizardData data)
 		{
-			ProjectItemWithData item = new ProjectItemWithData();
+			TalbeRioJobItemWithData item = new TalbeRioJobItemWithData();
 			item.expiredLanguages = setExpiredLanguages(pageLink, data);
 			
 			if (parent != null)
@@ -1274,9 +1269,9 @@ namespace TalbeRio.Translation.ui
 
 		private void processRoot(ContentReference pageLink, String contentType2, string name, int indent, ContentReference parentLink, ref WizardData data)
 		{
-            List<ProjectItemWithData> root = new List<ProjectItemWithData>();
+            List<TalbeRioJobItemWithData> root = new List<TalbeRioJobItemWithData>();
 
-            ProjectItemWithData rootItem = createItem(pageLink, contentType2, name, indent, null, Guid.Parse(sessionId), true, data);
+            TalbeRioJobItemWithData rootItem = createItem(pageLink, contentType2, name, indent, null, Guid.Parse(sessionId), true, data);
             rootItem.parentLink = parentLink.ToString();
             root.Add(rootItem);
 
@@ -1304,10 +1299,10 @@ namespace TalbeRio.Translation.ui
                 Manager.log(Manager.LEVEL_INFO, "Depth '" + tmp + "' is incorrect, using default '0'", "ProcessRoot");
             }
 
-            List<ProjectItemWithData> root2 = new List<ProjectItemWithData>();
+            List<TalbeRioJobItemWithData> root2 = new List<TalbeRioJobItemWithData>();
             if (includeVariations.Checked)
             {//if variations - all childs are in the list ancestor for get all children
-                foreach (ProjectItemWithData item in root)
+                foreach (TalbeRioJobItemWithData item in root)
                 {
                     root2.Add(item);
 					if (!item.expiredLanguages.Contains(data.selectedSourceLanguage)
@@ -1321,7 +1316,7 @@ namespace TalbeRio.Translation.ui
             {
                 root2.AddRange(root);
             }
-            foreach (ProjectItemWithData item in root2)
+            foreach (TalbeRioJobItemWithData item in root2)
             {
                 addContent(item, true, ref data);
 
@@ -1340,9 +1335,9 @@ namespace TalbeRio.Translation.ui
             }
 		}
 
-        private List<ProjectItemWithData> addChildVariations(ProjectItemWithData item, int indent, ref WizardData data)
+        private List<TalbeRioJobItemWithData> addChildVariations(TalbeRioJobItemWithData item, int indent, ref WizardData data)
         {
-            List<ProjectItemWithData> result = new List<ProjectItemWithData>();
+            List<TalbeRioJobItemWithData> result = new List<TalbeRioJobItemWithData>();
             try
             {
                 ContentReference baseRef = ContentReference.Parse(item.pageLink);
@@ -1353,7 +1348,7 @@ namespace TalbeRio.Translation.ui
 					IContent content = Manager.getContentVersion(ContentReference.Parse(link), data.selectedSourceLanguage);
 					if (!data._processedItems.Contains(link) && !data._processedItems.Contains(content.ContentLink.ToReferenceWithoutVersion().ToString()))
 					{
-						ProjectItemWithData childItem = createItem(content.ContentLink, "Variation", content.Name, indent, item, Guid.Parse(sessionId), true, data);
+						TalbeRioJobItemWithData childItem = createItem(content.ContentLink, "Variation", content.Name, indent, item, Guid.Parse(sessionId), true, data);
 						result.Add(childItem);
 						data._processedItems.Add(link);
 						data._processedItems.Add(childItem.baseLink);
@@ -1367,9 +1362,9 @@ namespace TalbeRio.Translation.ui
             return result;
         }
 
-		private List<ProjectItemWithData> getChildItems(ProjectItemWithData item, int indent, ref WizardData data)
+		private List<TalbeRioJobItemWithData> getChildItems(TalbeRioJobItemWithData item, int indent, ref WizardData data)
 		{
-			List<ProjectItemWithData> result = getSubPagesWithLanguage(item, data.selectedSourceLanguage, indent + 1, ref data);
+			List<TalbeRioJobItemWithData> result = getSubPagesWithLanguage(item, data.selectedSourceLanguage, indent + 1, ref data);
 			
 			return result;
 		}
@@ -1385,7 +1380,7 @@ namespace TalbeRio.Translation.ui
 					overlay.Visible = true;
 					WizardData data = getWizardData();
 					data.cleanUp();
-					data.existingItems3 = new List<ProjectItemWithData>();
+					data.existingItems3 = new List<TalbeRioJobItemWithData>();
 
 					data.isFinished = false;
 
@@ -1508,7 +1503,7 @@ namespace TalbeRio.Translation.ui
 			cf2.ItemTemplate = new GridViewTemplate(DataControlRowType.DataRow, "Reference", "parentType", "Label");
 			GridView1.Columns.Insert(i++, cf2);
 
-			foreach (ProjectItemWithData item in data.projectItems3)
+			foreach (TalbeRioJobItemWithData item in data.projectItems3)
 			{
 				foreach (TranslationLanguageMap langMap in item.langMap)
 				{
@@ -1569,7 +1564,7 @@ namespace TalbeRio.Translation.ui
 			if (e.Row.RowType == DataControlRowType.DataRow)
 			{
 				IContentLanguageSettingsHandler ilang = ServiceLocator.Current.GetInstance<IContentLanguageSettingsHandler>();
-				ProjectItemWithData p = (ProjectItemWithData)(e.Row.DataItem);
+				TalbeRioJobItemWithData p = (TalbeRioJobItemWithData)(e.Row.DataItem);
 				bool isChecked = false;
 				bool existing = false;
 				bool hasOpt = false;
@@ -1645,9 +1640,9 @@ namespace TalbeRio.Translation.ui
 			}
 		}
 
-		private List<ProjectItemWithData> getSubPagesWithLanguage(ProjectItemWithData parent, String language, int indent, ref WizardData data)
+		private List<TalbeRioJobItemWithData> getSubPagesWithLanguage(TalbeRioJobItemWithData parent, String language, int indent, ref WizardData data)
 		{
-			List<ProjectItemWithData> result = new List<ProjectItemWithData>();
+			List<TalbeRioJobItemWithData> result = new List<TalbeRioJobItemWithData>();
 
 			IEnumerable<IContent> childrenIcs = ServiceLocator.Current.GetInstance<IContentRepository>().GetChildren<IContent>(ContentReference.Parse(parent.pageLink), new LanguageSelector(language));
 			foreach (IContent child in childrenIcs)
@@ -1655,7 +1650,7 @@ namespace TalbeRio.Translation.ui
 				try
 				{
 					IContent ic = Manager.getContentVersion(child.ContentLink, data.selectedSourceLanguage);
-					ProjectItemWithData childitem = createItem(ic.ContentLink, null, ic.Name, indent, parent, Guid.Parse(sessionId), true, data);
+					TalbeRioJobItemWithData childitem = createItem(ic.ContentLink, null, ic.Name, indent, parent, Guid.Parse(sessionId), true, data);
 					if (!childitem.expiredLanguages.Contains(language)
 						&& childitem.expiredLanguages.Count < data.selectedTargetLanguages.Count)
 					{

@@ -1,10 +1,11 @@
 using TalbeRio.Translation.Common;
+using TalbeRio.Translation.Common.Database;
 using System;
 using System.Collections.Generic;
 
 namespace TalbeRio.Commerce
 {
-    public class ProjectItemWithMap : ProjectItem
+    public class ProjectItemWithMap : TalbeRioJobItem
     {
         public string parentType { get; set; }
 
