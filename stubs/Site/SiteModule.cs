@@ -1,5 +1,5 @@
 // Part of the site standing in for the EPiServer CMS host: starts the site once per application domain, logs the
-// editor in, and serves the index page, the job start and the add-ons' REST stores.
+// editor in, and serves the index page, the job start, the add-ons' REST stores and each content item at its public URL.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -20,6 +20,7 @@ using EPiServer.ServiceLocation;
 using EPiServer.Shell.Navigation;
 using EPiServer.Shell.ObjectEditing;
 using EPiServer.Shell.ViewComposition;
+using EPiServer.Web.Routing;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace TalbeRio.Stubs.Site
@@ -57,6 +58,10 @@ namespace TalbeRio.Stubs.Site
                     string[] parts = path.Substring(ModuleFolder.Length + "stores/".Length).Split(new[] { '/' }, 2);
                     RestStores.Result result = RestStores.Handle(context, parts[0], parts.Length > 1 ? HttpUtility.UrlDecode(parts[1]) : null);
                     Send(context, result.Status, result.ContentType, result.Body);
+                }
+                else if (Routed(path) is IContent content)
+                {
+                    Send(context, 200, "text/html; charset=utf-8", ContentPage(content));
                 }
             };
         }
@@ -139,6 +144,53 @@ namespace TalbeRio.Stubs.Site
                 html.Append("</ul></li>");
             }
             return html.Append("</ul></body></html>").ToString();
+        }
+
+        /// <summary>The content item, in its language branch, whose public URL the URL resolver gives as <paramref name="path"/>, or null.</summary>
+        private static IContent Routed(string path)
+        {
+            var loader = ServiceLocator.Current.GetInstance<IContentLoader>();
+            var versions = ServiceLocator.Current.GetInstance<IContentVersionRepository>();
+            IContent Find(ContentReference parent)
+            {
+                foreach (IContent c in loader.GetChildren<IContent>(parent))
+                {
+                    ContentReference link = c.ContentLink.ToReferenceWithoutVersion();
+                    foreach (string language in versions.List(link).Select(v => v.LanguageBranch).Distinct())
+                    {
+                        if (UrlResolver.Current.GetUrl(link, language, new VirtualPathArguments()) == path)
+                        {
+                            return loader.Get<IContent>(link, new LanguageSelector(language));
+                        }
+                    }
+                    IContent found = Find(link);
+                    if (found != null)
+                    {
+                        return found;
+                    }
+                }
+                return null;
+            }
+            return Find(ContentReference.RootPage);
+        }
+
+        /// <summary>A content item as the site's templates render it, in its plainest form: its name, then its string and XHTML properties.</summary>
+        private static string ContentPage(IContent content)
+        {
+            Func<string, string> e = HttpUtility.HtmlEncode;
+            var html = new StringBuilder("<!DOCTYPE html><html><head><title>" + e(content.Name) + "</title></head><body><h1>" + e(content.Name) + "</h1>");
+            foreach (PropertyData property in content.Property.Where(p => !p.IsMetaData))
+            {
+                if (property.Value is string text)
+                {
+                    html.Append("<p>" + e(text) + "</p>");
+                }
+                else if (property.Value is XhtmlString xhtml)
+                {
+                    html.Append("<div>" + string.Concat(xhtml.Fragments.Select(f => f.GetViewFormat())) + "</div>");
+                }
+            }
+            return html.Append("</body></html>").ToString();
         }
 
         /// <summary>Content whose properties offer choices from selection factories, as the CMS edit view offers them.</summary>
