@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -13,6 +15,7 @@ using EPiServer.Scheduler;
 using EPiServer.ServiceLocation;
 using EPiServer.Web;
 using Newtonsoft.Json;
+using TalbeRio.Stubs.Site;
 using TalbeRio.Translation.Common;
 using TalbeRio.Translation.Common.Database;
 using TalbeRio.Translation.Core;
@@ -127,7 +130,7 @@ namespace TalbeRio.Translation.Tests
             Uri siteUrl = SiteDefinition.Current.SiteUrl;
             try
             {
-                using (var site = new PageServer("<html><body><h1>About us</h1><img src=\"/logo.png\"/></body></html>"))
+                using (var site = new SiteServer())
                 {
                     SiteDefinition.Current.SiteUrl = new Uri(site.Url);
                     TalbeRioJob job = Job.Submit("preview", PostTranslationAction.NONE, "About us", "sv");
@@ -138,11 +141,12 @@ namespace TalbeRio.Translation.Tests
                     string translated = Encoding.UTF8.GetString(pd.downloadCompletedTarget(target.ticket).ToArray());
                     string preview = Regex.Match(translated, "preview-url=\"([^\"]+)\"").Groups[1].Value;
                     Assert.StartsWith(StandIns.Connect.BaseUrl + "context/", preview);
-                    // the page snapshot: a zip of the page and the files it links
-                    string zip = Encoding.ASCII.GetString(new WebClient().DownloadData(preview));
-                    Assert.StartsWith("PK", zip);
-                    Assert.Contains("index.html", zip);
-                    Assert.Contains("logo.png", zip);
+                    // the page snapshot: a zip of the page as the site renders it at its public URL
+                    using (var zip = new ZipArchive(new MemoryStream(new WebClient().DownloadData(preview))))
+                    using (var page = new StreamReader(zip.GetEntry("index.html").Open()))
+                    {
+                        Assert.Contains("<h1>About us</h1><p>About us</p><div><p>We are a small company.</p></div>", page.ReadToEnd());
+                    }
                 }
                 // entries are uploaded in batches of a hundred: run the scheduler until one batch is full
                 Func<bool> uploaded = () =>
@@ -172,13 +176,13 @@ namespace TalbeRio.Translation.Tests
         }
     }
 
-    /// <summary>Serves one HTML page (and an empty file for anything it links) as the site would render it.</summary>
-    internal sealed class PageServer : IDisposable
+    /// <summary>The site's pages over HTTP on a free port, as the site's host serves them.</summary>
+    internal sealed class SiteServer : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         public string Url { get; }
 
-        public PageServer(string html)
+        public SiteServer()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -193,9 +197,9 @@ namespace TalbeRio.Translation.Tests
                     try
                     {
                         HttpListenerContext context = listener.GetContext();
-                        byte[] body = context.Request.Url.AbsolutePath.EndsWith("/") ? Encoding.UTF8.GetBytes(html) : new byte[] { 137, 80, 78, 71 };
-                        context.Response.ContentType = context.Request.Url.AbsolutePath.EndsWith("/") ? "text/html; charset=utf-8" : "image/png";
-                        context.Response.OutputStream.Write(body, 0, body.Length);
+                        ResponseData page = SitePages.Send("GET", context.Request.Url.PathAndQuery);
+                        context.Response.StatusCode = page.Status;
+                        context.Response.OutputStream.Write(page.Body, 0, page.Body.Length);
                         context.Response.Close();
                     }
                     catch (Exception)
