@@ -395,7 +395,7 @@ namespace TalbeRio.Stubs.ConnectServer
                     {
                         if (!new[] { "debug", "info", "warn", "error" }.Contains((string)e["level"])) { failed.Add(e); continue; }
                         e["connector_key"] = ck;
-                        Logs.Add(e);
+                        lock (Logs) Logs.Add(e);
                         Log?.WriteLine($"log {ck} [{e["level"]}] {e["message"]}");
                     }
                     return failed;

@@ -151,13 +151,9 @@ namespace TalbeRio.Translation.Tests
                 // entries are uploaded in batches of a hundred: run the scheduler until one batch is full
                 Func<bool> uploaded = () =>
                 {
-                    try
+                    lock (StandIns.Connect.Logs)
                     {
-                        return StandIns.Connect.Logs.ToArray().Any(e => (string)e["origin"] == "scheduler-test" && (string)e["method"] == "Scheduler");
-                    }
-                    catch (ArgumentException)
-                    {
-                        return false; // the server is adding entries
+                        return StandIns.Connect.Logs.Any(e => (string)e["origin"] == "scheduler-test" && (string)e["method"] == "Scheduler");
                     }
                 };
                 for (int run = 0; run < 20 && !SpinWait.SpinUntil(uploaded, 500); run++)
