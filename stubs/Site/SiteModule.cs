@@ -59,7 +59,7 @@ namespace TalbeRio.Stubs.Site
                     RestStores.Result result = RestStores.Handle(context, parts[0], parts.Length > 1 ? HttpUtility.UrlDecode(parts[1]) : null);
                     Send(context, result.Status, result.ContentType, result.Body);
                 }
-                else if (Routed(path) is IContent content)
+                else if (!path.StartsWith(ModuleFolder, StringComparison.OrdinalIgnoreCase) && Routed(path) is IContent content)
                 {
                     Send(context, 200, "text/html; charset=utf-8", ContentPage(content));
                 }
