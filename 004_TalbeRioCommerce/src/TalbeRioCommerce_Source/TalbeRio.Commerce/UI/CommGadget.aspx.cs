@@ -142,7 +142,7 @@ namespace TalbeRio.Commerce.ui
 
         protected void btnViewDashboard2_Click(object sender, EventArgs e)
         {
-            Response.Write("<script language=javascript>var w=window.open('CmsSubmission.aspx?id=" + getScriptId() + "', '_blank', 'width=1040,height=745,resizable=1,scrollbars=1');</script>");
+            Response.Write("<script language=javascript>var w=window.open('CmsSubmission.aspx?contentId=" + getScriptId() + "', '_blank', 'width=1040,height=745,resizable=1,scrollbars=1');</script>");
         }
 
         protected void btnViewDashboard_Click(object sender, EventArgs e)
