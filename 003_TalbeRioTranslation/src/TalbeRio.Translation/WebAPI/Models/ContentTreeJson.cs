@@ -19,7 +19,7 @@ namespace TalbeRio.Translation.WebAPI.Models
         {
         }
 
-        public ContentBaseJson(ContentTreeJson item)
+        public ContentBaseJson(ContentBaseJson item)
         {
             Id = item.Id;
             Name = item.Name;
@@ -34,16 +34,9 @@ namespace TalbeRio.Translation.WebAPI.Models
     /// <summary>
     /// A content item of the submission tree with the content it references.
     /// </summary>
-    public class ContentTreeJson
+    public class ContentTreeJson : ContentBaseJson
     {
-        public string Id { get; set; }
-        public string Name { get; set; }
-        public string ContentType { get; set; }
-        public bool Selected { get; set; }
-        public bool Selectable { get; set; }
         public bool IsExpanded { get; set; }
-        public bool IsExpired { get; set; }
-        public string SelectedStatus { get; set; }
         public List<ContentTreeJson> ReferencedContents { get; set; } = new List<ContentTreeJson>();
         public List<ContentBaseJson> ReferencedBlocks { get; set; } = new List<ContentBaseJson>();
 
@@ -51,15 +44,8 @@ namespace TalbeRio.Translation.WebAPI.Models
         {
         }
 
-        public ContentTreeJson(ContentBaseJson item)
+        public ContentTreeJson(ContentBaseJson item) : base(item)
         {
-            Id = item.Id;
-            Name = item.Name;
-            ContentType = item.ContentType;
-            Selected = item.Selected;
-            Selectable = item.Selectable;
-            IsExpired = item.IsExpired;
-            SelectedStatus = item.SelectedStatus;
         }
     }
 
