@@ -14,8 +14,19 @@ namespace TalbeRio.Translation.Tests
         private static string Row(string page, string submission) =>
             Regex.Match(page, "<tr>(?:(?!</tr>).)*?>" + Regex.Escape(submission) + "</td>.*?</tr>", RegexOptions.Singleline).Value;
 
-        private static string History(string id) =>
-            SitePages.PostBack(Url(id), SitePages.Get(Url(id)), new Dictionary<string, string> { ["__EVENTTARGET"] = "mymenuTabs", ["__EVENTARGUMENT"] = "1" });
+        private static string History(string id, string submission) => Turn(id, "GridView2", submission,
+            SitePages.PostBack(Url(id), SitePages.Get(Url(id)), new Dictionary<string, string> { ["__EVENTTARGET"] = "mymenuTabs", ["__EVENTARGUMENT"] = "1" }));
+
+        /// <summary>The page of the grid that shows the submission's row: its pager turned as a user does, since other tests fill
+        /// the grid too (ten rows a page, oldest first).</summary>
+        private static string Turn(string id, string grid, string submission, string page)
+        {
+            for (int n = 2; Row(page, submission) == "" && page.Contains("Page$" + n + "&#39;"); n++)
+            {
+                page = SitePages.PostBack(Url(id), page, new Dictionary<string, string> { ["__EVENTTARGET"] = grid, ["__EVENTARGUMENT"] = "Page$" + n });
+            }
+            return page;
+        }
 
         [Fact]
         public void Submissions_lists_the_sent_target_then_publishes_it_from_the_history_once_imported()
@@ -25,9 +36,9 @@ namespace TalbeRio.Translation.Tests
             Pages.Wizard(id, name, "de", "12/31/2030", new Dictionary<string, string> { ["pushToPD"] = "on" });
             Pages.DashboardRow(id, name, "de", r => Pages.Status(r) == "Sent");
 
-            Assert.Contains("<td>de</td><td>Sent</td>", Row(SitePages.Get(Url(id)), name));
-            Catalog.RunScheduler(() => Row(History(id), name).Contains("<td>Imported</td>"));
-            string history = History(id);
+            Assert.Contains("<td>de</td><td>Sent</td>", Row(Turn(id, "GridView1", name, SitePages.Get(Url(id))), name));
+            Catalog.RunScheduler(() => Row(History(id, name), name).Contains("<td>Imported</td>"));
+            string history = History(id, name);
             string box = Regex.Match(Row(history, name), "name=\"([^\"]*chkDoPublish)\"").Groups[1].Value;
             string after = SitePages.PostBack(Url(id), history, new Dictionary<string, string> { [box] = "on", ["btnDoPublish"] = "x" });
 

@@ -117,7 +117,7 @@
                             <asp:BoundField DataField="projectLanguage" HeaderText="Target" />
                             <asp:TemplateField HeaderText="Status" SortExpression="status"><ItemTemplate><%# GetLocalStatus(Eval("status").ToString()) %></ItemTemplate></asp:TemplateField>
                             <asp:BoundField DataField="receivedDate" HeaderText="Received" SortExpression="receivedDate" />
-                            <asp:BoundField DataField="importDate" HeaderText="Imported" SortExpression="importDate" />
+                            <asp:BoundField DataField="importDate" HeaderText="Published" SortExpression="importDate" />
                             <asp:BoundField DataField="cancelDate" HeaderText="Cancelled" SortExpression="cancelDate" />
                         </Columns>
                     </asp:GridView>
