@@ -102,19 +102,26 @@ namespace TalbeRio.Stubs.ProjectDirector
                 }
                 lock (this)
                 {
-                    using (HttpListenerResponse response = context.Response)
+                    try
                     {
-                        string path = context.Request.Url.AbsolutePath.TrimEnd('/');
-                        if (path.StartsWith("/admin/"))
+                        using (HttpListenerResponse response = context.Response)
                         {
-                            byte[] text = Encoding.UTF8.GetBytes(string.Join("\n", Admin(path.Substring(7), context.Request.QueryString["document"], context.Request.QueryString["locale"])));
-                            response.ContentType = "text/plain; charset=utf-8";
-                            response.OutputStream.Write(text, 0, text.Length);
+                            string path = context.Request.Url.AbsolutePath.TrimEnd('/');
+                            if (path.StartsWith("/admin/"))
+                            {
+                                byte[] text = Encoding.UTF8.GetBytes(string.Join("\n", Admin(path.Substring(7), context.Request.QueryString["document"], context.Request.QueryString["locale"])));
+                                response.ContentType = "text/plain; charset=utf-8";
+                                response.OutputStream.Write(text, 0, text.Length);
+                            }
+                            else
+                            {
+                                Soap(path.StartsWith("/services/") ? path.Substring(10) : path, context.Request, response);
+                            }
                         }
-                        else
-                        {
-                            Soap(path.StartsWith("/services/") ? path.Substring(10) : path, context.Request, response);
-                        }
+                    }
+                    catch (IOException e)
+                    {
+                        Console.Error.WriteLine(e.Message); // the client hung up before its answer was written
                     }
                 }
             }

@@ -49,7 +49,14 @@ namespace TalbeRio.Stubs.Site
                 catch (Exception e)
                 {
                     Console.Error.WriteLine(e);
-                    context.Response.StatusCode = 500;
+                    try
+                    {
+                        context.Response.StatusCode = 500;
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // the client hung up after the headers went out
+                    }
                 }
                 context.Response.Close();
             }
