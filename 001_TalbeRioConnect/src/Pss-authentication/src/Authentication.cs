@@ -66,7 +66,7 @@ namespace TalbeRio.Connect.Pss.Authentication
                 Console.WriteLine("2 " + stateToken);
                 stateToken = stateToken.Substring(1, stateToken.Length - 2);
                 Console.WriteLine("3 " + stateToken);
-                stateToken = stateToken.Replace("\\x2", "-");
+                stateToken = stateToken.Replace("\\x2d", "-").Replace("\\x2D", "-");
                 Console.WriteLine("TTTTTTTTTTTTTTOOOOOOOOOOOOOOOOOOKEN:" + stateToken);
                 return result.RequestMessage.RequestUri?.ToString() + "++" + stateToken;
             }
@@ -206,6 +206,7 @@ namespace TalbeRio.Connect.Pss.Authentication
                 client.DefaultRequestHeaders.Add("Connection", "keep-alive");
 
                 HttpResponseMessage result = client.GetAsync(newUrl).Result;
+                keepCookies(handler.CookieContainer, domain);
 
                 Console.WriteLine("RequestUri " + result.RequestMessage.RequestUri?.ToString());
 
@@ -600,6 +601,16 @@ namespace TalbeRio.Connect.Pss.Authentication
             return uri;
         }
 
+        private void keepCookies(CookieContainer container, string domain)
+        {
+            foreach (Cookie ck in container.GetCookies(new System.Uri(domain)))
+            {
+                if (!cookies.ContainsKey(domain))
+                    cookies.Add(domain, new Dictionary<string, Cookie>());
+                cookies[domain][ck.Name] = ck;
+            }
+        }
+
         private void setHeaders(string domain, HttpResponseHeaders headers)
         {
             foreach (var header in headers)
@@ -623,13 +634,9 @@ namespace TalbeRio.Connect.Pss.Authentication
                                 dom = c.Split("=")[1];
                                
                         }
-                        if (dom.StartsWith("https://"))
+                        if (!dom.StartsWith("https://") && !dom.StartsWith("http://"))
                         {
-                            dom = dom.Substring("https://".Length);
-                        }
-                        if (dom.StartsWith("http://"))
-                        {
-                            dom = dom.Substring("http://".Length);
+                            dom = domain;
                         }
                         Console.WriteLine("Add cookie [" + dom + "] " + name + "=" + value);
                         if (!cookies.ContainsKey(dom))
