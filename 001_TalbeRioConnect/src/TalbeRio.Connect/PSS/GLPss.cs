@@ -42,7 +42,12 @@ namespace TalbeRio.Connect.Pss
                     }
                     try
                     {
-                        using (Stream source = getter.GetAsStream(new Uri(new Uri(pageUrl), file.Url).AbsoluteUri))
+                        Uri fileUri = new Uri(new Uri(pageUrl), file.Url);
+                        if (fileUri.IsFile && !new Uri(pageUrl).IsFile)
+                        {
+                            continue;
+                        }
+                        using (Stream source = getter.GetAsStream(fileUri.AbsoluteUri))
                         using (Stream entry = zip.CreateEntry(file.ResolvedFilePath).Open())
                         {
                             source.CopyTo(entry);
