@@ -163,12 +163,12 @@ namespace TalbeRio.Translation.Core
             if (job == null)
                 return string.Empty;
 
-            return $"<a target=\"_blank\" href=\"{GetCmsUrl("TalbeRio.Translation/Dashboard?jd=" + job.guid.ToString())}\">\"{job.EpiProjectName}\" {message}</a>";
+            return $"<a target=\"_blank\" href=\"{GetCmsUrl("TalbeRio.Translation/Dashboard?jd=" + job.guid.ToString())}\">\"{HttpUtility.HtmlEncode(job.EpiProjectName)}\" {message}</a>";
         }
 
         public static string NavigateToDashboardJobDetail(string id, string projectName, string message)
         {
-            return $"<a target=\"_blank\" href=\"{GetCmsUrl("TalbeRio.Translation/Dashboard?jd=" + id)}\">\"{projectName}\" {message}</a>";
+            return $"<a target=\"_blank\" href=\"{GetCmsUrl("TalbeRio.Translation/Dashboard?jd=" + id)}\">\"{HttpUtility.HtmlEncode(projectName)}\" {message}</a>";
         }
 
         public static string GetCmsUrl(string additionPath)
