@@ -29,7 +29,7 @@ namespace TalbeRio.Translation.Core
 
         public bool ItemProcessed(string contentLink, string baseLink)
         {
-            return ProcessedItems.Any((string x) => { return x == baseLink && x == contentLink; });
+            return ProcessedItems.Any((string x) => { return x == baseLink || x == contentLink; });
         }
 
         public bool Selectable { get; set; }
