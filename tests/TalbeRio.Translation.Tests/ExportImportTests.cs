@@ -121,26 +121,37 @@ namespace TalbeRio.Translation.Tests
             var (page, _) = CoreJobs.NewPage("Mismatch page");
             var (other, _) = CoreJobs.NewPage("Other page");
             TalbeRioJob job = CoreJobs.NewJob("Mismatch job", PostTranslationAction.AUTO_PUBLISH, new[] { "sv" }, page, other);
-            TalbeRioJobItem record = CoreJobs.Record(job, page, "sv");
             byte[] xml = CoreJobs.Translate(CoreJobs.Export(job, page, "sv"), "sv");
             var errors = new StringBuilder();
             var done = new StringBuilder();
 
-            // a fragment the source xhtml doesn't have
-            byte[] extraFragment = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(xml).Replace("MainBody@fragment0", "MainBody@fragment3"));
-            TalbeRioJobItem result = Manager.ImportPage(job, record, extraFragment, PostTranslationAction.AUTO_PUBLISH, ref errors, ref done);
-            Assert.Equal(17, result.status);
-            Assert.StartsWith("Exception importing.", result.error);
-
             // the document of another item
             TalbeRioJobItem otherRecord = CoreJobs.Record(job, other, "sv");
-            result = Manager.ImportPage(job, otherRecord, xml, PostTranslationAction.AUTO_PUBLISH, ref errors, ref done);
+            TalbeRioJobItem result = Manager.ImportPage(job, otherRecord, xml, PostTranslationAction.AUTO_PUBLISH, ref errors, ref done);
             Assert.Equal(17, result.status);
 
             Assert.Empty(CoreJobs.Versions.List(page.ContentLink, "sv"));
             Assert.Empty(CoreJobs.Versions.List(other.ContentLink, "sv"));
             Assert.Equal((int)TranslationStatus.WaitingToSend, CoreJobs.Record(job, page, "sv").status);
             Assert.Equal((int)TranslationStatus.WaitingToSend, CoreJobs.Record(job, other, "sv").status);
+        }
+
+        [Fact]
+        public void Import_skips_an_xhtml_with_more_fragments_than_the_copied_version_and_imports_the_rest()
+        {
+            var (page, _) = CoreJobs.NewPage("Extra fragment page");
+            TalbeRioJob job = CoreJobs.NewJob("Extra fragment job", PostTranslationAction.AUTO_PUBLISH, new[] { "sv" }, page);
+            byte[] xml = CoreJobs.Translate(CoreJobs.Export(job, page, "sv"), "sv");
+            var errors = new StringBuilder();
+            var done = new StringBuilder();
+
+            // a fragment the source xhtml doesn't have: the xhtml is skipped, the default of the xhtml import setting
+            byte[] extraFragment = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(xml).Replace("MainBody@fragment0", "MainBody@fragment3"));
+            Assert.Equal(9, Manager.ImportPage(job, CoreJobs.Record(job, page, "sv"), extraFragment, PostTranslationAction.AUTO_PUBLISH, ref errors, ref done).status);
+
+            var svPage = CoreJobs.Repository.Get<StandardPage>(page.ContentLink.ToReferenceWithoutVersion(), new LanguageSelector("sv"));
+            Assert.Equal("[sv] Extra fragment page heading", svPage.Heading);
+            Assert.Equal("<p>Extra fragment page <b>body</b>.</p>", svPage.MainBody.ToString());
         }
 
         [Fact]

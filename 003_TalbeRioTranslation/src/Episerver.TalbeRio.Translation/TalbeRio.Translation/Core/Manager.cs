@@ -74,7 +74,42 @@ namespace TalbeRio.Translation.Core
                     i++;
                 }
             }
+            if (xhtmlIndexes.Any(x => x >= countJoinedFragments(copyFromXhtml.XhtmlString)))
+            {
+                log(1, "xhtml fragment index is beyond the number of fragments", "isXhtmlStructureMatch");
+                return false;
+            }
             return true;
+        }
+
+        private static int countJoinedFragments(XhtmlString xhtml)
+        {
+            var count = 0;
+            var part = new StringBuilder("");
+            var isPartSet = false;
+            foreach (var f in xhtml.Fragments)
+            {
+                if (f is EPiServer.Core.Html.StringParsing.ContentFragment)
+                {
+                    if (isPartSet)
+                    {
+                        count++;
+                        isPartSet = false;
+                    }
+                    count++;
+                    part = new StringBuilder("");
+                }
+                else
+                {
+                    part.Append(f.InternalFormat);
+                    isPartSet = true;
+                }
+            }
+            if (!string.IsNullOrWhiteSpace(part.ToString()))
+            {
+                count++;
+            }
+            return count;
         }
         public static object CloneObject(object myObject)
         {
@@ -96,7 +131,7 @@ namespace TalbeRio.Translation.Core
         private static void importInnerProperty(TranslatableProperty translatable, IContent originalPage, ContentData newPage, IContent copyFrom, string xhtmlCopyStr, Dictionary<string, Object> ilistValues, Dictionary<string, Object> ilistJoin)
         {
             var propName = translatable.name.Substring(0, translatable.name.IndexOf("@"));
-            if (originalPage.Property[propName] != null && originalPage.Property[propName].Value is IList && !(originalPage.Property[propName].Value is IList<ContentReference>))
+            if (originalPage.Property[propName] != null && originalPage.Property[propName].Value is IList && !(originalPage.Property[propName].Value is IList<ContentReference>) && !(originalPage.Property[propName].Value is LinkItemCollection))
             {
                 var spl = translatable.name.Split(new char[] { '@' });
                 if (!ilistValues.ContainsKey(propName))
