@@ -199,10 +199,11 @@ namespace TalbeRio.Translation.Core
                         try
                         {
                             DynamicDataStore storeT = getStore("GLTranslationJobItem");
+                            int skip = 0;
                             while (true)
                             {
                                 int count = 0;
-                                List<ObsolatedProjectItemData> items = storeT.Items<ObsolatedProjectItemData>().Where(items => items.pageType == null).Take(PAGE_SIZE).ToList();
+                                List<ObsolatedProjectItemData> items = storeT.Items<ObsolatedProjectItemData>().Where(items => items.pageType == null).Skip(skip).Take(PAGE_SIZE).ToList();
 
                                 if (items == null || items.Count <= 0)
                                 {
@@ -229,6 +230,7 @@ namespace TalbeRio.Translation.Core
                                     }
 
                                 }
+                                skip += items.Count(i => i.pageType == null);
                                 if (count == 0)
                                 {
                                     emptySessions++;
