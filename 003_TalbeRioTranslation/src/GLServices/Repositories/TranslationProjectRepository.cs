@@ -258,6 +258,8 @@ namespace TalbeRio.Translation.Repositories
             
             data.Status = 1;
 
+            try
+            {
             Manager.log(1, $"Start building tree", 
                 $"BuildContentTree({data.CurrentSession.ToString()},{data.TranslationProjectId},{submissions[key].Status.ToString()})");
 
@@ -441,6 +443,13 @@ namespace TalbeRio.Translation.Repositories
 
             data.Status = 2;
             submissions[key] = data;
+            }
+            catch (Exception)
+            {
+                data.Status = 0;
+                submissions[key] = data;
+                throw;
+            }
 
             stopWatchCV.Stop();
             Manager.log(2, $"Finished building tree. TIMING: createItem:{msCreateItem.ToString()}; addContent:{msAddContent.ToString()}; total:{stopWatchCV.ElapsedMilliseconds.ToString()}", $"BuildContentTree({projectId})");
@@ -1458,7 +1467,7 @@ namespace TalbeRio.Translation.Repositories
                 foreach (ContentReference reference in references)
                 {
                     IContent content = Manager.getContentVersion(reference, locale, refStatus);
-                    ProcessRef(customAttributeRef, content.ContentLink, item, ref pageJson, ref wdata, refDepth, currentDepth, locale, refStatus, projectRefContent);
+                    ProcessRef(customAttributeRef, content?.ContentLink, item, ref pageJson, ref wdata, refDepth, currentDepth, locale, refStatus, projectRefContent);
                 }
             }
             if (value is LinkItemCollection)
@@ -1553,7 +1562,7 @@ namespace TalbeRio.Translation.Repositories
 
                             if (this.propertyHandlerRepository.IsAttributeExist(content.GetOriginalType(), typeof(PreventTranslationAttribute)))
                             {
-                                return;
+                                continue;
                             }
 
                             var contentType = this.getContentType(null, content.ContentLink);
@@ -1784,7 +1793,7 @@ namespace TalbeRio.Translation.Repositories
                     }
                     catch (Exception ex)
                     {
-                        Manager.log(4, "ProcessProps(" + translationJobItem.pageLink.ToString() + "," + propData.Name + "," + data.CurrentSession.ToString() + ")", ex);
+                        Manager.log(4, "ProcessProps(" + translationJobItem?.pageLink + "," + propData.Name + "," + data.CurrentSession.ToString() + ")", ex);
                     }
                 }
             }
@@ -1892,12 +1901,13 @@ namespace TalbeRio.Translation.Repositories
                 {
                     if (!(submissions.ContainsKey(projectId))) { Manager.log(3, "NO SUBMISSION WITH ID " + projectId, "CreateJob(" + data.TranslationProjectId + ")"); }
                     SubmissionData curr = submissions[projectId];
-                    while (curr.Status != 2)
+                    while (curr.Status == 1)
                     {
                         Thread.Sleep(5000);
                         Manager.log(1, "Waiting for items to be collected for sub " + curr.CurrentProject.Name, "CreateJob(" + data.TranslationProjectId + ")");
                     }
 
+                    if (curr.Status != 2) { return null; }
                     curr.CurrentProject.ExcludeItems = data.CurrentProject.ExcludeItems;
                     return createSubmission(curr);
                 }
