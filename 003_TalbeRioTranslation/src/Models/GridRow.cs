@@ -46,7 +46,9 @@ namespace TalbeRio.Translation.Core
             this.projectLanguage = newRow.projectLanguage;
             this.status = newRow.status;
             this.createdDate = newRow.createdDate;
+            this.createdDateDate = newRow.createdDateDate;
             this.dueDate = newRow.dueDate;
+            this.dueDateDate = newRow.dueDateDate;
             this.createdBy = newRow.createdBy;
             this.remoteId = newRow.remoteId;
             this.subname = newRow.subname;
