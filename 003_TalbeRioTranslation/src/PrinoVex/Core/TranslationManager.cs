@@ -210,7 +210,7 @@ namespace TalbeRio.Translation.Core
 
         private string InvokeToXml(IPropertyTranslationHandler handler, object input)
         {
-            return handler.GetOriginalType().GetInterfaces().First(i => i.GetGenericTypeDefinition() == typeof(IPropertyTranslationHandler<>)).GetMethod("TranslateToXml").Invoke(handler, new object[] { input }) as string;
+            return handler.GetOriginalType().GetInterfaces().First(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IPropertyTranslationHandler<>)).GetMethod("TranslateToXml").Invoke(handler, new object[] { input }) as string;
         }
 
         private string CreatePreviewUrl(string pageUrl)
