@@ -24,7 +24,7 @@ namespace TalbeRio.Translation.Service
             {
                 using (var client = new SmtpClient())
                 {
-                    client.Connect(config.mailServer, (config.mailPort > 0 ? config.mailPort : 80), SecureSocketOptions.Auto);
+                    client.Connect(config.mailServer, (config.mailPort > 0 ? config.mailPort : 0), SecureSocketOptions.Auto);
                     if (!String.IsNullOrWhiteSpace(config.mailLogin) && !String.IsNullOrWhiteSpace(config.mailPassword))
                     {
                         client.Authenticate(config.mailLogin, config.mailPassword);
