@@ -1136,6 +1136,7 @@ namespace TalbeRio.Translation.Service
                 catch (Exception e)
                 {
                     Manager.log(Constants.ERROR, "Exception sending parent " + pageInfo.pageName + " in sub " + project.JobName + " (" + pageInfo.pageLink + "," + pageInfo.guid.ToString() + "). Setting status to ExportError. " + (datasToSend == 0 ? "Ignoring" : "Submission will not be sent"), "doSend()", e);
+                    errorOccurred = datasToSend != 0;
                     foreach (TalbeRioJobItem data in fullData)
                     {
                         data.error = "Exception sending " + data.pageName + "(" + data.pageLink + "). " + e.Message;
