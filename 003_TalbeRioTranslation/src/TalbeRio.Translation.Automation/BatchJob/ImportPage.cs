@@ -300,7 +300,7 @@ namespace TalbeRio.Translation.Core
                                             + (copyFromXhtml == null ? "xhtml null" : copyFromXhtml.XhtmlString == null ? "xhtml.xhtmlstring null" : "ok")
                                             + ". MaxIndex:" + maxIndex
                                             + ". xhtml.fragments.count:" + (copyFromXhtml == null || copyFromXhtml.XhtmlString == null ? "0" : copyFromXhtml.XhtmlString.Fragments.Count.ToString())
-                                            + ". original.fragments.count:" + sourceXhtml.XhtmlString.Fragments.Count, "importpage()");
+                                            + ". original.fragments.count:" + (sourceXhtml.XhtmlString == null ? "0" : sourceXhtml.XhtmlString.Fragments.Count.ToString()), "importpage()");
 
                                         if (xhtmlImportSetting.Equals("xhtmlSource")) {
                                             log(2, "Using source structure for xhtml [" + property.name + "]", "ImportPage");
@@ -341,7 +341,7 @@ namespace TalbeRio.Translation.Core
                                                 hasPending = true;
                                             }
                                             else {
-                                                emptyPositions.Add(position);
+                                                emptyPositions.Add(segments.Count + emptyPositions.Count + (hasPending ? 1 : 0));
                                             }
                                             position++;
                                         }
