@@ -71,7 +71,7 @@ namespace TalbeRio.Translation.Core
                             }
                             IList inner_CP = (blockProps.Property[collectionPropertyName].Value as IList);
 
-                            foreach (var objInCollection in inner_CP)
+                            foreach (var objInCollection in inner_CP.Cast<object>().ToList())
                             {
 
                                 if (inner_CP.IndexOf(objInCollection) == int.Parse(innerPropPath[1]))
