@@ -97,11 +97,12 @@ namespace TalbeRio.Translation.Core
                                             if (val is LinkItemCollection)
                                             {
                                                 var str = val as LinkItemCollection;
+                                                bool linkTranslatable = translatableProperty;
                                                 foreach (var j in str)
                                                 {
                                                     if (!string.IsNullOrEmpty(j.Text))
                                                     {
-                                                        translatableProperty = true;
+                                                        translatableProperty = linkTranslatable;
                                                         foreach (var pp in configuredProps)
                                                         {
                                                             if (pp.contentTypeId == contentTypeId
@@ -274,7 +275,7 @@ namespace TalbeRio.Translation.Core
                                                         }
                                                     }
 
-                                                    if (!propertyInfo.PropertyType.Name.ToLower().StartsWith("string") &&
+                                                    if (val != null && !propertyInfo.PropertyType.Name.ToLower().StartsWith("string") &&
                                                         !propertyInfo.PropertyType.Name.ToLower().StartsWith("bool") &&
                                                         !propertyInfo.PropertyType.Name.ToLower().StartsWith("int") &&
                                                         !propertyInfo.PropertyType.Name.ToLower().StartsWith("long") &&
