@@ -146,10 +146,12 @@ namespace TalbeRio.Translation.Core
 
         private static LogMessage[] lastMessagesArr = new LogMessage [1];
         private static int lastMessagesIndex = 0;
+        private static readonly object lastMessagesLock = new object();
 
         private static bool reverseLog = false;
 
         private static void addLastMessage(string message, string level){
+            lock (lastMessagesLock){
             try{
                 if ((lastMessagesArr.Length == 1) && (lastMessagesIndex == 0)){
                     int size = 200;
@@ -172,6 +174,7 @@ namespace TalbeRio.Translation.Core
                 }
             } catch (Exception e){
                 logError("Something wrong with watch log. "+e.Message, e);
+            }
             }
         }
 
@@ -412,7 +415,7 @@ logger?.LogInformation("GCC logging disabled");
                 if (logLocation.StartsWith("..") && !logLocation.StartsWith("..."))
                 {
                     logLocation = Directory.GetCurrentDirectory().Substring(0, Directory.GetCurrentDirectory().LastIndexOf("/"))
-                                    + logLocation.Substring(1);
+                                    + logLocation.Substring(2);
                 }
             }
             return logLocation;
