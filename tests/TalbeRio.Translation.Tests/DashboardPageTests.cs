@@ -101,10 +101,12 @@ namespace TalbeRio.Translation.Tests
 
             string sv = SitePages.PostBack(Url(id), page, new Dictionary<string, string> { ["lstSource"] = "sv", ["filterGrid"] = "x" });
             string sent = SitePages.PostBack(Url(id), page, new Dictionary<string, string> { ["ddlstatus"] = "4", ["filterGrid"] = "x" });
+            string pages = SitePages.PostBack(Url(id), page, new Dictionary<string, string> { ["ddlPageType"] = "1", ["filterGrid"] = "x" });
 
             Assert.All(Pages.Rows(sv, name), r => Assert.Contains("<td>sv</td>", r));
             Assert.Single(Pages.Rows(sv, name));
             Assert.Empty(Pages.Rows(sent, name));
+            Assert.Equal(2, Pages.Rows(pages, name).Count());
         }
 
         [Fact]

@@ -136,7 +136,7 @@ namespace TalbeRio.Translation.Core
             List<GridRow> rows = new List<GridRow>();
             foreach (TalbeRioJobItem i in GetDBMethods.getStore("TalbeRioJobItem").Items<TalbeRioJobItem>().ToList())
             {
-                int type = Math.Max(Array.IndexOf(types, i.pageType) + 1, 2);
+                int type = Array.IndexOf(types, i.pageType) < 0 ? 2 : Array.IndexOf(types, i.pageType) + 1;
                 if (!select(i) || !jobs.ContainsKey(i.workId) || hiddenStatuses.Contains((TranslationStatus)i.status)
                     || historyStatuses.Contains((TranslationStatus)i.status) != isHistory
                     || (status >= 0 && i.status != status)
