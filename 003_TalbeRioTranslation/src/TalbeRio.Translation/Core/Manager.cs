@@ -122,7 +122,7 @@ namespace TalbeRio.Translation.Core
                                     PropertyDefinitionModel pm = typeModelRepository.GetPropertyModel(typeModel.ID, pd);
                                     try
                                     {
-                                        strlength = pm.Attributes.GetSingleAttribute<StringLengthAttribute>().MaximumLength.ToString();
+                                        strlength = pm.Attributes.GetSingleAttribute<StringLengthAttribute>()?.MaximumLength.ToString();
 
                                     }
                                     catch (Exception)
@@ -133,7 +133,7 @@ namespace TalbeRio.Translation.Core
                                     {
                                         try
                                         {
-                                            strlength = pm.Attributes.GetSingleAttribute<MaxLengthAttribute>().Length.ToString();
+                                            strlength = pm.Attributes.GetSingleAttribute<MaxLengthAttribute>()?.Length.ToString();
 
                                         }
                                         catch (Exception)
