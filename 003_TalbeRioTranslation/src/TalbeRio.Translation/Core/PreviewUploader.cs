@@ -84,7 +84,10 @@ namespace TalbeRio.Translation.Core
                 {
                     var urlStart = resultStr.IndexOf("\"static_url\":") + "\"static_url\":\"".Length;
                     var url2Start = resultStr.IndexOf('"', urlStart + 1);
-                    return resultStr.Substring(urlStart, url2Start - urlStart);
+                    string result = resultStr.Substring(urlStart, url2Start - urlStart);
+                    reader.Close();
+                    response.Close();
+                    return result;
                 }
                 throw new Exception("Seems that status is not 200. " + resultStr);
             }
