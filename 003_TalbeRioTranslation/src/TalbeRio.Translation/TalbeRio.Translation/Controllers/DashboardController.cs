@@ -193,6 +193,7 @@ namespace TalbeRio.Translation.Controllers
         /// Gets last log messages from the ram.
         /// </summary>
         /// <returns>Json as string as Ajax post response is server cannot send actual JSON</returns>
+        [TalbeRioAuthorize("admin")]
         public IActionResult getLastLog(IFormCollection collection)
         {
             var logList = Manager.getLastLogMessages();
@@ -204,6 +205,7 @@ namespace TalbeRio.Translation.Controllers
         /// </summary>
         /// <param name="collection">Form post collection values</param>
         /// <returns>Config 15 page with values</returns>
+        [TalbeRioAuthorize("admin")]
         public IActionResult sendTestMail(IFormCollection collection)
         {
             var config = new UIConfig(15);
@@ -219,7 +221,7 @@ namespace TalbeRio.Translation.Controllers
                 GLConfiguration currentConfig = Manager.getConfiguration();
                 // Edge case that could occur if the admin tries to change these values while a GL job is running in the background.
                 // only reload initial and retain input for others that might have been updated.
-                config.config.mailPassword = currentConfig.mailPassword;
+                if (string.IsNullOrWhiteSpace(config.config.mailPassword) || config.config.mailPassword.Equals(hidden)) config.config.mailPassword = currentConfig.mailPassword;
                 
             }
 
@@ -236,6 +238,7 @@ namespace TalbeRio.Translation.Controllers
         }
 
         [HttpPost]
+        [TalbeRioAuthorize("admin")]
         public IActionResult addLangMap(IFormCollection collection)
         {
             var sourceValue = collection["mappingSource"].ToString();
@@ -262,6 +265,7 @@ namespace TalbeRio.Translation.Controllers
 
         }
 
+        [TalbeRioAuthorize("admin")]
         public IActionResult cleanup (IFormCollection collection)
         {
             string message = "ERROR: Password incorrect";
@@ -400,6 +404,7 @@ namespace TalbeRio.Translation.Controllers
         /// </summary>
         /// <param name="collection">Post collection</param>
         /// <returns></returns>
+        [TalbeRioAuthorize("admin")]
         public IActionResult saveFieldSettings(IFormCollection collection)
         {
             var config = new UIConfig(4);
@@ -472,6 +477,7 @@ namespace TalbeRio.Translation.Controllers
             return View("/Views/Dashboard/Config.cshtml", config);
         }
 
+        [TalbeRioAuthorize("admin")]
         public IActionResult runJob(IFormCollection collection)
         {
             var config = new UIConfig(10);
@@ -559,6 +565,7 @@ namespace TalbeRio.Translation.Controllers
         /// <param name="collection">POST values</param>
         /// <returns>Config page with update flags on property</returns>
         [HttpPost]
+        [TalbeRioAuthorize("admin")]
         public IActionResult Config(IFormCollection collection)
         {
             try { 
@@ -860,7 +867,7 @@ namespace TalbeRio.Translation.Controllers
                             }
                             else
                             {
-                                tmpSettings.Add("nonTransContents", new List<string>());
+                                tmpSettings["nonTransContents"] = new List<string>();
                             }
                         }
                     }
