@@ -83,7 +83,7 @@ namespace TalbeRio.Translation.Tests
             Assert.Empty(CoreJobs.Records(bySubmission));
             Assert.Empty(LanguageJobs(bySubmission));
 
-            Assert.StartsWith("ERROR: ", Manager.deleleProject("not-a-guid"));
+            Assert.Equal("INFO: TalbeRioJob with id not-a-guid was NOT deleted", Manager.deleleProject("not-a-guid"));
             Assert.Equal("INFO: Item with id " + Guid.Empty + " was NOT deleted", Manager.deleleItem(Guid.Empty.ToString()));
         }
 

@@ -355,7 +355,7 @@ namespace TalbeRio.Translation.Core
             log(2, "Deleting project with id  " + guidStr, "deleleProject()");
             try
             {
-                giud = System.Guid.Parse(guidStr);
+                System.Guid.TryParse(guidStr, out giud);
                 DynamicDataStore itemStore = GetDBMethods.getStore("TalbeRioJobItem");
                 DynamicDataStore projectItemStore = GetDBMethods.getStore("GLProjectItem");
                 DynamicDataStore submissionStore = GetDBMethods.getStore("TalbeRioJob");
@@ -490,7 +490,7 @@ namespace TalbeRio.Translation.Core
                 DateTime dateDueDate;
                 var minimalDate = DateTime.Now.AddYears(-20);
                 var translationRepo = EPiServer.ServiceLocation.ServiceLocator.Current.GetInstance<Repositories.ITranslationDashboardRepository>();
-                DateTime.TryParseExact(date, "M/d/yyyy", null, System.Globalization.DateTimeStyles.None, out dateDueDate);
+                dateDueDate = DateTime.ParseExact(date, "M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
 
                 var store = GetDBMethods.getStore("TalbeRioJobItem");
                 var itemList = store.Items<TalbeRioJobItem>().Where(items => items.status != (int)TranslationStatus.Archived && ((items.importDate > minimalDate && items.importDate <= dateDueDate) || (items.cancelDate > minimalDate && items.cancelDate <= dateDueDate) || (items.receivedDate > minimalDate && items.receivedDate <= dateDueDate))).ToList();

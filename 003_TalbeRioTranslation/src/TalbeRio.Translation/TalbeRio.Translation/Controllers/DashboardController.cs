@@ -142,7 +142,7 @@ namespace TalbeRio.Translation.Controllers
                 var minimalDate = DateTime.Now.AddYears(-20);
 
                 var translationRepo = ServiceLocator.Current.GetInstance<ITranslationDashboardRepository>();
-                DateTime.TryParseExact(dataToSave, "M/d/yyyy", (IFormatProvider)null, System.Globalization.DateTimeStyles.None, out dateDueDate);
+                dateDueDate = DateTime.ParseExact(dataToSave, "M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
 
                 var store = GetDBMethods.getStore("TalbeRioJobItem");
                 var itemList = store.Items<TalbeRioJobItem>().Where(items => items.status != (int)TranslationStatus.Archived && ((items.importDate > minimalDate && items.importDate < dateDueDate) || (items.cancelDate > minimalDate && items.cancelDate < dateDueDate) || (items.receivedDate > minimalDate && items.receivedDate < dateDueDate))).ToList();
