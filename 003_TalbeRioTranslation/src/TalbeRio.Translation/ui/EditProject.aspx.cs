@@ -45,7 +45,7 @@ namespace TalbeRio.Translation.ui
             }
         }
         private GLConfiguration _config { get { return data._config; } set { data._config = value; } }
-        private static TalbeRio.Connect.Model.Project[] projects;
+        private TalbeRio.Connect.Model.Project[] projects { get { return data.projects; } set { data.projects = value; } }
         private String projectId { get { return data.selectedId; } set { data.selectedId = value; } }
         private Guid SessionID { get { return ViewState["SessionID"] == null ? Guid.Empty : (Guid)ViewState["SessionID"]; } set { ViewState["SessionID"] = value; } }
         private int counter = 0;

@@ -24,6 +24,7 @@ namespace TalbeRio.Translation.ui
         public String selectedId { get; set; }
         public String contentReference { get; set; }
         public GLConfiguration _config { get; set; }
+        public TalbeRio.Connect.Model.Project[] projects { get; set; }
 
         public List<String> availableLanguages3 { get; set; } = new List<String>();
         public List<TalbeRioJobItemWithData> projectItems3 { get; set; } = new List<TalbeRioJobItemWithData>();
