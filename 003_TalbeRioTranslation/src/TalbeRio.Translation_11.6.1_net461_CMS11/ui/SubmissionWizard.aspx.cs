@@ -38,6 +38,8 @@ namespace TalbeRio.Translation.ui
          */
         private static Dictionary<String, WizardData> wizardDataDic = null;
 
+        private static readonly object wizardDataLock = new object();
+
         private WizardData getWizardData()
         {
             return getWizardData(sessionId);
@@ -45,31 +47,43 @@ namespace TalbeRio.Translation.ui
 
         private WizardData getWizardData(String guid)
         {
-            if (wizardDataDic == null)
+            lock (wizardDataLock)
             {
-                wizardDataDic = new Dictionary<string, WizardData>();
-            }
+                if (wizardDataDic == null)
+                {
+                    wizardDataDic = new Dictionary<string, WizardData>();
+                }
 
-            if (!wizardDataDic.ContainsKey(guid))
-            {
-                wizardDataDic.Add(guid, new WizardData());
+                if (!wizardDataDic.ContainsKey(guid))
+                {
+                    wizardDataDic.Add(guid, new WizardData());
+                }
+                return wizardDataDic[guid];
             }
-            return wizardDataDic[guid];
         }
 
         private void updateWizardData(WizardData data)
         {
-            wizardDataDic[sessionId] = data;
+            lock (wizardDataLock)
+            {
+                wizardDataDic[sessionId] = data;
+            }
         }
 
         private void cleanWizardData()
         {
-            wizardDataDic.Remove(sessionId);
+            lock (wizardDataLock)
+            {
+                wizardDataDic.Remove(sessionId);
+            }
         }
 
         private void cleanWizardData(String key)
         {
-            wizardDataDic.Remove(key);
+            lock (wizardDataLock)
+            {
+                wizardDataDic.Remove(key);
+            }
         }
 
         private String sessionId { get { return sessionWorkId.Text; } set { sessionWorkId.Text = value; } }
@@ -88,12 +102,15 @@ namespace TalbeRio.Translation.ui
                 if (wizardDataDic != null)
                 {
                     List<String> expiredSessions = new List<string>();
-                    foreach (String key in wizardDataDic.Keys)
+                    lock (wizardDataLock)
                     {
-                        DateTime expires = wizardDataDic[key].createTime.AddHours(8);
-                        if (expires.CompareTo(DateTime.Now) < 0)
+                        foreach (String key in wizardDataDic.Keys)
                         {
-                            expiredSessions.Add(key);
+                            DateTime expires = wizardDataDic[key].createTime.AddHours(8);
+                            if (expires.CompareTo(DateTime.Now) < 0)
+                            {
+                                expiredSessions.Add(key);
+                            }
                         }
                     }
                     foreach (String key in expiredSessions)
@@ -262,7 +279,7 @@ namespace TalbeRio.Translation.ui
                 }
             }
 
-            if (data._config.pushToPD.Equals("0"))
+            if (data._config.pushToPD == null || data._config.pushToPD.Equals("0"))
             {
                 pushToPD.Checked = false;
             }
@@ -1976,7 +1993,7 @@ namespace TalbeRio.Translation.ui
 
             while (page !=null && !page.ContentLink.CompareToIgnoreWorkID(ContentReference.RootPage))
             {
-                breads.Insert(0, "<span>" + page.Name + "</span> > ");
+                breads.Insert(0, "<span>" + System.Web.HttpUtility.HtmlEncode(page.Name) + "</span> > ");
 
                 if (page.ParentLink != null)
                 {
