@@ -107,11 +107,13 @@ namespace TalbeRio.Translation.Service
                             }
                         }
 
-                        returnXml = newXml;
-
                         if (page != processedItemPageLink)
                         {
                             mergedLinkedItems.Add(page, newXml);
+                        }
+                        else
+                        {
+                            returnXml = newXml;
                         }
                     }
                 }
