@@ -13,6 +13,7 @@ namespace TalbeRio.Translation.Core
         /// List where messages are bufferd before they are uploaded.
         /// </summary>
         static List<LogEntry> messages;
+        private static readonly object messagesLock = new object();
         static private GCExchange xchange;
 
         internal static bool isInitialized = false;
@@ -125,6 +126,8 @@ namespace TalbeRio.Translation.Core
         /// <param name="entry">Log entry</param>
         static void addMessage(LogEntry entry) 
         {              
+            lock (messagesLock)
+            {
             if (messages == null)
                 messages = new List<LogEntry>();
             lastUploadTime = DateTime.Now;
@@ -138,6 +141,7 @@ namespace TalbeRio.Translation.Core
             if (messages.Count >= GetMessageLimit())
             {
                 uploadInThread();
+            }
             }
         }
         /// <summary>
@@ -159,8 +163,12 @@ namespace TalbeRio.Translation.Core
         /// </summary>
         static private void uploadInThread() 
         {
-            List<LogEntry> toUpload = new List<LogEntry>(messages);
-            messages = new List<LogEntry>();
+            List<LogEntry> toUpload;
+            lock (messagesLock)
+            {
+                toUpload = new List<LogEntry>(messages);
+                messages = new List<LogEntry>();
+            }
             Thread uploadThread = new Thread(
                 () => 
                 {
