@@ -566,7 +566,8 @@ namespace TalbeRio.Translation.ui
                 String pdProjName = projectsList.SelectedItem.Text;
                 String projectTicket = projectsList.SelectedItem.Value;
                 DateTime dueDate;
-                DateTime.TryParseExact(txtDate.Text, "M/d/yyyy", null, DateTimeStyles.None, out dueDate);
+                if (!DateTime.TryParseExact(txtDate.Text, "M/d/yyyy", null, DateTimeStyles.None, out dueDate))
+                    dueDate = DateTime.Now;
                 dueDate = dueDate.AddHours(20);
                 Guid pId = Guid.NewGuid();
 

@@ -42,6 +42,7 @@ namespace TalbeRio.Translation.ui
 	{
 		// static dictionary to store data for each session
 		private static Dictionary<string, WizardData> wizardDataDic;
+		private static readonly object wizardDataLock = new object();
 		public static Project[] projects { get; set; }
 
 		private int counter;
@@ -53,30 +54,42 @@ namespace TalbeRio.Translation.ui
 
 		private WizardData getWizardData(string guid)
 		{
-			if (wizardDataDic == null)
+			lock (wizardDataLock)
 			{
-				wizardDataDic = new Dictionary<string, WizardData>();
-			}
+				if (wizardDataDic == null)
+				{
+					wizardDataDic = new Dictionary<string, WizardData>();
+				}
 
-			if (!wizardDataDic.ContainsKey(guid))
-			{
-				wizardDataDic.Add(guid, new WizardData());
-			}
+				if (!wizardDataDic.ContainsKey(guid))
+				{
+					wizardDataDic.Add(guid, new WizardData());
+				}
 
-			return wizardDataDic[guid];
+				return wizardDataDic[guid];
+			}
 		}
 		private void updateWizardData(WizardData data)
 		{
-			wizardDataDic[sessionId] = data;
+			lock (wizardDataLock)
+			{
+				wizardDataDic[sessionId] = data;
+			}
 		}
 		private void cleanWizardData()
 		{
-			wizardDataDic.Remove(sessionId);
+			lock (wizardDataLock)
+			{
+				wizardDataDic.Remove(sessionId);
+			}
 		}
 
 		private void cleanWizardData(string key)
 		{
-			wizardDataDic.Remove(key);
+			lock (wizardDataLock)
+			{
+				wizardDataDic.Remove(key);
+			}
 		}
 
 		private String sessionId
@@ -101,6 +114,7 @@ namespace TalbeRio.Translation.ui
 				Manager.log(Manager.LEVEL_INFO, "Starting New project wizard", "EditProject.Page_Load()");
 
 				// remove sessions older than 8 hours
+				lock (wizardDataLock)
 				if (wizardDataDic != null)
 				{
 					List<string> expiredKeys = new List<string>();
@@ -782,7 +796,10 @@ namespace TalbeRio.Translation.ui
 
 			Manager.log(Manager.LEVEL_DEBUG, "Started creating project. SessionId:" + sessionId, "WizardFinished()");
 			DateTime dDate = DateTime.Now;
-			DateTime.TryParseExact(wizardDueDate, "M/d/yyyy", null, System.Globalization.DateTimeStyles.None, out dDate);
+			if (!DateTime.TryParseExact(wizardDueDate, "M/d/yyyy", null, System.Globalization.DateTimeStyles.None, out dDate))
+			{
+				dDate = DateTime.Now;
+			}
 			dDate = dDate.AddHours(20);//due date at same day at 8PM
 
 			TranslationProjectSerialized tp = new TranslationProjectSerialized() { PostTranslationAction = data.PostAction.ToString() };
@@ -862,7 +879,14 @@ namespace TalbeRio.Translation.ui
 					prepareSubmission(ref data);
 					MethodInvoker mi = new MethodInvoker(() =>
 					{
-						createSubmission2(data);
+						try
+						{
+							createSubmission2(data);
+						}
+						catch (Exception ex)
+						{
+							Manager.log(Manager.LEVEL_ERROR, "Exception creating project in background", "WizardFinished()", ex);
+						}
 					});
 					mi.BeginInvoke(null, null);
 				
