@@ -67,7 +67,7 @@ namespace TalbeRio.Translation.Tests
         public void Export_writes_the_active_targets_of_the_content_as_CSV()
         {
             string id = Pages.ContentId("About us");
-            string name = Pages.Unique("csv");
+            string name = Pages.Unique("csv, quoted");
             Pages.Wizard(id, name, "sv", "12/31/2030");
             Pages.DashboardRow(id, name, "sv");
 
@@ -75,7 +75,7 @@ namespace TalbeRio.Translation.Tests
 
             string[] lines = csv.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
             Assert.StartsWith("Submission,Content,Content link,Type,Source language,Target language,Status", lines[0]);
-            Assert.Contains(lines, l => l.StartsWith(name + ",About us,") && l.Contains(",en,sv,WaitingToSend,"));
+            Assert.Contains(lines, l => l.StartsWith("\"" + name + "\",About us,") && l.Contains(",en,sv,WaitingToSend,"));
         }
 
         [Fact]

@@ -21,17 +21,37 @@ namespace TalbeRio.Translation.ui
 {
     public class PageTranslation : System.Web.UI.Page
     {
-        private static SortDirection _sortDirection;
-        private static string _sortExpression;
+        private SortDirection _sortDirection
+        {
+            get { return ViewState["_sortDirection"] != null ? (SortDirection)ViewState["_sortDirection"] : SortDirection.Ascending; }
+            set { ViewState["_sortDirection"] = value; }
+        }
+        private string _sortExpression
+        {
+            get { return (string)ViewState["_sortExpression"]; }
+            set { ViewState["_sortExpression"] = value; }
+        }
 
-        private static bool _previousIsAll = false;
+        private bool _previousIsAll
+        {
+            get { return ViewState["_previousIsAll"] != null && (bool)ViewState["_previousIsAll"]; }
+            set { ViewState["_previousIsAll"] = value; }
+        }
 
         private static GLConfiguration _config;
 
 
-        private static EPiServer.Core.IContent _content = null;
-        private static string selectedId;
-        private static bool isCMS = true;
+        private EPiServer.Core.IContent _content = null;
+        private string selectedId
+        {
+            get { return (string)ViewState["selectedId"]; }
+            set { ViewState["selectedId"] = value; }
+        }
+        private bool isCMS
+        {
+            get { return ViewState["isCMS"] == null || (bool)ViewState["isCMS"]; }
+            set { ViewState["isCMS"] = value; }
+        }
 
         protected HtmlForm form1;
         protected Label noContent;
@@ -179,6 +199,10 @@ namespace TalbeRio.Translation.ui
                                 }
                             }
                         }
+                    }
+                    if (!string.IsNullOrWhiteSpace(selectedId))
+                    {
+                        _content = ServiceLocator.Current.GetInstance<IContentRepository>().Get<IContent>(PageReference.Parse(selectedId));
                     }
                 }
             }
@@ -361,7 +385,7 @@ protected void GridView1_sizeChanged(Object sender, EventArgs e)
             rowString = string.Empty;
             for (j = 0; j <= (dt.Columns.Count - 1); j++)
             {
-                rowString += dt.Rows[i].ItemArray[j].ToString() + ",";
+                rowString += GeneralMethods.CsvField(dt.Rows[i].ItemArray[j].ToString()) + ",";
             }
             rowString = rowString.Substring(0, rowString.Length - 1);
             sw.WriteLine(rowString);
@@ -413,7 +437,7 @@ protected void GridView1_sizeChanged(Object sender, EventArgs e)
             rowString = string.Empty;
             for (j = 0; j <= (dt.Columns.Count - 1); j++)
             {
-                rowString += dt.Rows[i].ItemArray[j].ToString() + ",";
+                rowString += GeneralMethods.CsvField(dt.Rows[i].ItemArray[j].ToString()) + ",";
             }
             rowString = rowString.Substring(0, rowString.Length - 1);
             sw.WriteLine(rowString);

@@ -89,5 +89,17 @@ namespace TalbeRio.Translation.Common
             }
             return fragments;
         }
+
+        /// <summary>
+        /// A value as one field of a CSV line: quoted, with its quotes doubled, where it holds a comma, quote or line break.
+        /// </summary>
+        public static string CsvField(string value)
+        {
+            if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+            {
+                return "\"" + value.Replace("\"", "\"\"") + "\"";
+            }
+            return value;
+        }
     }
 }

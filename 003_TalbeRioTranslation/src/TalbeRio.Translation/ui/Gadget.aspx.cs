@@ -216,7 +216,7 @@ namespace TalbeRio.Translation.ui
                 var samp = new StringBuilder();
                 for (j = 0; j <= dt.Columns.Count - 1; j++)
                 {
-                    samp.Append(dt.Rows[i].ItemArray[j].ToString() + ",");
+                    samp.Append(GeneralMethods.CsvField(dt.Rows[i].ItemArray[j].ToString()) + ",");
                 }
                 sw.WriteLine(samp.ToString().Substring(0, samp.Length - 1));
             }

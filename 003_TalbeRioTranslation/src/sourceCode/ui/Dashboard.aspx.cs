@@ -336,7 +336,7 @@ namespace TalbeRio.Translation.ui
                 System.Text.StringBuilder line = new System.Text.StringBuilder();
                 for (int col = 0; col < table.Columns.Count; col++)
                 {
-                    line.Append(dataRow.ItemArray[col].ToString() + ",");
+                    line.Append(GeneralMethods.CsvField(dataRow.ItemArray[col].ToString()) + ",");
                 }
                 writer.WriteLine(line.ToString().Substring(0, line.Length - 1));
             }
@@ -387,7 +387,7 @@ namespace TalbeRio.Translation.ui
                 System.Text.StringBuilder line = new System.Text.StringBuilder();
                 for (int col = 0; col < table.Columns.Count; col++)
                 {
-                    line.Append(dataRow.ItemArray[col].ToString() + ",");
+                    line.Append(GeneralMethods.CsvField(dataRow.ItemArray[col].ToString()) + ",");
                 }
                 writer.WriteLine(line.ToString().Substring(0, line.Length - 1));
             }
