@@ -16,7 +16,7 @@ namespace TalbeRio.Translation.Core
         public int CompareTo(ReferenceListItem other)
         {
             if (this.ContentLink != other.ContentLink)
-                return 1;
+                return string.CompareOrdinal(this.ContentLink?.ToString(), other.ContentLink?.ToString());
             
             return 0;
         }
