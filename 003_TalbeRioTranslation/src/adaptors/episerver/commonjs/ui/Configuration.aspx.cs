@@ -1462,8 +1462,8 @@ namespace TalbeRio.Translation.ui
                                                         PageProperty ppChild = new PageProperty();
                                                         ppChild.localized = isCommerceCultureSpecific != null;
                                                         ppChild.contentTypeId = ct.ID;
-                                                        ppChild.propertyId = 100000 + 1000 * blockCounter + pd.ID;
-                                                        blockCounter++;
+                                                        ppChild.propertyId = 100000 + 1000 * blockCounter2 + pd.ID;
+                                                        blockCounter2++;
                                                         ppChild.name = pd.Name + "@" + pi.Name + "@" + "Title";
                                                         ppChild.type = "PropertyLinkCollection";
                                                         ppChild.translatable = isCommerceCultureSpecific != null;
@@ -1482,8 +1482,8 @@ namespace TalbeRio.Translation.ui
                                                         ppChild = new PageProperty();
                                                         ppChild.localized = isCommerceCultureSpecific != null;
                                                         ppChild.contentTypeId = ct.ID;
-                                                        ppChild.propertyId = 100000 + 1000 * blockCounter + pd.ID;
-                                                        blockCounter++;
+                                                        ppChild.propertyId = 100000 + 1000 * blockCounter2 + pd.ID;
+                                                        blockCounter2++;
                                                         ppChild.name = pd.Name + "@" + pi.Name + "@" + "Text";
                                                         ppChild.type = "PropertyLinkCollection";
                                                         ppChild.translatable = isCommerceCultureSpecific != null;
@@ -1961,6 +1961,7 @@ namespace TalbeRio.Translation.ui
             {
                 Manager.log((int)LogLevel.DEBUG, "btnSave1()", ex);
                 setSaved(1, "ERROR: Configuration not saved");
+                return;
             }
             if (String.IsNullOrWhiteSpace(message))
             {
