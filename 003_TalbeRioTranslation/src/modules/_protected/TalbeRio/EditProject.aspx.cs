@@ -790,7 +790,8 @@ namespace TalbeRio.Translation
                 String strDate = txtDate.Text;
 
                 DateTime dt = DateTime.Now;
-                DateTime.TryParseExact(strDate, "M/d/yyyy", null, System.Globalization.DateTimeStyles.None, out dt);
+                if (!DateTime.TryParseExact(strDate, "M/d/yyyy", null, System.Globalization.DateTimeStyles.None, out dt))
+                    dt = DateTime.Now;
                 dt = dt.AddHours(20);
                 TalbeRio.Translation.Common.Project project = new TalbeRio.Translation.Common.Project
                 {
