@@ -75,11 +75,20 @@ namespace TalbeRio.Translation.Core
                 GLExchange client = Manager.getPDWSClient();
                 if(client != null) {
 					   logger.Info("Cancelling content with pageLink=" + e.ContentLink);
+                       string currentUser = "";
+                       try
+                       {
+                           currentUser = EPiServerProfile.Current.UserName;
+                       }
+                       catch (Exception)
+                       {
+                           currentUser = Manager.getConfiguration().scheduleruser;
+                       }
                        foreach (TalbeRioJobItem data in Manager.getPagesByPageLink(e.ContentLink.ToPageReference().ToString())) 
                        {
 						        logger.Debug("Cancelling PD target with ID=" + data.remoteId + " and language=" + data.projectLanguage);
                                 if(client.cancelDocument(data.remoteId, Manager.getPDLanguage(data.projectLanguage)) != null) {
-                                    Manager.SetLanguagePageStatus2(data.guid, TranslationStatus.Cancelled, EPiServerProfile.Current.UserName);
+                                    Manager.SetLanguagePageStatus2(data.guid, TranslationStatus.Cancelled, currentUser);
 							    }
                     }
                 }
