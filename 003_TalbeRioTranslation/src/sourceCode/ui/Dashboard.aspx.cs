@@ -279,7 +279,7 @@ namespace TalbeRio.Translation.ui
             {
                 ContentData targetContent = contentRepository.Get<ContentData>(ContentReference.Parse(epiVersion));
                 targetContent = (ContentData)targetContent.CreateWritableClone();
-                contentRepository.Save((IContent)targetContent, EPiServer.DataAccess.SaveAction.Publish, EPiServer.Security.AccessLevel.NoAccess);
+                contentRepository.Save((IContent)targetContent, EPiServer.DataAccess.SaveAction.Publish, EPiServer.Security.AccessLevel.Publish);
                 // update target record
                 Manager.SetLanguagePageStatus2(targetData.Id, TranslationStatus.Published, currentUser);
                 Manager.log((int)LogLevel.DEBUG, "Content " + targetData.pageName + "(" + targetData.pageLink + ") Published", "PublishPage(" + dataId + ")");
@@ -741,7 +741,7 @@ namespace TalbeRio.Translation.ui
                 e.Item.FindControl("subissionName").Visible = true;
             }
 
-            ((Label)e.Item.FindControl("subname")).Text = row.subname + "<br><small>by " + row.createdBy + " on " + row.createdDate + ", from language " + row.sourceLanguage + "</small>";
+            ((Label)e.Item.FindControl("subname")).Text = HttpUtility.HtmlEncode(row.subname) + "<br><small>by " + HttpUtility.HtmlEncode(row.createdBy) + " on " + HttpUtility.HtmlEncode(row.createdDate) + ", from language " + HttpUtility.HtmlEncode(row.sourceLanguage) + "</small>";
 
             Label objectIcon = (Label)e.Item.FindControl("objectIcon");
             if (row.pageType != null)
