@@ -58,18 +58,23 @@ namespace TalbeRio.Commerce
             bool useCurrent = Mediachase.Commerce.Catalog.CatalogContext.MetaDataContext.UseCurrentThreadCulture;
             string language = Mediachase.Commerce.Catalog.CatalogContext.MetaDataContext.Language;
 
-            Mediachase.Commerce.Catalog.CatalogContext.MetaDataContext.UseCurrentThreadCulture = false;
-            Mediachase.Commerce.Catalog.CatalogContext.MetaDataContext.Language = sourceLanguage;
-
             List<TranslatableProperty> ret = null;
-            if ("Product".Equals(pageType) || "Variation".Equals(pageType)) {
-                ret = CommerceController.getProductProperties(Int32.Parse(pageLink), sourceLanguage);
-            } else if ("Node".Equals(pageType)) {
-                ret = CommerceController.getNodeProperties(Int32.Parse(pageLink), sourceLanguage);
-            }
+            try
+            {
+                Mediachase.Commerce.Catalog.CatalogContext.MetaDataContext.UseCurrentThreadCulture = false;
+                Mediachase.Commerce.Catalog.CatalogContext.MetaDataContext.Language = sourceLanguage;
 
-            Mediachase.Commerce.Catalog.CatalogContext.MetaDataContext.Language = language;
-            Mediachase.Commerce.Catalog.CatalogContext.MetaDataContext.UseCurrentThreadCulture = useCurrent;
+                if ("Product".Equals(pageType) || "Variation".Equals(pageType)) {
+                    ret = CommerceController.getProductProperties(Int32.Parse(pageLink), sourceLanguage);
+                } else if ("Node".Equals(pageType)) {
+                    ret = CommerceController.getNodeProperties(Int32.Parse(pageLink), sourceLanguage);
+                }
+            }
+            finally
+            {
+                Mediachase.Commerce.Catalog.CatalogContext.MetaDataContext.Language = language;
+                Mediachase.Commerce.Catalog.CatalogContext.MetaDataContext.UseCurrentThreadCulture = useCurrent;
+            }
 
             return ret;
         }
