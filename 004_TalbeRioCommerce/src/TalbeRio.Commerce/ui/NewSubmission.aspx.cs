@@ -1145,7 +1145,8 @@ namespace TalbeRio.Commerce.ui
                 String projectTicket = projectsList.SelectedValue;
                 String dueDate = txtDate.Text;
                 DateTime date = DateTime.Now;
-                DateTime.TryParseExact(dueDate, "M/d/yyyy", null, System.Globalization.DateTimeStyles.None, out date);
+                if (!DateTime.TryParseExact(dueDate, "M/d/yyyy", null, System.Globalization.DateTimeStyles.None, out date))
+                    date = DateTime.Now;
 
                 TranslationProjectSerialized tp = new TranslationProjectSerialized() { PostTranslationAction = (AutoPublish.Checked ? PostTranslationAction.AUTO_PUBLISH : PostTranslationAction.NONE).ToString() };
                 TalbeRioJob project = new TalbeRioJob();
