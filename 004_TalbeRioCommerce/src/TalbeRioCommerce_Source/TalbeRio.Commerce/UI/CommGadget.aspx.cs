@@ -186,7 +186,7 @@ namespace TalbeRio.Commerce.ui
                 line = string.Empty;
                 for (int j = 0; j < dt.Columns.Count; j++)
                 {
-                    line = line + dt.Rows[i].ItemArray[j].ToString() + ",";
+                    line = line + GeneralMethods.CsvField(dt.Rows[i].ItemArray[j].ToString()) + ",";
                 }
 
                 line = line.Substring(0, line.Length - 1);
