@@ -129,6 +129,7 @@ namespace TalbeRio.Connect.RestClient
             {
                 Thread.Sleep(50);
             }
+            client.Dispose();
             var restResponse = task.Result;
             responseJson = restResponse.Content;
 
@@ -241,6 +242,7 @@ namespace TalbeRio.Connect.RestClient
             {
                 Thread.Sleep(50);
             }
+            client.Dispose();
             var restResponse = task.Result;
 
             // Throw Exception message if the server returned 503
@@ -338,6 +340,7 @@ namespace TalbeRio.Connect.RestClient
             {
                 Thread.Sleep(50);
             }
+            client.Dispose();
             var response = task.Result;
 
             // Check if response is error
