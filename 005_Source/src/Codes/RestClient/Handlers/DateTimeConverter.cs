@@ -8,6 +8,7 @@ namespace TalbeRio.Connect.RestClient.Handlers
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
             DateTime dateTime = (DateTime)value;
+            if (dateTime.Kind == DateTimeKind.Local) dateTime = dateTime.ToUniversalTime();
 
             DateTime d1970 = new DateTime(1970, 1, 1);
 
