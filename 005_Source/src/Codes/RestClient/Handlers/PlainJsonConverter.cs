@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 
 namespace TalbeRio.Connect.RestClient.Handlers
@@ -17,7 +18,7 @@ namespace TalbeRio.Connect.RestClient.Handlers
         }
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
         {
-            return reader.ReadAsString();
+            return JToken.Load(reader).ToString();
         }
 
         public override bool CanConvert(Type objectType)
