@@ -70,9 +70,10 @@ namespace TalbeRio.Connect.RestClient
                 config.apiUrl = config.apiUrl.Substring(0, config.apiUrl.IndexOf("/v3"));
             }
             
-            if (config.apiUrl.IndexOf("/api") > 0)
+            int apiIndex = config.apiUrl.IndexOf("/api", config.apiUrl.IndexOf("//") + 2);
+            if (apiIndex > 0)
             {
-                config.apiUrl = config.apiUrl.Substring(0, config.apiUrl.IndexOf("/api"));
+                config.apiUrl = config.apiUrl.Substring(0, apiIndex);
             }
             
             if (config.apiUrl.IndexOf("/rest-api") > 0)
