@@ -113,6 +113,9 @@ namespace TalbeRio.Connect.RestClient.Request {
 			if (!string.IsNullOrWhiteSpace(path)) {
 				parameters.Add("path", path);
 			}
+			if (!string.IsNullOrWhiteSpace(customAttributes) && customAttributes != "null") {
+				parameters.Add("custom_attributes", customAttributes);
+			}
 			if (!string.IsNullOrWhiteSpace(changeDetectionData)) {
 				parameters.Add("change_detection_data", changeDetectionData);
 			}
