@@ -320,7 +320,7 @@ namespace TalbeRio.Translation.Core
 
                     if (!ilistJoin.ContainsKey(propName))
                     {
-                        //check if copyFrom is not null before accessing its properties (TASK 130553)
+                        //check if copyFrom is not null before accessing its properties
                         var copyFromXhtml = copyFrom != null ? copyFrom.Property[propName] as PropertyXhtmlString : null;
                         var origxhtml = originalPage.Property[propName] as PropertyXhtmlString;
 
