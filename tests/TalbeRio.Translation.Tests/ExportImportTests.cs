@@ -286,7 +286,7 @@ namespace TalbeRio.Translation.Tests
             {
                 Records(job).ForEach(i => GetDBMethods.getStore("TalbeRioJobItem").Delete(i));
                 LanguageJobs(job).ForEach(l => GetDBMethods.getStore("TalbeRioLangJob").Delete(l));
-                Manager.deleleProject(job.guid.ToString());
+                Manager.deleteProject(job.guid.ToString());
             }
             Submissions.Clear();
         }

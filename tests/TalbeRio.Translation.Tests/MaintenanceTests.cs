@@ -26,7 +26,7 @@ namespace TalbeRio.Translation.Tests
             SetLanguageJobStatus(mixed, "de", TranslationStatus.Imported);
             SetLanguageJobStatus(failed, "sv", TranslationStatus.ImportError);
 
-            Assert.EndsWith(" job(s) were deleted", Manager.deleleByStatus("ImportError"));
+            Assert.EndsWith(" job(s) were deleted", Manager.deleteByStatus("ImportError"));
 
             Assert.Equal(new[] { "de" }, CoreJobs.Records(mixed).Select(i => i.projectLanguage));
             Assert.Equal(new[] { "de" }, LanguageJobs(mixed).Select(l => l.TargetLocale));
@@ -71,20 +71,20 @@ namespace TalbeRio.Translation.Tests
             Manager.addProject(stored);
 
             TalbeRioJobItem blockItem = CoreJobs.Record(byGuid, block, "sv");
-            Assert.Equal("Item with id " + blockItem.guid + " deleted", Manager.deleleItem(blockItem.guid.ToString()));
+            Assert.Equal("Item with id " + blockItem.guid + " deleted", Manager.deleteItem(blockItem.guid.ToString()));
             Assert.Equal(new[] { page.ContentLink.ToString() }, CoreJobs.Records(byGuid).Select(i => i.pageLink));
 
-            Assert.Equal("TalbeRioJob with id " + byGuid.guid + " deleted", Manager.deleleProject(byGuid.guid.ToString()));
+            Assert.Equal("TalbeRioJob with id " + byGuid.guid + " deleted", Manager.deleteProject(byGuid.guid.ToString()));
             Assert.Null(Manager.getProjectByWorkId(byGuid.workId));
             Assert.Empty(CoreJobs.Records(byGuid));
 
-            Assert.Equal("1 submissions were deleted", Manager.deleleBySubId(submissionId.ToString()));
+            Assert.Equal("1 submissions were deleted", Manager.deleteBySubId(submissionId.ToString()));
             Assert.Null(Manager.getProjectByWorkId(bySubmission.workId));
             Assert.Empty(CoreJobs.Records(bySubmission));
             Assert.Empty(LanguageJobs(bySubmission));
 
-            Assert.Equal("INFO: TalbeRioJob with id not-a-guid was NOT deleted", Manager.deleleProject("not-a-guid"));
-            Assert.Equal("INFO: Item with id " + Guid.Empty + " was NOT deleted", Manager.deleleItem(Guid.Empty.ToString()));
+            Assert.Equal("INFO: TalbeRioJob with id not-a-guid was NOT deleted", Manager.deleteProject("not-a-guid"));
+            Assert.Equal("INFO: Item with id " + Guid.Empty + " was NOT deleted", Manager.deleteItem(Guid.Empty.ToString()));
         }
 
         [Fact]

@@ -30,10 +30,10 @@ namespace TalbeRio.Translation.Core
         *************************************************************/
         #region Database methods
 
-        public static string deleleBySubId(string subId)
+        public static string deleteBySubId(string subId)
         {
             string ret = "INFO: TalbeRioJobs with SubmissionId " + subId +" was NOT deleted";
-            log(2, "Deleting projects with SubmissionId " + subId, "deleleBySubId()");
+            log(2, "Deleting projects with SubmissionId " + subId, "deleteBySubId()");
             try
             {
                 long idLong = Int64.Parse(subId);
@@ -90,19 +90,19 @@ namespace TalbeRio.Translation.Core
             catch (Exception e)
             {
                 ret = "ERROR: " + e.Message;
-                log(3, ret, "deleleBySubId", e, null);
+                log(3, ret, "deleteBySubId", e, null);
             }
             return ret;
         }
-        public static string deleleItem(string guidStr)
+        public static string deleteItem(string guidStr)
         {
             string ret = "INFO: Item with id " + guidStr + " was NOT deleted";
-            log(2, "Deleting project item with id  " + guidStr, "deleleItem()");
+            log(2, "Deleting project item with id  " + guidStr, "deleteItem()");
             try
             {
-                Guid giud = Guid.Parse(guidStr);
+                Guid guid = Guid.Parse(guidStr);
                 DynamicDataStore items = GetDBMethods.getStore("TalbeRioJobItem");
-                TalbeRioJobItem jItem= items.Items<TalbeRioJobItem>().Where(items => items.guid.Equals(giud)).ToList().FirstOrDefault();
+                TalbeRioJobItem jItem= items.Items<TalbeRioJobItem>().Where(items => items.guid.Equals(guid)).ToList().FirstOrDefault();
                 if(jItem!=null)
                 {
                     items.Delete(jItem);
@@ -113,7 +113,7 @@ namespace TalbeRio.Translation.Core
             catch (Exception e)
             {
                 ret = "ERROR: " + e.Message;
-                log(3, ret, "deleleItem", e, null);
+                log(3, ret, "deleteItem", e, null);
             }
             return ret;
         }

@@ -347,20 +347,20 @@ namespace TalbeRio.Translation.Core
         /// </summary>
         /// <param name="guidStr"></param>
         /// <returns></returns>
-        public static string deleleProject(string guidStr)
+        public static string deleteProject(string guidStr)
         {
-            Guid giud;
+            Guid guid;
             TalbeRio.Translation.Common.Database.TalbeRioJob project;
             String returnStr = "INFO: TalbeRioJob with id " + guidStr + " was NOT deleted";
-            log(2, "Deleting project with id  " + guidStr, "deleleProject()");
+            log(2, "Deleting project with id  " + guidStr, "deleteProject()");
             try
             {
-                System.Guid.TryParse(guidStr, out giud);
+                System.Guid.TryParse(guidStr, out guid);
                 DynamicDataStore itemStore = GetDBMethods.getStore("TalbeRioJobItem");
                 DynamicDataStore projectItemStore = GetDBMethods.getStore("GLProjectItem");
                 DynamicDataStore submissionStore = GetDBMethods.getStore("TalbeRioJob");
 
-                project = submissionStore.Items<TalbeRioJob>().Where(items => items.guid.Equals(giud) || items.JobName.Equals(guidStr)).ToList().FirstOrDefault();
+                project = submissionStore.Items<TalbeRioJob>().Where(items => items.guid.Equals(guid) || items.JobName.Equals(guidStr)).ToList().FirstOrDefault();
 
                 if (project != null)
                 {
@@ -390,7 +390,7 @@ namespace TalbeRio.Translation.Core
             catch(Exception e)
             {
                 returnStr = "ERROR: " + e.Message;
-                log(3, returnStr, "deleleProject",e);
+                log(3, returnStr, "deleteProject",e);
             }
 
 
@@ -401,11 +401,11 @@ namespace TalbeRio.Translation.Core
         /// </summary>
         /// <param name="statusStr"></param>
         /// <returns></returns>
-        public static string deleleByStatus(string statusStr)
+        public static string deleteByStatus(string statusStr)
         {
             
             String returnStr = "INFO: TalbeRioJobs with status " + statusStr + " was NOT deleted";
-            log(2, "Deleting projects with status  " + statusStr, "deleleByStatus()");
+            log(2, "Deleting projects with status  " + statusStr, "deleteByStatus()");
 
             try
             {
@@ -468,7 +468,7 @@ namespace TalbeRio.Translation.Core
             catch (Exception e)
             {
                 returnStr = "ERROR: " + e.Message;
-                log(3, returnStr, "deleleByStatus",e);
+                log(3, returnStr, "deleteByStatus",e);
             }
 
 

@@ -310,7 +310,7 @@ namespace TalbeRio.Translation.Controllers
 
                         if (id2Changed.Length > 5)
                         {
-                            message = Manager.deleleProject(id2Changed);
+                            message = Manager.deleteProject(id2Changed);
                         }
                         else
                         {
@@ -325,7 +325,7 @@ namespace TalbeRio.Translation.Controllers
 
                         if (id2Changed.Length > 5)
                         {
-                            message = Manager.deleleItem(id2Changed);
+                            message = Manager.deleteItem(id2Changed);
                         }
                         else
                         {
@@ -340,7 +340,7 @@ namespace TalbeRio.Translation.Controllers
 
                         if (id2Changed.Length > 0)
                         {
-                            message = Manager.deleleByStatus(id2Changed);
+                            message = Manager.deleteByStatus(id2Changed);
                         }
                         else
                         {
@@ -354,7 +354,7 @@ namespace TalbeRio.Translation.Controllers
 
                         if (id2Changed.Length > 0)
                         {
-                            message = Manager.deleleBySubId(id2Changed);
+                            message = Manager.deleteBySubId(id2Changed);
                         }
                         else
                         {

@@ -2610,7 +2610,7 @@ namespace TalbeRio.Translation.ui
                     {
                         if (cleanProjectId.Text.Length > 5)
                         {
-                            message = Core.Manager.deleleProject(cleanProjectId.Text);
+                            message = Core.Manager.deleteProject(cleanProjectId.Text);
                         }
                         else
                         {
@@ -2621,7 +2621,7 @@ namespace TalbeRio.Translation.ui
                     {
                         if (cleanItemId.Text.Length > 5)
                         {
-                            message = Core.Manager.deleleItem(cleanItemId.Text);
+                            message = Core.Manager.deleteItem(cleanItemId.Text);
                         }
                         else
                         {
@@ -2632,7 +2632,7 @@ namespace TalbeRio.Translation.ui
                     {
                         if (lstCleanSubStatuses.SelectedValue.Length > 0)
                         {
-                            message = Core.Manager.deleleByStatus(lstCleanSubStatuses.SelectedValue);
+                            message = Core.Manager.deleteByStatus(lstCleanSubStatuses.SelectedValue);
                         }
                         else
                         {
@@ -2643,7 +2643,7 @@ namespace TalbeRio.Translation.ui
                     {
                         if (cleanSubId.Text.Length > 0)
                         {
-                            message = Core.Manager.deleleBySubId(cleanSubId.Text);
+                            message = Core.Manager.deleteBySubId(cleanSubId.Text);
                         }
                         else
                         {
