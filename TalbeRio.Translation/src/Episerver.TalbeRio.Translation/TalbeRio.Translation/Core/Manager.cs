@@ -74,7 +74,8 @@ namespace TalbeRio.Translation.Core
                     i++;
                 }
             }
-            if (xhtmlIndexes.Any(x => x >= countJoinedFragments(copyFromXhtml.XhtmlString)))
+            int joinedCount = joinFragments(copyFromXhtml.XhtmlString).Count;
+            if (xhtmlIndexes.Any(x => x >= joinedCount))
             {
                 log(1, "xhtml fragment index is beyond the number of fragments", "isXhtmlStructureMatch");
                 return false;
@@ -82,34 +83,37 @@ namespace TalbeRio.Translation.Core
             return true;
         }
 
-        private static int countJoinedFragments(XhtmlString xhtml)
+        /// <summary>
+        /// The xhtml as the translation document numbers it: each content fragment alone, the text between them joined.
+        /// </summary>
+        private static List<string> joinFragments(XhtmlString xhtml)
         {
-            var count = 0;
-            var part = new StringBuilder("");
-            var isPartSet = false;
-            foreach (var f in xhtml.Fragments)
+            List<string> fragments = new List<string>();
+            StringBuilder partString = new StringBuilder("");
+            Boolean isPartTagSet = false;
+            foreach (var awfragment in xhtml.Fragments)
             {
-                if (f is EPiServer.Core.Html.StringParsing.ContentFragment)
+                if (awfragment is EPiServer.Core.Html.StringParsing.ContentFragment)
                 {
-                    if (isPartSet)
+                    if (isPartTagSet)
                     {
-                        count++;
-                        isPartSet = false;
+                        fragments.Add(partString.ToString());
+                        isPartTagSet = false;
                     }
-                    count++;
-                    part = new StringBuilder("");
+                    fragments.Add(awfragment.InternalFormat);
+                    partString = new StringBuilder("");
                 }
                 else
                 {
-                    part.Append(f.InternalFormat);
-                    isPartSet = true;
+                    partString.Append(awfragment.InternalFormat);
+                    isPartTagSet = true;
                 }
             }
-            if (!string.IsNullOrWhiteSpace(part.ToString()))
+            if (!string.IsNullOrWhiteSpace(partString.ToString()))
             {
-                count++;
+                fragments.Add(partString.ToString());
             }
-            return count;
+            return fragments;
         }
         public static object CloneObject(object myObject)
         {
@@ -355,30 +359,7 @@ namespace TalbeRio.Translation.Core
 
                         if (copyFromXhtml != null && copyFromXhtml.XhtmlString != null)
                         {
-                            StringBuilder partString = new StringBuilder("");
-                            Boolean isPartTagSet = false;
-                            foreach (var awfragment in copyFromXhtml.XhtmlString.Fragments)
-                            {
-                                if (awfragment is EPiServer.Core.Html.StringParsing.ContentFragment)
-                                {
-                                    if (isPartTagSet)
-                                    {
-                                        fragments.Add(partString.ToString());
-                                        isPartTagSet = false;
-                                    }
-                                    fragments.Add(awfragment.InternalFormat);
-                                    partString = new StringBuilder("");
-                                }
-                                else
-                                {
-                                    partString.Append(awfragment.InternalFormat);
-                                    isPartTagSet = true;
-                                }
-                            }
-                            if (!string.IsNullOrWhiteSpace(partString.ToString()))
-                            {
-                                fragments.Add(partString.ToString());
-                            }
+                            fragments = joinFragments(copyFromXhtml.XhtmlString);
                         }
                         ilistJoin.Add(propName, fragments);
                     }
