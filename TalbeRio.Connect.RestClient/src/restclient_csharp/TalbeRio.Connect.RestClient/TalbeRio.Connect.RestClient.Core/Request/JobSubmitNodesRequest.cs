@@ -82,7 +82,7 @@ namespace TalbeRio.Connect.RestClient.Request
 
         public Dictionary<string, object> getParameters()
         {
-            var parameters = new Dictionary<string, object>();
+            var parameters = base.getParameters();
 
             parameters.Add("job_name", jobName);
             parameters.Add("due_date", dueDate);
