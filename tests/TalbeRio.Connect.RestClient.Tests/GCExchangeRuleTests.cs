@@ -31,6 +31,27 @@ namespace TalbeRio.Connect.RestClient.Tests
         }
 
         [Fact]
+        public void A_download_that_gets_no_answer_throws()
+        {
+            var server = Start(s => { });
+            var x = new GCExchange(GCConfig.CreateGCConfigWithApiKey(server.BaseUrl + "rest-api/v3", "local-api-key", "CK-SITE"));
+            server.Dispose();
+
+            Assert.Throws<Exception>(() => x.taskDownload(new TaskRequest(1)));
+        }
+
+        [Fact]
+        public void Submit_requests_carry_the_connector_key_in_their_parameters()
+        {
+            var due = DateTime.Now.AddDays(1);
+            var nodes = new List<GCNode> { new GCNode("1", "page", "xml") };
+
+            Assert.Equal("CK-SITE", new JobSubmitFilesRequest("x", due, "en-US", new[] { "de-DE" }, new[] { "1" }) { connectorKey = "CK-SITE" }.getParameters()["connector_key"]);
+            Assert.Equal("CK-SITE", new JobSubmitNodes("x", due, "en-US", new[] { "de-DE" }, nodes) { connectorKey = "CK-SITE" }.getParameters()["connector_key"]);
+            Assert.Equal("CK-SITE", new JobSubmitNodesRequest("x", due, "en-US", new[] { "de-DE" }, nodes) { connectorKey = "CK-SITE" }.getParameters()["connector_key"]);
+        }
+
+        [Fact]
         public void Unknown_credentials_and_connectors_are_refused()
         {
             var url = fixture.Server.BaseUrl;

@@ -342,6 +342,10 @@ namespace TalbeRio.Connect.RestClient
             }
             client.Dispose();
             var response = task.Result;
+            if (response == null)
+            {
+                throw new Exception("Download from " + operation.GetOperationUrl() + " failed");
+            }
 
             // Check if response is error
             GCBasicResponse errResponse = null;
