@@ -16,6 +16,7 @@ namespace TalbeRio.Connect.Pss.Authentication
     public class Okta
     {
         private OktaConfig config;
+        private string codeVerifier;
         public Dictionary<string, Dictionary<string, Cookie>> cookies = new Dictionary<string, Dictionary<string, Cookie>>();
 
         public Okta(OktaConfig config)
@@ -247,12 +248,19 @@ namespace TalbeRio.Connect.Pss.Authentication
                     }
                 }
 
+                byte[] verifierBytes = new byte[32];
+                using (var random = System.Security.Cryptography.RandomNumberGenerator.Create()) random.GetBytes(verifierBytes);
+                codeVerifier = Convert.ToBase64String(verifierBytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+                string codeChallenge;
+                using (var sha256 = System.Security.Cryptography.SHA256.Create())
+                    codeChallenge = Convert.ToBase64String(sha256.ComputeHash(Encoding.ASCII.GetBytes(codeVerifier))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+
                 string newUrl = Uri.EscapeUriString(
                     config.url + "/oauth2/v1/authorize?client_id="
                     + config.clientId + "&response_type=" + config.response_type + "&scope="
                     + config.scope + "&redirect_uri=" + Uri.UnescapeDataString(config.redirectUri) + "&state=" + stateToken +
                     "&nonce=" + config.nonce + "&sessionToken=" + sessionToken +
-                    "&code_challenge=qjrzSW9gMiUgpUvqgEPE4_-8swvyCtfOVvg55o5S_es&code_challenge_method=S256"
+                    "&code_challenge=" + codeChallenge + "&code_challenge_method=S256"
                     );
 
                 Console.WriteLine(newUrl);
@@ -524,6 +532,7 @@ namespace TalbeRio.Connect.Pss.Authentication
                 request.client_id = config.clientId;
                 request.code = code;
                 request.redirect_uri = config.redirectUri;
+                request.code_verifier = codeVerifier;
 
                 var response = client.PostAsync(config.url + "/oauth2/v1/token",
                                     new FormUrlEncodedContent( request.getDictionary() )).Result;
