@@ -73,10 +73,20 @@ namespace TalbeRio.Translation
 
         public string userName = "";
         
-        private static GLConfiguration _config = null;
+        private GLConfiguration _config
+        {
+            get { return (GLConfiguration)Session[configSession]; }
+            set { Session[configSession] = value; }
+        }
 
-        public static TalbeRio.Connect.Model.Project[] projects = null;
+        public TalbeRio.Connect.Model.Project[] projects
+        {
+            get { return (TalbeRio.Connect.Model.Project[])Session[projectsSession]; }
+            set { Session[projectsSession] = value; }
+        }
 
+        private string configSession = "config";
+        private string projectsSession = "projects";
         private string projectItemsSession = "projectItems";
         private string existingItemsSession = "existingItems";
         private string availableLanguagesSession = "availableLanguages";
