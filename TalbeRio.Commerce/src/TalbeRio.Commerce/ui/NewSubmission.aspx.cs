@@ -28,21 +28,21 @@ namespace TalbeRio.Commerce.ui
 
     public partial class NewSubmission : System.Web.UI.Page
     {
-        private static GLConfiguration _config;
-        private static Guid _sessionId = Guid.Empty;
-        public static List<TalbeRioJobItemWithData> _projectItems { get; set; }
-        public static List<TalbeRioJobItemWithData> existingItems3 { get; set; }
-        private static List<string> _processedItems { get; set; }
-        private static IContent _currentContent;
-        private static string _contentType;
-        private static List<string> _entryLanguages;
-        private static TalbeRio.Connect.Model.Project[] projects;
-        private static int countPages = 0;
-        private static int countBlocks = 0;
-        private static int countProducts = 0;
-        private static int countNodes = 0;
-        private static int countChilds = 0;
-        private static int countRefs = 0;
+        private GLConfiguration _config { get { return (GLConfiguration)Session["NewSubmission._config"]; } set { Session["NewSubmission._config"] = value; } }
+        private Guid _sessionId { get { return (Guid)(Session["NewSubmission._sessionId"] ?? Guid.Empty); } set { Session["NewSubmission._sessionId"] = value; } }
+        public List<TalbeRioJobItemWithData> _projectItems { get { return (List<TalbeRioJobItemWithData>)Session["NewSubmission._projectItems"]; } set { Session["NewSubmission._projectItems"] = value; } }
+        public List<TalbeRioJobItemWithData> existingItems3 { get { return (List<TalbeRioJobItemWithData>)Session["NewSubmission.existingItems3"]; } set { Session["NewSubmission.existingItems3"] = value; } }
+        private List<string> _processedItems { get { return (List<string>)Session["NewSubmission._processedItems"]; } set { Session["NewSubmission._processedItems"] = value; } }
+        private IContent _currentContent { get { return (IContent)Session["NewSubmission._currentContent"]; } set { Session["NewSubmission._currentContent"] = value; } }
+        private string _contentType { get { return (string)Session["NewSubmission._contentType"]; } set { Session["NewSubmission._contentType"] = value; } }
+        private List<string> _entryLanguages { get { return (List<string>)Session["NewSubmission._entryLanguages"]; } set { Session["NewSubmission._entryLanguages"] = value; } }
+        private TalbeRio.Connect.Model.Project[] projects { get { return (TalbeRio.Connect.Model.Project[])Session["NewSubmission.projects"]; } set { Session["NewSubmission.projects"] = value; } }
+        private int countPages { get { return (int)(Session["NewSubmission.countPages"] ?? 0); } set { Session["NewSubmission.countPages"] = value; } }
+        private int countBlocks { get { return (int)(Session["NewSubmission.countBlocks"] ?? 0); } set { Session["NewSubmission.countBlocks"] = value; } }
+        private int countProducts { get { return (int)(Session["NewSubmission.countProducts"] ?? 0); } set { Session["NewSubmission.countProducts"] = value; } }
+        private int countNodes { get { return (int)(Session["NewSubmission.countNodes"] ?? 0); } set { Session["NewSubmission.countNodes"] = value; } }
+        private int countChilds { get { return (int)(Session["NewSubmission.countChilds"] ?? 0); } set { Session["NewSubmission.countChilds"] = value; } }
+        private int countRefs { get { return (int)(Session["NewSubmission.countRefs"] ?? 0); } set { Session["NewSubmission.countRefs"] = value; } }
         private int counter;
 
         protected void Page_Load(object sender, EventArgs args)
