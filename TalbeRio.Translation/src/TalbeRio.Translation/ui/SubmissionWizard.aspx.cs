@@ -1551,17 +1551,13 @@ namespace TalbeRio.Translation.ui
             data.isFinished = true;
             updateWizardData(data);
             Manager.log(2, "Content processing finished", "collectItemsAsync");
-            Timer1.Enabled = false;
+            // the request has ended: the next Timer1 tick (refreshSecondStep_Click) stops the timer and shows the items
 
             //skip last step?
             if (skipSecondStep.Checked)
             {
                 prepareSubmission(ref data);
                 createSubmission(data);
-            }
-            else
-            {
-                refreshSecondStep_Click(null, null);
             }
         }
 

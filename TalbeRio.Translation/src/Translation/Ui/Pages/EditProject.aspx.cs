@@ -1495,15 +1495,11 @@ namespace TalbeRio.Translation.ui
 			updateWizardData(data);
 
 			Manager.log(Manager.LEVEL_INFO, "Content processing finished", "collectItemsAsync");
-			Timer1.Enabled = false;
+			// the request has ended: the next Timer1 tick (refreshSecondStep_Click) stops the timer and shows the items
 			if (this.skipSecondStep.Checked)
 			{
 				prepareSubmission(ref data);
 				createSubmission2(data);
-			}
-			else
-			{
-				this.refreshSecondStep_Click(null, null);
 			}
 		}
 
